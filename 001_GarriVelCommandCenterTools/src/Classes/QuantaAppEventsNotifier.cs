@@ -1,0 +1,29 @@
+using System;
+
+namespace GarriVel.CommandCenter.Tools.Classes
+{
+    /// <summary>
+    /// Notifies the vendor driver window of app open (1) and close (0).
+    /// </summary>
+    public class QuantaAppEventsNotifier : AppEventsNotifier {
+        /// <summary>
+        /// Looked up once when the type initializes; if the window appears later, every post fails.
+        /// </summary>
+        private static readonly IntPtr driverProcessHandle = APILayer.FindWindow(null, "LaunchManager");
+
+        public bool SendAppOpenedMessage(string appTitle) {
+            return PostMessage(1);
+        }
+
+        public bool SendAppClosedMessage(string appTitle) {
+            return PostMessage(0);
+        }
+
+        public virtual bool PostMessage(short param) {
+            // 273 is WM_COMMAND; wParam carries 1326 in the low word and the open or close flag in
+            // the high word.
+            return driverProcessHandle != IntPtr.Zero &&
+                   APILayer.PostMessage(driverProcessHandle, 273, MathUtils.MakeLong(1326, param), 0);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using GarriVel.GalraLix.Tools;
+using GarriVel.GalraLix.Properties;
+using LightFX;
+using System.IO.Ports;
+
+namespace GarriVel.GalraLix.Controller
+{
+    /// <summary>
+    /// Operating states of a lights zone controller.
+    /// </summary>
+    public enum LightsZoneControllerMode { Idle, Working, Disabling }
+}

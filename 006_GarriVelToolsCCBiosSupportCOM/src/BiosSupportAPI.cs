@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace GarriVel.Tools.CCBiosSupport.COM
+{
+    [ComVisible(true),
+    Guid(Settings.IIDCCBiosSupport),
+    InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface BiosSupportAPI
+    {
+        bool GetStealthModeState();
+        bool SetStealthModeState(bool stealthModeStateState);
+        bool HasIluminatedKeyboard();
+        bool SetApplicationRunningState(string appTitle, bool isRunning);
+
+        bool GetBatteryChargingDisable();
+        bool SetBatteryChargingDisable(bool isDisabled);
+    }
+}

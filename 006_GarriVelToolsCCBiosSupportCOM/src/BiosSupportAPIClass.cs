@@ -1,0 +1,178 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+using GarriVel.Tools.CCBiosSupport.COM;
+
+namespace GarriVel.Tools.CCBiosSupport.COM
+{
+    [ComVisible(true),
+    Guid(Settings.CLASSIDCCBiosSupport),
+    ClassInterface(ClassInterfaceType.None)]
+    public class BiosSupportAPIClass :BiosSupportAPI
+    {
+        /// <summary>
+        /// Static, so one successful native Init serves every instance; a failed Init is retried on
+        /// the next call.
+        /// </summary>
+        static bool apiWasInit = false;
+
+        bool Init()
+        {
+            if (apiWasInit)
+                return true;
+            else
+                return (apiWasInit = (BiosSupportAPIMap.Init() == 0));
+        }
+        /// <summary>
+        /// Clears the shared flag before freeing, so another instance's next call re-runs native
+        /// Init.
+        /// </summary>
+        void Free()
+        {
+            if (!apiWasInit)
+                return;
+
+            apiWasInit = false;
+            BiosSupportAPIMap.Free();
+        }
+        /// <summary>
+        /// The finalizer frees the shared native state even while other instances still use it;
+        /// their next call re-initializes.
+        /// </summary>
+        ~BiosSupportAPIClass()
+        {
+            Free();
+        }
+
+        #region BiosSupportAPI Members
+        /// <summary>
+        /// Any failure, including init failure or an exception, reads as false, so callers cannot
+        /// tell "off" from "error".
+        /// </summary>
+        public bool GetStealthModeState()
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+
+                byte stealthModeState = 0;
+                int Res = BiosSupportAPIMap.GetStealthModeState(out stealthModeState);
+                // Only a zero result with state exactly 1 counts as on; other nonzero bytes read
+                // as off.
+                return (Res == 0) && (stealthModeState == 1);
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public bool SetStealthModeState(bool stealthModeStateState)
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+                return BiosSupportAPIMap.SetStealthModeState(ToByte(stealthModeStateState)) == 0;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Detecting a keyboard also records it in the registry; a missing keyboard never clears an
+        /// earlier record.
+        /// </summary>
+        public bool HasIluminatedKeyboard()
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+                byte hasKeyboard = 0;
+                bool blHasKeyboard = (BiosSupportAPIMap.HastIluminatedKeyboard(out hasKeyboard) == 0) && hasKeyboard == 1;
+                if (blHasKeyboard)
+                    SaveIlluminatedKeyboardValue();
+                return blHasKeyboard;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Errors are swallowed: without write access to HKLM, or if the key is absent, nothing is
+        /// recorded.
+        /// </summary>
+        public void SaveIlluminatedKeyboardValue()
+        {
+            try
+            {
+                Microsoft.Win32.RegistryKey Key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\", true);
+                if (Key == null)
+                    return;
+                Key.SetValue("GalraLixKeyboard", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                Key.Close();
+            }
+            catch { }
+        }
+
+        public bool SetApplicationRunningState(string appTitle, bool isRunning)
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+                return BiosSupportAPIMap.SetApplicationRunningState(appTitle, ToByte(isRunning)) ==0;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public bool GetBatteryChargingDisable()
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+                byte isDisable = 0;
+                // Unlike the stealth getter, any nonzero byte counts as disabled.
+                return BiosSupportAPIMap.GetBatteryChargingDisable(out isDisable) == 0 && isDisable != 0;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public bool SetBatteryChargingDisable(bool isDisabled)
+        {
+            try
+            {
+                if (!Init())
+                    return false;
+                return BiosSupportAPIMap.SetBatteryChargingDisable(ToByte(isDisabled)) == 0;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Maps true to 1 and false to 0, the byte form the native setters take.
+        /// </summary>
+        private byte ToByte(bool isDisabled)
+        {
+            return (byte)(isDisabled ? 1 : 0);
+        }
+
+    }
+}

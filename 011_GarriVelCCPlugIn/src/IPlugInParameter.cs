@@ -1,0 +1,11 @@
+namespace GarriVel.CC_PlugIn
+{
+    /// <summary>
+    /// A command-line option paired with its value, both read-only.
+    /// </summary>
+    public interface IPlugInParameter
+    {
+        string CmdLineOption { get; }
+        string Value { get; }
+    }
+}

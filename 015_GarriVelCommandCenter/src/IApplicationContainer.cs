@@ -1,0 +1,13 @@
+using GarriVel.CC_PlugIn;
+
+namespace GarriVel.CommandCenter
+{
+    /// <summary>
+    /// A host that can add and remove plug-in applications.
+    /// </summary>
+    internal interface IApplicationContainer
+    {
+        bool AddApplication(ICommandCenterPlugIn uc);
+        bool RemoveApplication(ICommandCenterPlugIn uc);
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Windows;
+using GarriVel.CommandCenter;
+using GarriVel.CommandCenter.AutomaticUpdateService;
+using GarriVel.CommandCenter.Tools;
+using GarriVel.Tools;
+using Microsoft.Win32;
+
+namespace GarriVel.CommandCenter.helpers
+{
+    public class UpdateVersionService : IUpdateVersionService
+    {
+    
+        private int Days;
+        private  bool OnTimeForUpdateChecking;
+        protected bool testingMode = false;
+
+        private bool isInTestingMode
+        {
+            get
+            {
+                return Properties.Settings.Default.Testing || testingMode;
+            }
+        }
+
+        public UpdateVersionService()
+        {
+            IDaysToNotifyUpdatesReader daysReader = new CommandCenterUpdateTimeFrame();
+            Days = daysReader.GetNotificationDays();
+            UpdateNotificationUpdates();
+        }
+
+        public AutomaticUpdateService.LatestVersionData LatestVersionInfo;
+        public bool UpdateAvailable
+        {
+            get { return LatestVersionInfo != null; }
+        }
+
+    
+        private void UpdateNotificationUpdates()
+        {
+        }
+
+        public void CheckForNewVersion( string ApplicationName, string version, string Model)
+        {
+            try
+            {
+                bool IsInTesting = Properties.Settings.Default.Testing;
+                VersionPlatformData currentVersion = new VersionPlatformData();
+                currentVersion.ApplicationName = ApplicationName;
+                currentVersion.VersionNumber = version;
+                currentVersion.SystemModel = Model;
+                currentVersion.Platform = SystemInfo.Platform.ToString();
+                currentVersion.Culture = Properties.Resources.Culture.ToString();
+                
+                CommandCenterService serviceWeb = new CommandCenterService();
+                if (!IsInTesting)
+                {
+                    serviceWeb.Url = Properties.Settings.Default.CommandCenterService;
+                }
+                LatestVersionInfo = serviceWeb.IsThereAnyUpdatebyPlatform(currentVersion);
+    
+            }
+            catch (Exception ex)            
+            {
+                LatestVersionInfo = null;            
+            }
+        }
+
+        public object LatestVersionInfoData
+        {
+            get
+            {
+                return LatestVersionInfo;
+            }
+        }
+        public bool hasNewVersion(string name, string version, string Model)
+        {
+            try
+            {
+                VersionPlatformData currentVersion = new VersionPlatformData();
+                currentVersion.ApplicationName = name;
+                currentVersion.VersionNumber = version;
+                currentVersion.SystemModel = Model;
+                currentVersion.Platform = GetPlatform(Model);
+                currentVersion.Culture = Properties.Resources.Culture.ToString();
+                
+                string withurlforTesting = !isInTestingMode ? GarriVel.CommandCenter.Properties.Settings.Default.CommandCenterService : "";                
+                CommandCenterService serviceWeb = CreateUpgradeWebService(withurlforTesting);
+                
+                 if (serviceWeb != null)
+                {
+                    LatestVersionInfo = serviceWeb.IsThereAnyUpdatebyPlatform(currentVersion);
+                }
+            }
+            catch
+            {
+                LatestVersionInfo = null;
+            }
+            return LatestVersionInfo != null;
+        }
+
+        private CommandCenterService CreateUpgradeWebService(string withurlforTesting)
+        {
+            CommandCenterService objwebService = new CommandCenterService();
+            if (withurlforTesting != string.Empty)
+            {
+                objwebService.Url = withurlforTesting;
+            }
+
+            return objwebService;
+        }
+   
+
+        private static string GetPlatform(string Model)
+        {
+            return !Model.ToLower().Contains("pred") ? "Mobile" : "Desktop";
+           
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace GarriVel.ThermalControls.Domain.Classes
+{
+    public enum SettingType { VentingFixedPosition, PowerOnBehavior, UseFanSpeed, ThermalControlFanSetting, FanControlMode }
+}

@@ -1,0 +1,7 @@
+namespace GarriVel.ThermalControls.Domain
+{
+    public interface Command
+    {
+        void Execute();
+    }
+}

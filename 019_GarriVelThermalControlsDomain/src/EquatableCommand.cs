@@ -1,0 +1,9 @@
+using System;
+
+namespace GarriVel.ThermalControls.Domain
+{
+    public interface EquatableCommand : IEquatable<EquatableCommand>, Command
+    {
+        bool IsRedundant { get; }
+    }
+}

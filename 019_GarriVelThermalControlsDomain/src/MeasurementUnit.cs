@@ -1,0 +1,4 @@
+namespace GarriVel.ThermalControls.Domain
+{
+    public enum MeasurementUnit { RPM, C, F}
+}
