@@ -66,7 +66,7 @@ namespace GarriVel.CommandCenter.Tools
         /// </summary>
         private static bool PostMessageToHL(IntPtr Handle, short param)
         {
-            return (APILayer.PostMessage(Handle, 273u, (IntPtr)MathUtils.MakeLong(1326, param), IntPtr.Zero));
+            return (APILayer.PostMessage(Handle, 273u, MathUtils.MakeLong(1326, param), 0));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace GarriVel.CommandCenter.Tools.Classes
         /// Nullable so the mode is computed on first read and then kept.
         /// </summary>
         private UIMode? mode;
-        public RegistryService RegistryService { get; set; }
+        public GarriVel.Tools.RegistryService RegistryService { get; set; }
 
         public UIMode Mode {
             get {

@@ -1,4 +1,5 @@
 using GarriVel.Tools;
+using GarriVel.Tools.CCBiosSupport.COM;
 
 namespace GarriVel.CommandCenter.Tools.Classes
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace GarriVel.CommandCenter.Tools
+namespace GarriVel.Tools
 {
     /// <summary>
     /// Reads only the major part of the OS version, captured once when the instance is built.

@@ -1,0 +1,10 @@
+namespace GarriVel.Tools
+{
+    /// <summary>
+    /// Reads the system manufacturer name.
+    /// </summary>
+    public interface ManufacturerReader
+    {
+        string Read();
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarriVel.Tools
+{
+    /// <summary>
+    /// Reads the system model name; implementations read WMI or the registry.
+    /// </summary>
+    public interface ModelReader
+    {
+        string Read();
+    }
+}

@@ -1,0 +1,66 @@
+// Stand-in for ICSharpCode.UAC's COMElevation, which starts a registered COM server elevated and
+// returns its object. There is no COM here: the server classes are plain classes of the
+// programs, so Start makes, in this process, the class whose [Guid] is the CLSID asked for,
+// looked up in the loaded assemblies and in the assemblies beside the program. As COM does, it
+// fails with REGDB_E_CLASSNOTREG when no class has that CLSID, and with E_NOINTERFACE when the
+// class does not implement the interface whose [Guid] is the IID asked for.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+namespace ICSharpCode.UAC
+{
+    public static class COMElevation
+    {
+        private const int REGDB_E_CLASSNOTREG = unchecked((int)0x80040154);
+        private const int E_NOINTERFACE = unchecked((int)0x80004002);
+
+        public static object Start<T>(Guid clsid, Guid iid)
+        {
+            Type server = FindClass(clsid);
+            if (server == null)
+                throw new COMException("Class not registered: " + clsid.ToString("B"), REGDB_E_CLASSNOTREG);
+            if (!server.GetInterfaces().Any(i => i.GUID == iid) || !typeof(T).IsAssignableFrom(server))
+                throw new COMException("No such interface supported: " + iid.ToString("B"), E_NOINTERFACE);
+            return Activator.CreateInstance(server);
+        }
+
+        private static Type FindClass(Guid clsid)
+        {
+            Type found = AppDomain.CurrentDomain.GetAssemblies().Select(a => FindClass(a, clsid)).FirstOrDefault(t => t != null);
+            if (found != null)
+                return found;
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+            {
+                try
+                {
+                    found = FindClass(Assembly.LoadFrom(file), clsid);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        private static Type FindClass(Assembly assembly, Guid clsid)
+        {
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            return types.FirstOrDefault(t => t.IsClass && !t.IsAbstract
+                && t.IsDefined(typeof(GuidAttribute), false) && t.GUID == clsid);
+        }
+    }
+}
