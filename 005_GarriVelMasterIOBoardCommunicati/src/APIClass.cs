@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using GarriVel.MasterIOBoard.Communication.Core;
-using GarriVel.MasterIOBoard.Communication.LightsColor;
 
 namespace GarriVel.MasterIOBoard.Communication.PID0x513
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Security.Cryptography;
+using GarriVel.MasterIOBoard.Communication.Core;
 
 namespace GarriVel.MasterIOBoard.Communication.PID0x513
 {
