@@ -8,6 +8,11 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
     {
         private API instance;
         /// <summary>
+        /// Watcher handed to the API this repository creates; without one, the WMI watcher for
+        /// the board's product id.
+        /// </summary>
+        public HIDDeviceWatcher Watcher { get; set; }
+        /// <summary>
         /// Created on first access and cached for the repository's lifetime.
         /// </summary>
         public API Instance => instance != null ? instance : (instance = NewInstance());
@@ -17,7 +22,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             var api = new APIClass
             {
                 HIDevice = newHIDDevice(),
-                Watcher = newHIDDeviceWatcher()
+                Watcher = Watcher ?? newHIDDeviceWatcher()
             };
 
             // Registration happens only after the initializer has assigned HIDevice and Watcher.
