@@ -76,7 +76,7 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public void restore() { foreach (IPowerPlan plan in this.plans) plan.restore(); }
 		public void restoreSetting(ISetting setting) { foreach (IPowerPlan plan in this.plans) plan.restoreSetting(setting); }
 
-        public IPowerProf Com { set { foreach (IPowerPlan plan in this.plans) plan.Com = value; } }
+        public GarriVel.ZenroRo.COM.IPowerProf Com { set { foreach (IPowerPlan plan in this.plans) plan.Com = value; } }
 
 		public void copyTo(IPowerPlan plan) {
 			throw new NotImplementedException("copyTo not implemented");

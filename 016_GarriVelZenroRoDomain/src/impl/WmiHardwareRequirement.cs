@@ -10,6 +10,10 @@ namespace GarriVel.ZenroRo.Domain.impl {
 			this.api = new WmiAPI {};
 		}
 
+		public WmiHardwareRequirement(IWmiAPI api) {
+			this.api = api;
+		}
+
 		public bool IsRequirementMetFor(ISubGroup subGroup) {
 			return AreMet(subGroup.HardwareRequirements);
 		}

@@ -1,0 +1,7 @@
+namespace GarriVel.ZenroRo.Domain
+{
+    public interface ILog
+    {
+        void write(string msg);
+    }
+}

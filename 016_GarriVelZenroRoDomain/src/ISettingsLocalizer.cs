@@ -1,0 +1,8 @@
+namespace GarriVel.ZenroRo.Domain
+{
+    public interface ISettingsLocalizer
+    {
+        ISubGroup parsed(ISubGroup subGroup);
+        ISetting parsed(ISetting setting);
+    }
+}

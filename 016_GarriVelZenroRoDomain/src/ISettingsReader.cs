@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GarriVel.ZenroRo.Domain
+{
+    public interface ISettingsReader
+    {
+        IList<ISubGroup> readSubGroups();
+    }
+}

@@ -1,0 +1,8 @@
+namespace GarriVel.ZenroRo.Domain
+{
+    public interface IWmiMonitorBrightness
+    {
+        void setBrightness(int level);
+        void restoreBrightness();
+    }
+}
