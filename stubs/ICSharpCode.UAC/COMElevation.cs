@@ -1,10 +1,14 @@
-// Stand-in for ICSharpCode.UAC's COMElevation, which on Windows starts a COM server elevated
-// (through the UAC prompt) and hands back its interface. There is no COM here: Start<T> makes,
-// in this process, the class whose [Guid] is the CLSID asked for, found in the loaded
-// assemblies or the DLLs beside the program, and marks the process elevated for the native
-// stand-ins (POWRPROF_ELEVATED=1), as the elevated server would be.
+// Stand-in for ICSharpCode.UAC's COMElevation, which starts a registered COM server elevated and
+// returns its object. There is no COM here: the server classes are plain classes of the
+// programs, so Start makes, in this process, the class whose [Guid] is the CLSID asked for,
+// looked up in the loaded assemblies and in the assemblies beside the program. As COM does, it
+// fails with REGDB_E_CLASSNOTREG when no class has that CLSID, and with E_NOINTERFACE when the
+// class does not implement the interface whose [Guid] is the IID asked for. The object it hands
+// back runs elevated: the process is marked so (GARRIVEL_ELEVATED=1) for the native stand-ins that
+// refuse admin-only writes.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
@@ -12,46 +16,54 @@ namespace ICSharpCode.UAC
 {
     public static class COMElevation
     {
+        private const int REGDB_E_CLASSNOTREG = unchecked((int)0x80040154);
+        private const int E_NOINTERFACE = unchecked((int)0x80004002);
+
         public static object Start<T>(Guid clsid, Guid iid)
         {
-            Type type = find(clsid);
-            if (type == null || !typeof(T).IsAssignableFrom(type) || typeof(T).GUID != iid)
-                throw new COMException("Class not registered", unchecked((int)0x80040154));
-            Environment.SetEnvironmentVariable("POWRPROF_ELEVATED", "1");
-            return Activator.CreateInstance(type);
+            Type server = FindClass(clsid);
+            if (server == null)
+                throw new COMException("Class not registered: " + clsid.ToString("B"), REGDB_E_CLASSNOTREG);
+            if (!server.GetInterfaces().Any(i => i.GUID == iid) || !typeof(T).IsAssignableFrom(server))
+                throw new COMException("No such interface supported: " + iid.ToString("B"), E_NOINTERFACE);
+            Environment.SetEnvironmentVariable("GARRIVEL_ELEVATED", "1");
+            return Activator.CreateInstance(server);
         }
 
-        static Type find(Guid clsid)
+        private static Type FindClass(Guid clsid)
         {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type type = find(assembly, clsid);
-                if (type != null)
-                    return type;
-            }
+            Type found = AppDomain.CurrentDomain.GetAssemblies().Select(a => FindClass(a, clsid)).FirstOrDefault(t => t != null);
+            if (found != null)
+                return found;
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
             {
                 try
                 {
-                    Type type = find(Assembly.LoadFrom(file), clsid);
-                    if (type != null)
-                        return type;
+                    found = FindClass(Assembly.LoadFrom(file), clsid);
                 }
-                catch (BadImageFormatException) { }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (found != null)
+                    return found;
             }
             return null;
         }
 
-        static Type find(Assembly assembly, Guid clsid)
+        private static Type FindClass(Assembly assembly, Guid clsid)
         {
+            Type[] types;
             try
             {
-                foreach (Type type in assembly.GetTypes())
-                    if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(GuidAttribute), false) && type.GUID == clsid)
-                        return type;
+                types = assembly.GetTypes();
             }
-            catch (ReflectionTypeLoadException) { }
-            return null;
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            return types.FirstOrDefault(t => t.IsClass && !t.IsAbstract
+                && t.IsDefined(typeof(GuidAttribute), false) && t.GUID == clsid);
         }
     }
 }

@@ -7,7 +7,7 @@
  * /tmp/garrivel-stubs) after every change, so another program reads the same plans.
  * Settings of the stand-in (environment): POWRPROF_UAC=1 makes the admin-only setting
  * (require a password on wakeup) refuse writes, as an unelevated process meets them,
- * unless POWRPROF_ELEVATED=1 (set by the COM elevation stand-in).
+ * unless GARRIVEL_ELEVATED=1 (set by the COM elevation stand-in).
  * Return codes are Win32 errors, 0 on success, as the real library's. */
 #include <stdio.h>
 #include <stdlib.h>
@@ -353,7 +353,7 @@ static unsigned writeIndex(const unsigned char *s, const unsigned char *sub, con
     load();
     if (!(sc = scheme(s))) return ERROR_FILE_NOT_FOUND;
     if ((i = setting(sub, set)) < 0) return ERROR_NOT_FOUND;
-    if (i == PASSWORD_ON_WAKE && flag("POWRPROF_UAC") && !flag("POWRPROF_ELEVATED")) return ERROR_ACCESS_DENIED;
+    if (i == PASSWORD_ON_WAKE && flag("POWRPROF_UAC") && !flag("GARRIVEL_ELEVATED")) return ERROR_ACCESS_DENIED;
     if (def) sc->def[i][which] = value; else sc->val[i][which] = value;
     save();
     return 0;
