@@ -4,12 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using GarriVel.ZenroRo.Domain;
 using GarriVel.ZenroRo.App.Properties;
-using GarriVel.ZenroRo.Adapter;
 using GarriVel.Tools;
-using GarriVel.TTP;
-using GarriVel.ZenroRo.Controls;
 
-using GarriVel.ZenroRo.Adapter.types;
 using GarriVel.ZenroRo.App.helpers;
 using System.ComponentModel;
 using System.Windows.Threading;

@@ -44,5 +44,7 @@ namespace GarriVel.ZenroRo.Domain
         bool IsOnBatteries { get; set; }
         bool IsPlugged { get; }
         int BatteryRemaining { get; set; }
+        bool IsBatteryChargingDisabled { get; }
+        void RefreshBatteryChargingDisabled();
     }
 }

@@ -28,7 +28,8 @@ namespace GarriVel.ZenroRo.Domain.impl
                 Repository = new PowerPlanRepository { API = api, Reader = new PowerPlanReader { API = api, SubGroups = subGroups } },
                 Activator = new PowerPlanActivator { API = api },
                 Preferred = new PreferredRepository { API = new PreferredAPI() },
-                Uac = new UacAPI { API = api }
+                Uac = new UacAPI { API = api },
+                BatteryChargingDisable = GarriVel.CommandCenter.Tools.Classes.ObjectFactory.NewBatteryChargingDisableService()
             };
             manager.load();
             return manager;

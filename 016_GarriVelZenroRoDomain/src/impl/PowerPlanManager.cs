@@ -20,6 +20,9 @@ namespace GarriVel.ZenroRo.Domain.impl
         IUacAPI uac;
         public IUacAPI Uac { set { uac = value; } }
 
+        GarriVel.CommandCenter.Tools.BatteryChargingDisableService batteryChargingDisable;
+        public GarriVel.CommandCenter.Tools.BatteryChargingDisableService BatteryChargingDisable { set { batteryChargingDisable = value; } }
+
         IList<ISubGroup> subGroups = new List<ISubGroup>();
         public IList<ISubGroup> SubGroups
         {
@@ -46,6 +49,7 @@ namespace GarriVel.ZenroRo.Domain.impl
         public List<IPowerPlan> PreferredPlans { get { return preferred.PreferredPlans; } }
         public List<IPowerPlan> AdditionalPlans { get { return preferred.AdditionalPlans; } }
 
+        IPowerPlan allPlans;
         List<IPowerPlan> editablePlans;
         public List<IPowerPlan> EditablePlans { get { return editablePlans; } }
 
@@ -75,6 +79,7 @@ namespace GarriVel.ZenroRo.Domain.impl
         public void load()
         {
             loadPlans();
+            RefreshBatteryChargingDisabled();
             if (!uac.IsUACEnabled)
                 enableUacControlled();
         }
@@ -84,15 +89,15 @@ namespace GarriVel.ZenroRo.Domain.impl
             repository.allPlans();
             activator.selectActiveFrom(Plans);
             preferred.addAll(Plans);
+            // "All plans" reads its values from the active plan; it holds the repository's list,
+            // so created and deleted plans join and leave it.
+            allPlans = new PowerPlanComposite(Plans, ActivePlan);
             plansChanged();
         }
 
-        /// <summary>
-        /// "All plans" reads its values from the active plan.
-        /// </summary>
         void plansChanged()
         {
-            editablePlans = new List<IPowerPlan> { new PowerPlanComposite(Plans, ActivePlan) };
+            editablePlans = new List<IPowerPlan> { allPlans };
             editablePlans.AddRange(Plans);
             if (selectedPlan == null || !Plans.Contains(selectedPlan))
                 SelectedPlan = ActivePlan;
@@ -216,5 +221,15 @@ namespace GarriVel.ZenroRo.Domain.impl
         public bool IsOnBatteries { get; set; }
         public bool IsPlugged { get { return !IsOnBatteries; } }
         public int BatteryRemaining { get; set; }
+
+        /// <summary>
+        /// Whether the BIOS holds battery charging off, as last read.
+        /// </summary>
+        public bool IsBatteryChargingDisabled { get; private set; }
+
+        public void RefreshBatteryChargingDisabled()
+        {
+            IsBatteryChargingDisabled = batteryChargingDisable.IsBatteryChargingDisabled;
+        }
     }
 }

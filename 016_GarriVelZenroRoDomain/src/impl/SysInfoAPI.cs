@@ -1,9 +1,11 @@
-using System;
 using System.IO;
 using System.Reflection;
 
 namespace GarriVel.ZenroRo.Domain.impl
 {
+    /// <summary>
+    /// GarriVel.Tools.OS, for the domain's callers.
+    /// </summary>
     public enum OS
     {
         NotSupported,
@@ -21,15 +23,20 @@ namespace GarriVel.ZenroRo.Domain.impl
             get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
         }
 
+        /// <summary>
+        /// The computer's model, as the system's registry names it.
+        /// </summary>
+        public static string PCModel
+        {
+            get { return GarriVel.CommandCenter.Tools.Classes.ObjectFactory.NewModelProvider().FromRegistry; }
+        }
+
+        /// <summary>
+        /// The Windows version as GarriVel.Tools reads it; both enums name the same versions.
+        /// </summary>
         public static OS OS
         {
-            get
-            {
-                OperatingSystem os = Environment.OSVersion;
-                if (os.Platform != PlatformID.Win32NT || os.Version.Major != 6)
-                    return OS.NotSupported;
-                return os.Version.Minor == 0 ? OS.WindowsVista : os.Version.Minor == 1 ? OS.Windows7 : OS.NotSupported;
-            }
+            get { return (OS)GarriVel.Tools.SystemInfo.OS; }
         }
     }
 }
