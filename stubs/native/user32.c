@@ -8,12 +8,17 @@
  * For 016 (ZenroRo domain): the time of the last user input (GetLastInputInfo), set by
  * USER32_IDLE_SECONDS, how long ago the user last touched keyboard or mouse (default 0: just
  * now); and power-setting notifications (Register/UnregisterPowerSettingNotification), each
- * registration kept until it is unregistered, the handle standing for it. */
+ * registration kept until it is unregistered, the handle standing for it.
+ * For 002 (GalraLix controller): system-wide hotkeys (Register/UnregisterHotKey). The hotkeys
+ * registered by every process are the lines "<pid> <hWnd> <id> <modifiers> <vk>" of the file
+ * "user32-hotkeys" under $GARRIVEL_STUB_DIR; a key combination another window holds, or an id
+ * the window already uses, is refused, as Windows does. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
 #include <time.h>
+#include <unistd.h>
 
 static int window_at(int index, char *cls, char *title, size_t n)
 {
@@ -101,4 +106,57 @@ int UnregisterPowerSettingNotification(void *handle)
     if (i < 0 || i >= NREG || !registrations[i].used) return 0;
     registrations[i].used = 0;
     return 1;
+}
+
+static void hotkeys_path(char *p, size_t n)
+{
+    const char *d = getenv("GARRIVEL_STUB_DIR");
+    if (!d || !*d) d = "/tmp/garrivel-stubs";
+    mkdir(d, 0777);
+    snprintf(p, n, "%s/user32-hotkeys", d);
+}
+
+int RegisterHotKey(void *hWnd, int id, unsigned modifiers, unsigned vk)
+{
+    char p[512];
+    long pid, wnd;
+    int i;
+    unsigned m, k;
+    FILE *f;
+    hotkeys_path(p, sizeof p);
+    if ((f = fopen(p, "r"))) {
+        while (fscanf(f, "%ld %ld %d %u %u", &pid, &wnd, &i, &m, &k) == 5)
+            if ((m == modifiers && k == vk) || (pid == (long)getpid() && wnd == (long)hWnd && i == id)) {
+                fclose(f);
+                return 0;
+            }
+        fclose(f);
+    }
+    if (!(f = fopen(p, "a"))) return 0;
+    fprintf(f, "%ld %ld %d %u %u\n", (long)getpid(), (long)hWnd, id, modifiers, vk);
+    fclose(f);
+    return 1;
+}
+
+int UnregisterHotKey(void *hWnd, int id)
+{
+    char p[512], q[520], line[256];
+    long pid, wnd;
+    int i, found = 0;
+    FILE *f, *g;
+    hotkeys_path(p, sizeof p);
+    if (!(f = fopen(p, "r"))) return 0;
+    snprintf(q, sizeof q, "%s.new", p);
+    if (!(g = fopen(q, "w"))) { fclose(f); return 0; }
+    while (fgets(line, sizeof line, f)) {
+        if (sscanf(line, "%ld %ld %d", &pid, &wnd, &i) == 3 && pid == (long)getpid() && wnd == (long)hWnd && i == id) {
+            found = 1;
+            continue;
+        }
+        fputs(line, g);
+    }
+    fclose(f);
+    fclose(g);
+    rename(q, p);
+    return found;
 }
