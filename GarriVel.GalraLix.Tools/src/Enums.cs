@@ -121,9 +121,9 @@ namespace GarriVel.GalraLix.Tools
     public enum MaskType { Color1, Color2, Both }
 
     /// <summary>
-    /// Models a theme can hold device data for.
+    /// Models a theme can hold device data for (the model resources hold their data).
     /// </summary>
-    public enum DeviceModels { None, NoDevicePresent, M11x, M14x, M17x, M18x }
+    public enum DeviceModels { None, NoDevicePresent, M11x, Tanaris }
 
     /// <summary>
     /// How a device of the theme relates to the devices plugged in.
