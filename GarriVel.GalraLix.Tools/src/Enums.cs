@@ -65,19 +65,19 @@ namespace GarriVel.GalraLix.Tools
         Color = 0,
         Static = 0,
         Monocolor = 0,
+        ColorChange = 0,
         Morph = 1,
-        ColorChange = 1,
         FadeToFinal = 1,
-        SpectrumCycling = 1,
         Pulse = 2,
-        Flash = 2,
-        BeatMR = 2,
         DimPulse = 3,
         PowerState = 4,
         PowerStatus = 4,
         PlayPowerStatus = 5,
         PPS_Pulse = 6,
         Brightness = 7,
+        Flash = 8,
+        BeatMR = 9,
+        SpectrumCycling = 10,
         Black = 15
     }
 

@@ -81,9 +81,12 @@ namespace GarriVel.GalraLix.Tools
             switch (actionType)
             {
                 case ActionEnum.Morph:
+                case ActionEnum.SpectrumCycling:
                 case ActionEnum.PlayPowerStatus:
                     return MorphCommand;
                 case ActionEnum.Pulse:
+                case ActionEnum.Flash:
+                case ActionEnum.BeatMR:
                 case ActionEnum.DimPulse:
                 case ActionEnum.PPS_Pulse:
                     return PulseCommand;

@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.Windows;
+using System.Windows.Media;
 
 namespace GarriVel.GalraLix.Tools
 {
@@ -34,6 +36,52 @@ namespace GarriVel.GalraLix.Tools
             r = (byte)(argb >> 16);
             g = (byte)(argb >> 8);
             b = (byte)argb;
+        }
+    
+        /// <summary>
+        /// The level-th element of the given type above element in the visual tree (1: the
+        /// nearest); null if there is none.
+        /// </summary>
+        public static DependencyObject GetAncestor(DependencyObject element, Type type, int level)
+        {
+            var found = 0;
+            for (var parent = element == null ? null : VisualTreeHelper.GetParent(element); parent != null; parent = VisualTreeHelper.GetParent(parent))
+            {
+                if (type.IsInstanceOfType(parent) && ++found == level)
+                    return parent;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The root of the visual tree element stands in (its window).
+        /// </summary>
+        public static DependencyObject GetTopAncestor(DependencyObject element)
+        {
+            var top = element;
+            for (var parent = element == null ? null : VisualTreeHelper.GetParent(element); parent != null; parent = VisualTreeHelper.GetParent(parent))
+                top = parent;
+            return top;
+        }
+
+        /// <summary>
+        /// The first element named name below element in the visual tree; null if there is none.
+        /// </summary>
+        public static DependencyObject GetDescendantByName(DependencyObject element, string name)
+        {
+            if (element == null)
+                return null;
+            for (var index = 0; index < VisualTreeHelper.GetChildrenCount(element); index++)
+            {
+                var child = VisualTreeHelper.GetChild(element, index);
+                var frameworkElement = child as FrameworkElement;
+                if (frameworkElement != null && frameworkElement.Name == name)
+                    return child;
+                var found = GetDescendantByName(child, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
     }
 }
