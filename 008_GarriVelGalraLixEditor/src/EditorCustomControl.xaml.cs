@@ -195,7 +195,7 @@ namespace GarriVel.GalraLix.Editor
 
         private void initializeDevices()
         {
-            deviceRepository = ObjectFactory.NewGalraLixDeviceRepository();
+            deviceRepository = GarriVel.GalraLix.Tools.Classes.ObjectFactory.NewGalraLixDeviceRepository();
             // Removing before adding keeps a single subscription if this runs more than once on
             // the same repository.
             deviceRepository.DevicesAddedRemoved -= deviceRepository_DevicesChanged;
@@ -278,7 +278,7 @@ namespace GarriVel.GalraLix.Editor
         private void refreshPreviewButtonState()
         {
             // Resets the caption that prepareButtonsAndMenuForPreview changed to Stop.
-            buttonPreview.Content = Resources.Preview.ToUpper();
+            buttonPreview.Content = Properties.Resources.Preview.ToUpper();
             // The Preview button appears only for advanced themes on models that support preview.
             buttonPreview.Visibility = (!isWorkingWithAnAdvancedTheme() || !modelSettings.SupportPreview) ? Visibility.Collapsed : Visibility.Visible;
         }
@@ -327,7 +327,7 @@ namespace GarriVel.GalraLix.Editor
         private void setLiteActions()
         {
             // Lite mode gets only Apply. The full menu below is never built.
-            string menuCommandText = $"{Resources.Apply}";
+            string menuCommandText = $"{Properties.Resources.Apply}";
             addMenuCommand(menuCommandText, menuApply, menuApply_Click, null);
             bindMenuCommandWithButton(menuApply, buttonApply);
         }
@@ -335,60 +335,60 @@ namespace GarriVel.GalraLix.Editor
         private void setFullMenu()
         {
             // File
-            string header = $"_{Resources.ThemeMenu}";
+            string header = $"_{Properties.Resources.ThemeMenu}";
             menuTheme.Header = header.ToUpper();
 
             // New
-            var text = $"_{Resources.NewThemeMenu}";
+            var text = $"_{Properties.Resources.NewThemeMenu}";
             var hotKey = new KeyGesture(Key.N, ModifierKeys.Control);
             addMenuCommand(text, menuNew, menuNew_Click, hotKey);
 
             // Open
-            text = $"_{Resources.OpenThemeMenu}";
+            text = $"_{Properties.Resources.OpenThemeMenu}";
             hotKey = new KeyGesture(Key.O, ModifierKeys.Control);
             addMenuCommand(text, menuOpen, menuOpen_Click, hotKey);
 
             // Save
-            text = $"_{Resources.SaveThemeMenu}";
+            text = $"_{Properties.Resources.SaveThemeMenu}";
             hotKey = new KeyGesture(Key.S, ModifierKeys.Control);
             addMenuCommand(text, menuSave, menuSave_Click, hotKey);
 
             // SaveAs
-            text = $"{Resources.SaveAs}";
+            text = $"{Properties.Resources.SaveAs}";
             hotKey = null;
             addMenuCommand(text, menuSaveAs, menuSaveAs_Click, hotKey);
 
             // Close
-            text = $"_{Resources.CloseThemeMenu}";
+            text = $"_{Properties.Resources.CloseThemeMenu}";
             hotKey = new KeyGesture(Key.X, ModifierKeys.Control);
             addMenuCommand(text, menuClose, menuClose_Click, hotKey);
 
             // Exit
-            text = $"_{Resources.Exit}";
+            text = $"_{Properties.Resources.Exit}";
             hotKey = null;
             addMenuCommand(text, menuExit, menuExit_Click, hotKey);
 
             // Edit
-            header = $"_{Resources.Edit}";
+            header = $"_{Properties.Resources.Edit}";
             menuEdit.Header = header.ToUpper();
 
             // Tempo
-            text = $"{Resources.ThemeTempo}";
+            text = $"{Properties.Resources.ThemeTempo}";
             // hotKey is still null from the Exit entry, so Tempo gets no shortcut.
             addMenuCommand(text, menuTempo, menuTempo_Click, hotKey);
 
             // Help
-            header = $"_{Resources.HelpMenu}";
+            header = $"_{Properties.Resources.HelpMenu}";
             menuHelp.Header = header.ToUpper();
 
             // Content
-            text = $"_{Resources.ContentsMenu}";
+            text = $"_{Properties.Resources.ContentsMenu}";
             hotKey = new KeyGesture(Key.F1);
             addMenuCommand(text, menuContent, menuContent_Click, hotKey);
             bindMenuCommandWithButton(menuContent, buttonHelp);
 
             // Tutorials
-            text = $"{Resources.ShowTutorials}";
+            text = $"{Properties.Resources.ShowTutorials}";
             hotKey = null;
             addMenuCommand(text, menuShowTutorials, menuShowTutorials_Click, hotKey);
         }
@@ -632,17 +632,17 @@ namespace GarriVel.GalraLix.Editor
 
         private void buttonDeleteApplication_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            setTooltip(sender as Button, Resources.RemoveApplication, Resources.RemoveApplicationDisabled);
+            setTooltip(sender as Button, Properties.Resources.RemoveApplication, Properties.Resources.RemoveApplicationDisabled);
         }
 
         private void buttonAddAction_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            setTooltip(sender as Button, Resources.AddAction, Resources.AddActionDisabled);
+            setTooltip(sender as Button, Properties.Resources.AddAction, Properties.Resources.AddActionDisabled);
         }
 
         private void buttonDeleteAction_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            setTooltip(sender as Button, Resources.RemoveAction, Resources.RemoveActionDisabled);
+            setTooltip(sender as Button, Properties.Resources.RemoveAction, Properties.Resources.RemoveActionDisabled);
         }
 
         private void updateEventManager_UpdateSystemStartedArrived(object sender, EventArgs e)
@@ -870,7 +870,7 @@ namespace GarriVel.GalraLix.Editor
                         if (editorManagement.IsActiveTheme(editorManagement.ThemeFullName) && !controllerOperations.IsControllerRunning() 
                             && themeOperations.ShouldShowMessage())
                         {
-                            MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), Resources.SystemNotAffectedInfo, MsgBoxIcon.Exclamation);
+                            MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), Properties.Resources.SystemNotAffectedInfo, MsgBoxIcon.Exclamation);
                         }
                     }
                 }
@@ -954,7 +954,7 @@ namespace GarriVel.GalraLix.Editor
 
         private void showWindowUpdating()
         {
-            animationWindow = new UpdateAnimationWindow(Resources.UpdatingSystemTitle, Resources.UpdatingSystemInfo);
+            animationWindow = new UpdateAnimationWindow(Properties.Resources.UpdatingSystemTitle, Properties.Resources.UpdatingSystemInfo);
 
             var backgroundWindow = (Window)Utils.GetTopAncestor(this);
             animationWindow.Owner = backgroundWindow;
@@ -1049,7 +1049,7 @@ namespace GarriVel.GalraLix.Editor
             buttonApply.IsEnabled = buttonCancel.IsEnabled = false;
             menuMain.IsEnabled = false;
             Cursor = Cursors.Wait;
-            buttonPreview.Content = Resources.Stop.ToUpper();
+            buttonPreview.Content = Properties.Resources.Stop.ToUpper();
             // The Preview button keeps an arrow cursor, so it is visibly usable as Stop while the
             // rest shows a wait cursor.
             buttonPreview.Cursor = Cursors.Arrow;
@@ -1075,21 +1075,21 @@ namespace GarriVel.GalraLix.Editor
         private void setCorrectLanguage()
         {
             var textVisibility = (UITextVisibility == Visibility.Visible);
-            devices.SetLabel(Resources.Devices.ToUpper());
-            actionColorControl.SetTitle(Resources.Actions.ToUpper());
-            labelEvents.Content = Resources.Events.ToUpper();
-            labelZones.Content = Resources.Zones.ToUpper();
-            labelZonesBasic.Content = Resources.Zones.ToUpper();
-            labelActions.Content = Resources.Actions.ToUpper();
-            buttonPreview.Content = Resources.Preview.ToUpper();
-            buttonAddApplication.ToolTip = Resources.AddApplication;
-            buttonDeleteApplication.ToolTip = Resources.RemoveApplication;
-            buttonAddAction.ToolTip = Resources.AddAction;
-            buttonDeleteAction.ToolTip = Resources.RemoveAction;
-            checkBoxAdvancedSettings.Content = Resources.EnableAdvancedSettings;
+            devices.SetLabel(Properties.Resources.Devices.ToUpper());
+            actionColorControl.SetTitle(Properties.Resources.Actions.ToUpper());
+            labelEvents.Content = Properties.Resources.Events.ToUpper();
+            labelZones.Content = Properties.Resources.Zones.ToUpper();
+            labelZonesBasic.Content = Properties.Resources.Zones.ToUpper();
+            labelActions.Content = Properties.Resources.Actions.ToUpper();
+            buttonPreview.Content = Properties.Resources.Preview.ToUpper();
+            buttonAddApplication.ToolTip = Properties.Resources.AddApplication;
+            buttonDeleteApplication.ToolTip = Properties.Resources.RemoveApplication;
+            buttonAddAction.ToolTip = Properties.Resources.AddAction;
+            buttonDeleteAction.ToolTip = Properties.Resources.RemoveAction;
+            checkBoxAdvancedSettings.Content = Properties.Resources.EnableAdvancedSettings;
             // Outside full mode, Apply and Cancel carry no text.
-            buttonApply.Content = textVisibility ? Resources.Apply.ToUpper() : "";
-            buttonCancel.Content = textVisibility ? Resources.Cancel.ToUpper() : "";
+            buttonApply.Content = textVisibility ? Properties.Resources.Apply.ToUpper() : "";
+            buttonCancel.Content = textVisibility ? Properties.Resources.Cancel.ToUpper() : "";
         }
 
         private void showHelp()

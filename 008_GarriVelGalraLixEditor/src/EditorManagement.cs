@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
+using GarriVel.GalraLix.Communication;
 using GarriVel.GalraLix.Tools;
 using GarriVel.Tools;
 using ThemeModifiedChangedEventHandler = GarriVel.GalraLix.Tools.ThemeModifiedChangedEventHandler;

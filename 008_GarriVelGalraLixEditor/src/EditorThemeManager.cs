@@ -9,10 +9,10 @@ using Microsoft.Win32;
 using System.Windows.Media;
 using System.ComponentModel;
 using System.Collections.Specialized;
-using GarriVel.GalraLix.LightFX;
+using GarriVel.GalraLix.Communication;
 using System.Collections.Generic;
 
-using Garrivel.CommandCenter.Tools;
+using GarriVel.CommandCenter.Tools;
 
 using System.Security;
 using System.Security.Policy;

@@ -77,14 +77,14 @@ namespace GarriVel.GalraLix.Editor
 
         protected override void SetCorrectLanguage()
         {
-            Title = Resources.ThemeTempo.ToUpper();
+            Title = Properties.Resources.ThemeTempo.ToUpper();
 
-            labelTempo.Content = Resources.ThemeTempo;
-            labelSlow.Content = Resources.Slow;
-            labelFast.Content = Resources.Fast;
+            labelTempo.Content = Properties.Resources.ThemeTempo;
+            labelSlow.Content = Properties.Resources.Slow;
+            labelFast.Content = Properties.Resources.Fast;
 
-            buttonOk.Content = Resources.Ok.ToUpper();
-            buttonCancel.Content = Resources.Cancel.ToUpper();
+            buttonOk.Content = Properties.Resources.Ok.ToUpper();
+            buttonCancel.Content = Properties.Resources.Cancel.ToUpper();
         }
     }
 }

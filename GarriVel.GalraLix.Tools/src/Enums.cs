@@ -2,7 +2,8 @@ namespace GarriVel.GalraLix.Tools
 {
     /// <summary>
     /// Kinds of visualization a theme holds (VisualizationTypeID in the theme file). Names used by
-    /// the controller and by the editor for the same kind share one value.
+    /// the controller and by the editor for the same kind share one value: the board's default
+    /// lights (1), an application's (2), the power status zones (3).
     /// </summary>
     public enum VisualizationType
     {
@@ -21,10 +22,10 @@ namespace GarriVel.GalraLix.Tools
         GalraLixAction = 7,
         ActionButton = 8,
         GalraLixPower = 9,
-        Visualization = 10,
-        Brightness = 11,
-        Action = 12,
-        Precanned = 13,
+        Visualization = 1,
+        Action = 2,
+        Brightness = 3,
+        Precanned = 4,
         EmailNew = 14
     }
 

@@ -57,13 +57,5 @@ namespace GarriVel.GalraLix.Tools
             var zone = Zones[zoneName];
             return zone == null ? new List<string>() : zone.GetGroupNames();
         }
-
-        public Visualization Copy()
-        {
-            var copy = new Visualization(Id, Name, Type, ApplicationName, DeviceID, Model);
-            foreach (var zone in Zones)
-                copy.Zones.Add(zone.Clone());
-            return copy;
-        }
     }
 }

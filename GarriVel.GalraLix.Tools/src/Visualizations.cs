@@ -37,12 +37,15 @@ namespace GarriVel.GalraLix.Tools
             return selected;
         }
 
+        /// <summary>
+        /// A list of the model's visualizations (the same objects, so edits reach the theme).
+        /// </summary>
         public Visualizations GetVisualizationsCopyForModel(string model)
         {
-            var copies = new Visualizations();
+            var list = new Visualizations();
             foreach (var visualization in this.Where(x => x.Model == model))
-                copies.Add(visualization.Copy());
-            return copies;
+                list.Add(visualization);
+            return list;
         }
 
         public int GetNextVisualizationID()

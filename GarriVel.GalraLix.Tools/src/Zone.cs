@@ -68,6 +68,11 @@ namespace GarriVel.GalraLix.Tools
             get { return FirstAction == null ? Colors.Black : FirstAction.Color1; }
         }
 
+        public Color GetPrimaryInitialColor()
+        {
+            return PrimaryInitialColor;
+        }
+
         public Color SecondaryInitialColor
         {
             get { return FirstAction == null ? Colors.Black : FirstAction.Color2; }
