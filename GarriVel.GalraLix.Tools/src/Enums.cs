@@ -124,7 +124,7 @@ namespace GarriVel.GalraLix.Tools
     /// <summary>
     /// Models a theme can hold device data for (the model resources hold their data).
     /// </summary>
-    public enum DeviceModels { None, NoDevicePresent, M11x, Tanaris }
+    public enum DeviceModels { None, NoDevicePresent, M11x, M17x, Tanaris }
 
     /// <summary>
     /// How a device of the theme relates to the devices plugged in.
