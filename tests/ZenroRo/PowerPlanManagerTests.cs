@@ -154,5 +154,19 @@ namespace GarriVel.Tests.ZenroRo
             Assert.True(display.isACValid);
             Assert.False(display.isDCValid);
         }
+
+        [Fact]
+        public void ADiscreteSettingAcceptsOnlyTheIndexOfAPossibleValue()
+        {
+            var manager = ClassFactory.newPowerPlanManager();
+            var lid = manager.SubGroups.Single(s => s.Name == "Power buttons and lid").Settings.Single();
+            lid.CurrentACIndex = 3;
+            Assert.True(lid.isValid);
+            lid.CurrentACIndex = 4;
+            Assert.False(lid.isACValid);
+            lid.CurrentACIndex = 0;
+            lid.CurrentDCIndex = -1;
+            Assert.False(lid.isValid);
+        }
     }
 }

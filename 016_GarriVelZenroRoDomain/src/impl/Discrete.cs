@@ -12,5 +12,14 @@ namespace GarriVel.ZenroRo.Domain.impl {
 			possibleValues = new List<PossibleValue> {};
 		}
 
+		/// <summary>
+		/// A value is valid when it is the index of one of the possible values.
+		/// </summary>
+		bool isPossible(int index) { return index >= 0 && index < possibleValues.Count; }
+
+		protected override bool validate() { return validateAC() && validateDC(); }
+		protected override bool validateAC() { return isPossible(CurrentACIndex); }
+		protected override bool validateDC() { return isPossible(CurrentDCIndex); }
+
 	}
 }
