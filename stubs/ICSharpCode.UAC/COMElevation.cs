@@ -3,14 +3,16 @@
 // programs, so Start makes, in this process, the class whose [Guid] is the CLSID asked for,
 // looked up in the loaded assemblies and in the assemblies beside the program. As COM does, it
 // fails with REGDB_E_CLASSNOTREG when no class has that CLSID, and with E_NOINTERFACE when the
-// class does not implement the interface whose [Guid] is the IID asked for. The object it hands
-// back runs elevated: the process is marked so (GARRIVEL_ELEVATED=1) for the native stand-ins that
-// refuse admin-only writes.
+// class does not implement the interface whose [Guid] is the IID asked for. The server runs
+// elevated: each call through the interface it hands back runs with GARRIVEL_ELEVATED=1, which
+// the native stand-ins that refuse admin-only writes honour.
 using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 
 namespace ICSharpCode.UAC
 {
@@ -26,8 +28,42 @@ namespace ICSharpCode.UAC
                 throw new COMException("Class not registered: " + clsid.ToString("B"), REGDB_E_CLASSNOTREG);
             if (!server.GetInterfaces().Any(i => i.GUID == iid) || !typeof(T).IsAssignableFrom(server))
                 throw new COMException("No such interface supported: " + iid.ToString("B"), E_NOINTERFACE);
-            Environment.SetEnvironmentVariable("GARRIVEL_ELEVATED", "1");
-            return Activator.CreateInstance(server);
+            object instance = Activator.CreateInstance(server);
+            return typeof(T).IsInterface ? new Elevated(typeof(T), instance).GetTransparentProxy() : instance;
+        }
+
+        /// <summary>
+        /// The interface of an elevated server: its calls run elevated.
+        /// </summary>
+        private class Elevated : RealProxy
+        {
+            private readonly object server;
+
+            public Elevated(Type type, object server) : base(type)
+            {
+                this.server = server;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)message;
+                string elevated = Environment.GetEnvironmentVariable("GARRIVEL_ELEVATED");
+                Environment.SetEnvironmentVariable("GARRIVEL_ELEVATED", "1");
+                try
+                {
+                    object[] args = call.Args;
+                    object result = call.MethodBase.Invoke(server, args);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException e)
+                {
+                    return new ReturnMessage(e.InnerException, call);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("GARRIVEL_ELEVATED", elevated);
+                }
+            }
         }
 
         private static Type FindClass(Guid clsid)

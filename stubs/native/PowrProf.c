@@ -7,7 +7,7 @@
  * /tmp/garrivel-stubs) after every change, so another program reads the same plans.
  * Settings of the stand-in (environment): POWRPROF_UAC=1 makes the admin-only setting
  * (require a password on wakeup) refuse writes, as an unelevated process meets them,
- * unless GARRIVEL_ELEVATED=1 (set by the COM elevation stand-in).
+ * unless GARRIVEL_ELEVATED=1 (set by the COM elevation stand-in while its server's calls run).
  * Return codes are Win32 errors, 0 on success, as the real library's. */
 #include <stdio.h>
 #include <stdlib.h>

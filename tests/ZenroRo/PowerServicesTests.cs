@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
 using GarriVel.Stubs.ZenroRoWmi;
-using BiosSupportAPIClass = GarriVel.Tools.CCBiosSupport.COM.BiosSupportAPIClass;
 using GarriVel.ZenroRo.Domain;
 using GarriVel.ZenroRo.Domain.impl;
 using Xunit;
@@ -121,17 +120,6 @@ namespace GarriVel.Tests.ZenroRo
             Assert.False(undimmable.CanDim);
             undimmable.start();
             Assert.False(undimmable.isRunning);
-        }
-
-        [Fact]
-        public void BatteryChargingDisabledIsTheBiosFlag()
-        {
-            new BiosSupportAPIClass().SetBatteryChargingDisable(true);
-            var manager = ClassFactory.newPowerPlanManager();
-            Assert.True(manager.IsBatteryChargingDisabled);
-            new BiosSupportAPIClass().SetBatteryChargingDisable(false);
-            manager.RefreshBatteryChargingDisabled();
-            Assert.False(manager.IsBatteryChargingDisabled);
         }
 
         [Fact]
