@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows.Input;
-using GarriVel.CommandCenter.Interfaces;
 using GarriVel.CommandCenter.Tools;
 using GarriVel.GalraLix.Editor;
 using System.Windows.Media.Effects;

@@ -14,7 +14,7 @@ using GarriVel.CommandCenter.Properties;
 
 namespace GarriVel.CommandCenter
 {
-    public partial class CommandCenterApp : Application
+    public partial class CommandCenterApp : Application, Domain.Views.CommandCenterAppView
     {
         internal LaunchingMode Mode = LaunchingMode.None;
         internal ClosingButtonMode ClosingMode = ClosingButtonMode.AllApp;
@@ -24,6 +24,13 @@ namespace GarriVel.CommandCenter
         /// parameters read from command line.
         /// </summary>
         public Hashtable Params = null;
+
+        public Hashtable Parameters { get { return Params; } }
+
+        /// <summary>
+        /// The name the hotkey driver and the BIOS are told, when the app opens and closes.
+        /// </summary>
+        internal static readonly string AppTitle = Assembly.GetExecutingAssembly().GetName().Name;
 
         private System.Threading.Mutex _mutex;
 
@@ -73,7 +80,7 @@ namespace GarriVel.CommandCenter
             Params = new Hashtable();
             for (int I = e.Args.Length - 1, Ix = 0; Ix != -1 && Ix < I; Ix = ProcessParams(Ix, I, e.Args)) ;
 
-            HLCommunication.PostMessageToHL_AppOpened();
+            AppEventsCommunicationService.Instance.SendAppOpenedMessage(AppTitle);
 
         }
 
@@ -119,7 +126,7 @@ namespace GarriVel.CommandCenter
                 
                 if (elements != null && elements.Length >= 1)
                 {
-                    var objModel = RegistryService.GetRegistryValue(Registry.LocalMachine,
+                    var objModel = GarriVel.CommandCenter.Tools.RegistryService.GetRegistryValue(Registry.LocalMachine,
                              "Software", "Cyberel\\Cyberel GalraLix\\", "Model");
 
                     var model = objModel != null ? objModel.ToString() : "All";

@@ -31,7 +31,7 @@ namespace GarriVel.CommandCenter
         private const int SYSCOMMAND_CUSTOM_SC_HIDE = 1327;
 
         private HwndSource source;
-        private CommandCenterManager CCManager;
+        private Domain.CommandCenterManager CCManager;
         private bool LockedLB;
         private IntPtr _handle = IntPtr.Zero;
         private string AssVersion = "";
@@ -39,11 +39,11 @@ namespace GarriVel.CommandCenter
         public Main()
         {
             InitializeComponent();
-            CCManager = new CommandCenterManager();
+            CCManager = new Domain.CommandCenterManager();
             // Both handlers are attached before anything is loaded, so the first PlugInsLoaded
             // event already reaches BindingPlugIns.
-            CCManager.PlugInsLoaded += new CommandCenterManager.PlugInsLoadedEventHandler(BindingPlugIns);
-            CCManager.PlugInClosing += new CommandCenterManager.PlugInClosingEventHandler(CloseApplication);
+            CCManager.PlugInsLoaded += new Domain.CommandCenterManager.PlugInsLoadedEventHandler(BindingPlugIns);
+            CCManager.PlugInClosing += new Domain.CommandCenterManager.PlugInClosingEventHandler(CloseApplication);
 
             GetCommandCenterApp();
 
@@ -370,7 +370,7 @@ namespace GarriVel.CommandCenter
             // removes the hook added in SetWndProc.
             source.RemoveHook(new HwndSourceHook(WndProc));
             System.Windows.Application.Current.Shutdown();
-            HLCommunication.PostMessageToHL_AppClosed();
+            AppEventsCommunicationService.Instance.SendAppClosedMessage(CommandCenterApp.AppTitle);
 
         }
 

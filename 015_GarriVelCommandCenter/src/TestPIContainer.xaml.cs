@@ -12,7 +12,7 @@ namespace GarriVel.CommandCenter
     /// <summary>
     /// Interaction logic for TestPIContainer.xaml
     /// </summary>
-    public partial class TestPIContainer : UserControl, IApplicationContainer
+    public partial class TestPIContainer : UserControl, Domain.ApplicationContainer
     {
         #region Private 
         /// <summary>

@@ -63,7 +63,7 @@ namespace GarriVel.CommandCenter
 
             // The choice is stored only on OK; Cancel stores nothing.
             IDaysToNotifyUpdatesSetter timeFrameSetter = new CommandCenterUpdateTimeFrame();
-            timeFrameSetter.SetDays(DaysToNotify);
+            timeFrameSetter.SetNotificationDays(DaysToNotify);
             // Setting DialogResult closes the modal window.
             DialogResult = true;
         }

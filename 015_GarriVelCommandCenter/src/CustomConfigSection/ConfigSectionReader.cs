@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using GarriVel.CC_PlugIn;
 using GarriVel.CommandCenter.Tools;
+using GarriVel.Tools;
 
 namespace GarriVel.CommandCenter.CustomConfigSection
 {
