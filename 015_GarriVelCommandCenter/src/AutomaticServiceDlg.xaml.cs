@@ -100,7 +100,11 @@ namespace GarriVel.CommandCenter
         /// <returns></returns>
         public GarriVel.Tools.MsgBoxResult show(String title, String message, GarriVel.Tools.MsgBoxIcon icon, GarriVel.Tools.MsgBoxButtons buttons)
         {
-            return AutomaticServiceDlg.Show(title, message, icon, buttons);
+            labelTitle.Content = title;
+            UpdateServicetext.Text = message;
+            ShowDialog();
+            // Only Upgrade Now answers Yes; closing the dialog declines.
+            return Result == System.Windows.Forms.DialogResult.Yes ? GarriVel.Tools.MsgBoxResult.Yes : GarriVel.Tools.MsgBoxResult.No;
         }
 
         /// <summary>
