@@ -3,7 +3,9 @@
 // programs, so Start makes, in this process, the class whose [Guid] is the CLSID asked for,
 // looked up in the loaded assemblies and in the assemblies beside the program. As COM does, it
 // fails with REGDB_E_CLASSNOTREG when no class has that CLSID, and with E_NOINTERFACE when the
-// class does not implement the interface whose [Guid] is the IID asked for.
+// class does not implement the interface whose [Guid] is the IID asked for. The object it hands
+// back runs elevated: the process is marked so (GARRIVEL_ELEVATED=1) for the native stand-ins that
+// refuse admin-only writes.
 using System;
 using System.IO;
 using System.Linq;
@@ -24,6 +26,7 @@ namespace ICSharpCode.UAC
                 throw new COMException("Class not registered: " + clsid.ToString("B"), REGDB_E_CLASSNOTREG);
             if (!server.GetInterfaces().Any(i => i.GUID == iid) || !typeof(T).IsAssignableFrom(server))
                 throw new COMException("No such interface supported: " + iid.ToString("B"), E_NOINTERFACE);
+            Environment.SetEnvironmentVariable("GARRIVEL_ELEVATED", "1");
             return Activator.CreateInstance(server);
         }
 
