@@ -1,8 +1,8 @@
 /* Stand-in for the Windows HID path: hid.dll (HidD_*), setupapi.dll (SetupDi*)
  * and the kernel32.dll calls made on a HID handle (CreateFile, ReadFile,
- * WriteFile, CloseHandle, GetLastError, FormatMessage). One library; the
- * Makefile links libsetupapi.so and libkernel32.so/libKernel32.so to it, so all
- * three share the open handles and the boards.
+ * WriteFile, CloseHandle, GetLastError, FormatMessage). One library, so the
+ * three share the open handles and the boards: an assembly on the HID path maps
+ * setupapi.dll and kernel32.dll to it with hid.dllmap.config (Mono dllmap).
  *
  * It enumerates the USB boards of vendor 0x187C that are plugged in and hands
  * every report to the board's simulation, one per header hid_board_<pid>.h
@@ -11,8 +11,8 @@
  * and a new $GARRIVEL_STUB_DIR powers every board on afresh.
  *
  * Setting (environment): GARRIVEL_HID_BOARDS lists the boards plugged in by
- * product ID in hex, e.g. "513" or "511,514"; unset plugs in every board, empty
- * plugs in none. A board in its boot loader enumerates under its boot loader
+ * product ID in hex, e.g. "513" or "511,514"; unset plugs in every board, "none"
+ * (or any list without a board) plugs in none. A board in its boot loader enumerates under its boot loader
  * product ID but is listed by its application product ID.
  *
  * Adding a board: write hid_board_<pid>.h with a board_type (see struct
