@@ -239,7 +239,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             var cmdPacket = new byte[reportLength];
 
             cmdPacket[1] = 0x0A;
-            cmdPacket[2] = 0x03;
+            cmdPacket[2] = (byte)DataID.Model;
             IntPtr handle = Hid.GetDeviceHandle();
             byte[] receiveBuf = new byte[reportLength];
             receiveBuf[0] = 0;

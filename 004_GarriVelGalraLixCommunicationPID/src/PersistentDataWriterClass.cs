@@ -1,4 +1,5 @@
 using GarriVel.MasterIOBoard.Communication;
+using GarriVel.MasterIOBoard.Communication.Core;
 
 namespace GarriVel.GalraLix.Communication.PID0x511.Classes
 {

@@ -1,4 +1,3 @@
-using Garrivel.CommandCenter.Tools;
 using System;
 using System.IO;
 

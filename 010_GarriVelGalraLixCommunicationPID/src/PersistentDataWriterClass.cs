@@ -1,6 +1,7 @@
 using System;
 
 using GarriVel.MasterIOBoard.Communication;
+using GarriVel.MasterIOBoard.Communication.Core;
 
 namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 {

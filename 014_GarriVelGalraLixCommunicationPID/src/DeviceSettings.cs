@@ -10,4 +10,14 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         /// </summary>
         public const UInt16 ProductId = 0x516;
     }
+
+    /// <summary>
+    /// Report IDs: colour packages go as output reports on the LED interface (2), stored
+    /// visualizations as feature reports on the storage interface (3).
+    /// </summary>
+    public enum Reports : byte
+    {
+        ReportIDUSBPackageData = 0x02,
+        ReportIDVisualization = 0x03
+    }
 }

@@ -75,14 +75,12 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
             return base.SetVisualization(data);
         }
 
-        bool PersistentDataReader.ReadModelFromBoard(ref string model)
+        bool PersistentDataReader.ReadModelFromBoard(out string model)
         {
-            // The interfaces pass by ref while the base uses out, so any incoming value is
-            // discarded.
             return base.ReadModelFromBoard(out model);
         }
 
-        bool PersistentDataReader.GetFirmwareVersion(ref int version)
+        bool PersistentDataReader.GetFirmwareVersion(out int version)
         {
             return base.GetFirmwareVersion(out version);
         }
