@@ -11,8 +11,29 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
     /// </summary>
     public class ObjectFactory : ObjectFactoryPlug
     {
-        private static readonly LightsAPI api = newApiClass();
+        private static LightsAPI api;
         private static ObjectFactoryPlug instance = new ObjectFactory();
+
+        /// <summary>
+        /// Watcher handed to the API this factory creates, set before the first device is made;
+        /// without one, the WMI watcher for the board's product id.
+        /// </summary>
+        public static HIDDeviceWatcher Watcher { get; set; }
+
+        /// <summary>
+        /// Created with the first device, so a watcher handed in before that is the one it uses.
+        /// </summary>
+        private static LightsAPI Api
+        {
+            get
+            {
+                if (api == null)
+                {
+                    api = newApiClass();
+                }
+                return api;
+            }
+        }
 
         /// <summary>
         /// Swaps in another factory. UnPlug restores the default only if it is passed the instance
@@ -44,7 +65,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 PersistentDataReader = newPersistentDataReaderClass(),
                 PersistentDataWriter = newPersistentDataWriterClass(),
                 FirmwareUpgrader = newFirmwareUpgraderClass(),
-                ConnectionController = objectFactory.NewConnectionController(api),
+                ConnectionController = objectFactory.NewConnectionController(Api),
                 ModelProvider = ToolsObjectFactory.NewModelProvider(),
                 ModelParser = Core.ObjectFactory.NewModelParser()
             };
@@ -56,7 +77,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         {
             return new LightColorControllerClass()
             {
-                API = api
+                API = Api
             };
         }
 
@@ -64,7 +85,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         {
             return new PersistentDataReaderClass()
             {
-                API = api
+                API = Api
             };
         }
 
@@ -72,7 +93,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         {
             return new PersistentDataWriterClass()
             {
-                API = api
+                API = Api
             };
         }
 
@@ -80,7 +101,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         {
             return new FirmwareUpgraderClass()
             {
-                API = api
+                API = Api
             };
         }
 
@@ -89,10 +110,9 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             APIClass newAPI = new APIClass() 
             {
                 HIDevice = newHIDDevice(),
-                Watcher = newHIDDeviceWatcher()
+                Watcher = Watcher ?? (Watcher = newHIDDeviceWatcher())
             };
-            // Watcher events are registered once, while the shared API is first created
-            // statically.
+            // Watcher events are registered once, while the shared API is first created.
             newAPI.RegisterForWatcherEvents();
             return newAPI;
         }

@@ -10,8 +10,29 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
     /// </summary>
     public class ObjectFactory : ObjectFactoryPlug
     {
-        private static readonly LightsAPI api = newApiClass();
+        private static LightsAPI api;
         private static ObjectFactoryPlug instance = new ObjectFactory();
+
+        /// <summary>
+        /// Watcher handed to the API this factory creates, set before the first device is made;
+        /// without one, the WMI watcher for the board's product id.
+        /// </summary>
+        public static HIDDeviceWatcher Watcher { get; set; }
+
+        /// <summary>
+        /// Created with the first device, so a watcher handed in before that is the one it uses.
+        /// </summary>
+        private static LightsAPI Api
+        {
+            get
+            {
+                if (api == null)
+                {
+                    api = newApiClass();
+                }
+                return api;
+            }
+        }
 
         public static void Plug(ObjectFactoryPlug newInstance)
         {
@@ -37,11 +58,11 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             return new GalraLixCapableDeviceClass()
             {
-                LightColorController = new LightColorControllerClass() { API = api },
-                PersistentDataReader = new PersistentDataReaderClass() { API = api },
-                PersistentDataWriter = new PersistentDataWriterClass() { API = api },
-                FirmwareUpgrader = new FirmwareUpgraderClass() { API = api },
-                ConnectionController = objectFactory.NewConnectionController(api),
+                LightColorController = new LightColorControllerClass() { API = Api },
+                PersistentDataReader = new PersistentDataReaderClass() { API = Api },
+                PersistentDataWriter = new PersistentDataWriterClass() { API = Api },
+                FirmwareUpgrader = new FirmwareUpgraderClass() { API = Api },
+                ConnectionController = objectFactory.NewConnectionController(Api),
                 ModelParser = Core.ObjectFactory.NewModelParser()
             };
         }
@@ -51,7 +72,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             APIClass newAPI = new APIClass()
             {
                 HIDevice = new Hid(),
-                Watcher = newHIDDeviceWatcher()
+                Watcher = Watcher ?? (Watcher = newHIDDeviceWatcher())
             };
             newAPI.RegisterForWatcherEvents();
             return newAPI;

@@ -1,43 +1,44 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Management;
 using GarriVel.GalraLix.Communication;
 using GarriVel.MasterIOBoard.Communication;
-using MasterIOBoardObjectFactory = GarriVel.MasterIOBoard.Communication.Core.ObjectFactory;
+using PID0x511 = GarriVel.GalraLix.Communication.PID0x511.Classes;
+using PID0x514 = GarriVel.GalraLix.Communication.PID0x514.Classes;
+using PID0x516 = GarriVel.GalraLix.Communication.PID0x516.Classes;
 
 namespace GarriVel.GalraLix.DeviceDiscovery
 {
     /// <summary>
     /// Holds the device of every board plug-in (each plug-in's own repository Instance) and keeps
-    /// their presence: checked at start and again on every USB insertion or removal.
+    /// their presence: checked at start and again whenever a plug-in's watcher reports its board
+    /// inserted or removed.
     /// </summary>
     public class GalraLixDeviceRepositoryClass : GalraLixDeviceRepository
     {
-        private readonly List<GalraLixCapableDevice> devices = new List<GalraLixCapableDevice>
-        {
-            GarriVel.GalraLix.Communication.PID0x511.Classes.GalraLixCapableDeviceRepository.Instance,
-            GarriVel.GalraLix.Communication.PID0x514.Classes.GalraLixCapableDeviceRepository.Instance,
-            GarriVel.GalraLix.Communication.PID0x516.Classes.GalraLixCapableDeviceRepository.Instance
-        };
-        private ManagementEventWatcher insertedWatcher;
-        private ManagementEventWatcher removedWatcher;
+        private readonly List<GalraLixCapableDevice> devices;
+        private readonly List<HIDDeviceWatcher> watchers;
 
         public GalraLixDeviceRepositoryClass()
         {
+            devices = new List<GalraLixCapableDevice>
+            {
+                PID0x511.GalraLixCapableDeviceRepository.Instance,
+                PID0x514.GalraLixCapableDeviceRepository.Instance,
+                PID0x516.GalraLixCapableDeviceRepository.Instance
+            };
             foreach (GalraLixCapableDevice device in devices)
             {
                 device.IsInstalled = true;
                 device.IsPresent = device.ConnectIfNeeded();
             }
 
-            USBEventWatcherProvider provider = new MasterIOBoardObjectFactory().NewUSBEventWatcherProvider();
-            insertedWatcher = provider.WatcherForInsertion;
-            insertedWatcher.EventArrived += usbDevicesChanged;
-            insertedWatcher.Start();
-            removedWatcher = provider.WatcherForRemoval;
-            removedWatcher.EventArrived += usbDevicesChanged;
-            removedWatcher.Start();
+            // The watchers exist once the devices above are made.
+            watchers = new List<HIDDeviceWatcher> { PID0x511.ObjectFactory.Watcher, PID0x514.ObjectFactory.Watcher };
+            foreach (HIDDeviceWatcher watcher in watchers)
+            {
+                watcher.DeviceInserted += boardsChanged;
+                watcher.DeviceRemoved += boardsChanged;
+            }
         }
 
         public List<GalraLixCapableDevice> AllDevices
@@ -62,7 +63,7 @@ namespace GarriVel.GalraLix.DeviceDiscovery
         /// Every board is searched again; DevicesAddedRemoved when one came or went, otherwise
         /// DevicesChanged.
         /// </summary>
-        private void usbDevicesChanged(object sender, EventArrivedEventArgs e)
+        private void boardsChanged()
         {
             bool addedRemoved = false;
             foreach (GalraLixCapableDevice device in devices)
@@ -79,13 +80,15 @@ namespace GarriVel.GalraLix.DeviceDiscovery
             }
         }
 
+        /// <summary>
+        /// Stops following the watchers and releases every device (its watcher and worker thread).
+        /// </summary>
         public void Dispose()
         {
-            foreach (ManagementEventWatcher watcher in new[] { insertedWatcher, removedWatcher })
+            foreach (HIDDeviceWatcher watcher in watchers)
             {
-                watcher.EventArrived -= usbDevicesChanged;
-                watcher.Stop();
-                watcher.Dispose();
+                watcher.DeviceInserted -= boardsChanged;
+                watcher.DeviceRemoved -= boardsChanged;
             }
             devices.ForEach(device => device.Dispose());
         }
