@@ -1,11 +1,17 @@
 using System;
 using System.Security.Cryptography;
+using GarriVel.MasterIOBoard.Communication.Core;
 
 namespace GarriVel.MasterIOBoard.Communication.PID0x513
 {
     public class APIRepository : MarshalByRefObject
     {
         private API instance;
+        /// <summary>
+        /// Watcher handed to the API this repository creates; without one, the WMI watcher for
+        /// the board's product id.
+        /// </summary>
+        public HIDDeviceWatcher Watcher { get; set; }
         /// <summary>
         /// Created on first access and cached for the repository's lifetime.
         /// </summary>
@@ -16,7 +22,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             var api = new APIClass
             {
                 HIDevice = newHIDDevice(),
-                Watcher = newHIDDeviceWatcher()
+                Watcher = Watcher ?? newHIDDeviceWatcher()
             };
 
             // Registration happens only after the initializer has assigned HIDevice and Watcher.
