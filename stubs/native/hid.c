@@ -26,7 +26,7 @@
 #include <time.h>
 
 #define VENDOR_ID 0x187C
-#define MAX_HANDLES 64
+#define MAX_HANDLES 1024
 #define HANDLE_BASE 0x4800
 
 struct board;
@@ -41,6 +41,10 @@ typedef struct board_type {
     int (*output)(struct board *b, int iface, const unsigned char *buf, unsigned len);
     /* An input report (HidD_GetInputReport or ReadFile) into buf; non-zero on success. */
     int (*input)(struct board *b, int iface, unsigned char *buf, unsigned len);
+    /* Optional: a feature report (HidD_SetFeature); non-zero on success. */
+    int (*feature)(struct board *b, int iface, const unsigned char *buf, unsigned len);
+    /* Optional: HidP_GetCaps' usage, usage page and input/output/feature report lengths. */
+    void (*caps)(struct board *b, int iface, short caps[5]);
 } board_type;
 
 typedef struct board {
@@ -100,8 +104,11 @@ static void board_reenumerate(board *b, int bootloader)
 /* ---- the boards ---- */
 
 #include "hid_board_0513.h"
+#include "hid_board_0511.h"
+#include "hid_board_0514.h"
+#include "hid_board_0516.h"
 
-static const board_type *board_types[] = { &board_0513 };
+static const board_type *board_types[] = { &board_0513, &board_0511, &board_0514, &board_0516 };
 #define BOARD_COUNT (sizeof board_types / sizeof board_types[0])
 
 static board boards[BOARD_COUNT];
@@ -317,6 +324,38 @@ int HidD_GetInputReport(void *h, unsigned char *buf, unsigned len)
     int iface;
     board *b = handle_board(h, &iface);
     return b && b->type->input(b, iface, buf, len);
+}
+
+int HidD_SetFeature(void *h, const unsigned char *buf, unsigned len)
+{
+    int iface;
+    board *b = handle_board(h, &iface);
+    return b && b->type->feature && b->type->feature(b, iface, buf, len);
+}
+
+/* The preparsed data is the handle itself; HidP_GetCaps asks its board. */
+int HidD_GetPreparsedData(void *h, void **preparsed)
+{
+    int iface;
+    if (!handle_board(h, &iface)) return 0;
+    *preparsed = h;
+    return 1;
+}
+
+int HidD_FreePreparsedData(void **preparsed)
+{
+    return 1;
+}
+
+/* HIDP_CAPS: 32 shorts, the first five usage, usage page and report lengths. */
+int HidP_GetCaps(void *preparsed, short *caps)
+{
+    int iface;
+    board *b = handle_board(preparsed, &iface);
+    if (!b) return (int)0xC0110001;        /* HIDP_STATUS_INVALID_PREPARSED_DATA */
+    memset(caps, 0, 32 * sizeof(short));
+    if (b->type->caps) b->type->caps(b, iface, caps);
+    return 0x00110000;                     /* HIDP_STATUS_SUCCESS */
 }
 
 /* For the managed USB watcher stand-in: 1 when a board with this product ID (as it
