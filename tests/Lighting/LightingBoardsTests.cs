@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GarriVel.GalraLix.Communication;
+using GarriVel.CommandCenter.Tools.Classes;
 using GarriVel.GalraLix.DeviceDiscovery;
 using GarriVel.MasterIOBoard.Communication;
 using GarriVel.MasterIOBoard.Communication.Core;
@@ -26,11 +27,15 @@ namespace GarriVel.Tests.Lighting
         {
             Environment.SetEnvironmentVariable("GARRIVEL_STUB_DIR", stubDir);
             Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "511,514,516");
+            Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", "M17x");
             if (repository == null)
             {
                 PID0x511.ObjectFactory.Watcher = new UsbBoardWatcher(0x511);
                 PID0x514.ObjectFactory.Watcher = new UsbBoardWatcher(0x514);
                 repository = new GalraLixDeviceRepositoryClass();
+                // The chassis board's model is the computer's, read from WMI.
+                var chassis = (PID0x511.GalraLixCapableDeviceClass)device("0511");
+                ((ModelProviderClass)chassis.ModelProvider).WMIModelReader = new GarriVel.Stubs.Wmi.ModelReader();
             }
             // A new stub folder powers the boards on afresh: every board is opened again.
             repository.AllDevices.ForEach(device => device.ForceConnection());
@@ -39,7 +44,7 @@ namespace GarriVel.Tests.Lighting
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", null);
-            Environment.SetEnvironmentVariable("HID0514_FLASH_FAULT", null);
+            Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", null);
         }
 
         private static GalraLixCapableDevice device(string productId)
@@ -73,6 +78,7 @@ namespace GarriVel.Tests.Lighting
             {
                 Assert.True(repository.AllDevices.All(d => d.IsPresent && d.IsInstalled));
                 Assert.Equal("0511", repository.ChassisDevice.ProductId);
+                Assert.Equal("M17x", repository.ChassisDevice.Model);
                 Assert.Equal("0511", repository.MainDevice.ProductId);
 
                 Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "514,516");
