@@ -150,6 +150,14 @@ namespace GarriVel.Tests.Lighting
             Assert.Contains("40 0300000001123000" + "0300000002456000", File.ReadAllText(eeprom));
             Assert.True(board.ClearVisualization(slot));
             Assert.Contains("40 0000000000000000\n", File.ReadAllText(eeprom));
+
+            // 0x516 stores a pair of colours as a feature report on its storage interface, then goes
+            // back to its LED interface.
+            GalraLixCapableDevice peripheral = device("0516");
+            Assert.True(peripheral.WriteVisualization(slot, visualization(setColour(0x01, 0x12, 0x30), setColour(0x02, 0x45, 0x60))));
+            Assert.Contains("stored 0301020364" + "04050664", lights("0516"));
+            Assert.True(peripheral.SetVisualization(visualization(setColour(0x01, 0xA0, 0x00))));
+            Assert.Contains("colours 020A000064", lights("0516"));
         }
 
         [Fact]
