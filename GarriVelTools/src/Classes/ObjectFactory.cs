@@ -32,9 +32,14 @@ namespace GarriVel.Tools.Classes
             return new RegistryModelReader { RegistryService = NewRegistryService(false, Registry.LocalMachine, "Software", "Cyberel\\Cyberel GalraLix") };
         }
 
+        /// <summary>
+        /// A reader handed in where the machine's WMI cannot be read; null: WMI.
+        /// </summary>
+        public static PCSystemTypeReader PCSystemTypeReader { get; set; }
+
         public static PCSystemTypeReader NewPCSystemTypeReader()
         {
-            return new WMIPCSystemTypeReader { WmiAPI = new WmiAPIMap() };
+            return PCSystemTypeReader ?? new WMIPCSystemTypeReader { WmiAPI = new WmiAPIMap() };
         }
 
         public static OSInformer NewOSInformer()
