@@ -12,8 +12,9 @@
  *
  * Setting (environment): GARRIVEL_HID_BOARDS lists the boards plugged in by
  * product ID in hex, e.g. "513" or "511,514"; unset plugs in every board, "none"
- * (or any list without a board) plugs in none. A board in its boot loader enumerates under its boot loader
- * product ID but is listed by its application product ID.
+ * (or any list without a board) plugs in none. A board in its boot loader
+ * enumerates under its boot loader product ID but is listed by its application
+ * product ID. HID_LOG names a file that records every output report.
  *
  * Adding a board: write hid_board_<pid>.h with a board_type (see struct
  * board_type), include it below and add it to board_types. */
@@ -158,6 +159,18 @@ static board *present_interface(unsigned n, int *iface)
     return NULL;
 }
 
+/* HID_LOG names a file each output report is appended to, as hex: a run's record. */
+static void log_report(const board *b, const unsigned char *buf, unsigned len)
+{
+    const char *path = getenv("HID_LOG");
+    FILE *f = path && *path ? fopen(path, "a") : NULL;
+    if (!f) return;
+    fprintf(f, "%04x", current_pid(b));
+    for (unsigned i = 0; i < len && i < 9; i++) fprintf(f, " %02x", buf[i]);
+    fprintf(f, "\n");
+    fclose(f);
+}
+
 /* ---- kernel32 ---- */
 
 static unsigned last_error;
@@ -216,6 +229,7 @@ int WriteFile(void *h, const unsigned char *buf, unsigned n, unsigned *written, 
     int iface;
     board *b = handle_board(h, &iface);
     if (written) *written = 0;
+    if (b) log_report(b, buf, n);
     if (!b || !b->type->output(b, iface, buf, n)) { if (b) last_error = 31; return 0; }  /* ERROR_GEN_FAILURE */
     if (written) *written = n;
     return 1;
@@ -309,6 +323,7 @@ int HidD_SetOutputReport(void *h, const unsigned char *buf, unsigned len)
 {
     int iface;
     board *b = handle_board(h, &iface);
+    if (b) log_report(b, buf, len);
     return b && b->type->output(b, iface, buf, len);
 }
 

@@ -14,9 +14,10 @@
  *   0x14 fan rpm (reply: rpm big-endian, duty 0..255, fan ID), 0x15 fixed fan
  *        speed (fan, %), 0x16 temperature (reply: degrees, sensor ID), 0x17 fan
  *        mode (0 auto, 1 manual, 2 performance), 0x19 door, 0x1B vents (2, position).
- * Fans 0 and 1 cool sensors 0 and 1: a fan runs at the set speed in manual mode,
- * at full speed in performance mode and by temperature in auto mode; the rpm is
- * 50 per percent, and each temperature moves towards what load and fan allow.
+ * Fans 1 and 2 cool sensors 1 and 2 (an unknown ID gets a zero reply): a fan
+ * runs at the set speed in manual mode, at full speed in performance mode and by
+ * temperature in auto mode; the rpm is 50 per percent, and each temperature
+ * moves towards what load and fan allow.
  *
  * Boot loader (61-byte reports through WriteFile/ReadFile: ID 2, length,
  * command, parameters; reply ID 0x82, command - 0x80, status, CRC): 0xF7 flash
@@ -170,21 +171,23 @@ static int b513_app_output(board *b, const unsigned char *r, unsigned len)
     case 0x0C: board_reenumerate(b, 0); break;
     case 0x14:
         b513_simulate(s);
-        if (r[2] < 2) {
-            int rpm = (int)(s->duty[r[2]] * 50);
+        if (r[2] == 1 || r[2] == 2) {
+            int rpm = (int)(s->duty[r[2] - 1] * 50);
             s->reply[0] = (unsigned char)(rpm >> 8); s->reply[1] = (unsigned char)rpm;
-            s->reply[2] = (unsigned char)(s->duty[r[2]] * 255 / 100);
+            s->reply[2] = (unsigned char)(s->duty[r[2] - 1] * 255 / 100);
+            s->reply[3] = r[2];
         }
-        s->reply[3] = r[2] < 2 ? r[2] : 0xFF;
         break;
     case 0x15:
         b513_simulate(s);
-        if (r[2] < 2) s->fixed[r[2]] = r[3] > 100 ? 100 : r[3];
+        if (r[2] == 1 || r[2] == 2) s->fixed[r[2] - 1] = r[3] > 100 ? 100 : r[3];
         break;
     case 0x16:
         b513_simulate(s);
-        if (r[2] < 2) s->reply[0] = (unsigned char)lround(s->temp[r[2]]);
-        s->reply[1] = r[2] < 2 ? r[2] : 0xFF;
+        if (r[2] == 1 || r[2] == 2) {
+            s->reply[0] = (unsigned char)lround(s->temp[r[2] - 1]);
+            s->reply[1] = r[2];
+        }
         break;
     case 0x17:
         b513_simulate(s);

@@ -41,9 +41,10 @@ namespace GarriVel.Tests.MasterIOBoard
 
         private static bool waitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 50 && !condition(); i++)
-                Thread.Sleep(100);
-            return condition();
+            for (int i = 0; i < 50; i++, Thread.Sleep(100))
+                if (condition())
+                    return true;
+            return false;
         }
 
         [Fact]

@@ -5,8 +5,8 @@ namespace GarriVel.MasterIOBoard.Communication
     /// </summary>
     public enum FanID
     {
-        CPU = 0x00,
-        GPU = 0x01
+        CPU = 0x01,
+        GPU = 0x02
     }
 
     /// <summary>
@@ -15,8 +15,8 @@ namespace GarriVel.MasterIOBoard.Communication
     /// </summary>
     public enum SensorID
     {
-        CPU = 0x00,
-        GPU = 0x01
+        CPU = 0x01,
+        GPU = 0x02
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ namespace GarriVel.MasterIOBoard.Communication
     /// Bit mask of the cooling the board drives, in the low nibble of status byte 4. A profile
     /// holds it as the names separated by spaces.
     /// </summary>
-    public enum ThermalConfiguration
+    public enum ThermalConfiguration : byte
     {
         ECR_UNKNOWN = 0x0,
         NFSDTM_MESSAGE_ILLEGAL_VALUE = ECR_UNKNOWN,
@@ -102,13 +102,14 @@ namespace GarriVel.MasterIOBoard.Communication
     }
 
     /// <summary>
-    /// Element whose reading triggers the vents; NONE disables the trigger.
+    /// Element whose reading triggers the vents: a fan, by its FanID value; NONE disables the
+    /// trigger.
     /// </summary>
     public enum VentsReference
     {
-        NONE = 0x00,
-        CPU_FAN = 0x01,
-        GPU_FAN = 0x02
+        CPU_FAN = FanID.CPU,
+        GPU_FAN = FanID.GPU,
+        NONE = 0xFF
     }
 
     /// <summary>
