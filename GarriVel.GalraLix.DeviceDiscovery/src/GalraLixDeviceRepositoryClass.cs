@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarriVel.GalraLix.Communication;
@@ -10,13 +11,13 @@ namespace GarriVel.GalraLix.DeviceDiscovery
 {
     /// <summary>
     /// Holds the device of every board plug-in (each plug-in's own repository Instance) and keeps
-    /// their presence: checked at start and again whenever a plug-in's watcher reports its board
+    /// their presence: searched at start, then as the plug-ins' watchers report their board
     /// inserted or removed.
     /// </summary>
     public class GalraLixDeviceRepositoryClass : GalraLixDeviceRepository
     {
         private readonly List<GalraLixCapableDevice> devices;
-        private readonly List<HIDDeviceWatcher> watchers;
+        private readonly List<Action> unfollow = new List<Action>();
 
         public GalraLixDeviceRepositoryClass()
         {
@@ -26,19 +27,26 @@ namespace GarriVel.GalraLix.DeviceDiscovery
                 PID0x514.GalraLixCapableDeviceRepository.Instance,
                 PID0x516.GalraLixCapableDeviceRepository.Instance
             };
+            // The devices are each plug-in's one instance, shared with any other repository, so
+            // every board is searched again rather than trusting an earlier connection.
             foreach (GalraLixCapableDevice device in devices)
             {
                 device.IsInstalled = true;
-                device.IsPresent = device.ConnectIfNeeded();
+                device.IsPresent = device.ForceConnection();
             }
 
             // The watchers exist once the devices above are made.
-            watchers = new List<HIDDeviceWatcher> { PID0x511.ObjectFactory.Watcher, PID0x514.ObjectFactory.Watcher };
-            foreach (HIDDeviceWatcher watcher in watchers)
-            {
-                watcher.DeviceInserted += boardsChanged;
-                watcher.DeviceRemoved += boardsChanged;
-            }
+            follow(PID0x511.ObjectFactory.Watcher, devices[0]);
+            follow(PID0x514.ObjectFactory.Watcher, devices[1]);
+        }
+
+        private void follow(HIDDeviceWatcher watcher, GalraLixCapableDevice device)
+        {
+            DeviceChangedEventHandle inserted = () => boardChanged(device, true);
+            DeviceChangedEventHandle removed = () => boardChanged(device, false);
+            watcher.DeviceInserted += inserted;
+            watcher.DeviceRemoved += removed;
+            unfollow.Add(() => { watcher.DeviceInserted -= inserted; watcher.DeviceRemoved -= removed; });
         }
 
         public List<GalraLixCapableDevice> AllDevices
@@ -60,18 +68,15 @@ namespace GarriVel.GalraLix.DeviceDiscovery
         public event DeviceChangedEventHandle DevicesAddedRemoved;
 
         /// <summary>
-        /// Every board is searched again; DevicesAddedRemoved when one came or went, otherwise
-        /// DevicesChanged.
+        /// The board is searched again (it may have come back under its boot loader); an inserted
+        /// board counts as present even while its firmware is being written, when the search is
+        /// refused. DevicesAddedRemoved when its presence changed, otherwise DevicesChanged.
         /// </summary>
-        private void boardsChanged()
+        private void boardChanged(GalraLixCapableDevice device, bool inserted)
         {
-            bool addedRemoved = false;
-            foreach (GalraLixCapableDevice device in devices)
-            {
-                bool present = device.ForceConnection();
-                addedRemoved |= present != device.IsPresent;
-                device.IsPresent = present;
-            }
+            bool present = device.ForceConnection() || inserted;
+            bool addedRemoved = present != device.IsPresent;
+            device.IsPresent = present;
 
             DeviceChangedEventHandle handler = addedRemoved ? DevicesAddedRemoved : DevicesChanged;
             if (handler != null)
@@ -85,11 +90,7 @@ namespace GarriVel.GalraLix.DeviceDiscovery
         /// </summary>
         public void Dispose()
         {
-            foreach (HIDDeviceWatcher watcher in watchers)
-            {
-                watcher.DeviceInserted -= boardsChanged;
-                watcher.DeviceRemoved -= boardsChanged;
-            }
+            unfollow.ForEach(stop => stop());
             devices.ForEach(device => device.Dispose());
         }
     }

@@ -8,7 +8,6 @@ using GarriVel.CommandCenter.Tools.Classes;
 using GarriVel.GalraLix.DeviceDiscovery;
 using GarriVel.MasterIOBoard.Communication;
 using GarriVel.MasterIOBoard.Communication.Core;
-using GarriVel.Stubs.UsbWatcher;
 using Xunit;
 using PID0x511 = GarriVel.GalraLix.Communication.PID0x511.Classes;
 using PID0x514 = GarriVel.GalraLix.Communication.PID0x514.Classes;
@@ -30,8 +29,7 @@ namespace GarriVel.Tests.Lighting
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", "M17x");
             if (repository == null)
             {
-                PID0x511.ObjectFactory.Watcher = new UsbBoardWatcher(0x511);
-                PID0x514.ObjectFactory.Watcher = new UsbBoardWatcher(0x514);
+                LightingWatchers.HandIn();
                 repository = new GalraLixDeviceRepositoryClass();
                 // The chassis board's model is the computer's, read from WMI.
                 var chassis = (PID0x511.GalraLixCapableDeviceClass)device("0511");
@@ -214,8 +212,8 @@ namespace GarriVel.Tests.Lighting
         {
             GalraLixCapableDevice board = device("0511");
             string folder = TestPaths.NewStubDir();
-            File.WriteAllBytes(Path.Combine(folder, "FWM_0511_9.ROM"), rom("00090000", 40));
-            File.WriteAllBytes(Path.Combine(folder, "FWM_0511_12.ROM"), rom("00120000", 300));
+            File.WriteAllBytes(Path.Combine(folder, "FWM_0511_9.ROM"), Rom("00090000", 40));
+            File.WriteAllBytes(Path.Combine(folder, "FWM_0511_12.ROM"), Rom("00120000", 300));
             string model;
             int version;
 
@@ -235,7 +233,7 @@ namespace GarriVel.Tests.Lighting
         {
             GalraLixCapableDevice board = device("0514");
             string folder = TestPaths.NewStubDir();
-            File.WriteAllText(Path.Combine(folder, "FWM_0514_3.HEX"), intelHex(0x1200, rom("00030000", 600)));
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_3.HEX"), IntelHex(0x1200, Rom("00030000", 600)));
             int version;
 
             board.FirmwareFilesPath = folder;
@@ -246,13 +244,13 @@ namespace GarriVel.Tests.Lighting
         }
 
         /// <summary>A firmware image: its version digits, then count bytes of code.</summary>
-        private static byte[] rom(string version, int count)
+        internal static byte[] Rom(string version, int count)
         {
             return System.Text.Encoding.ASCII.GetBytes(version).Concat(Enumerable.Range(0, count).Select(i => (byte)(i * 7))).ToArray();
         }
 
         /// <summary>Data records of 16 bytes from address, then the end record; CRLF line ends.</summary>
-        private static string intelHex(int address, byte[] data)
+        internal static string IntelHex(int address, byte[] data)
         {
             var text = new System.Text.StringBuilder();
             for (int offset = 0; offset < data.Length; offset += 16)

@@ -115,13 +115,13 @@ namespace GarriVel.GalraLix.Tools.Classes
 
         public string GetLatestFirmwareFile()
         {
-            var chassis = ChassisDevice;
+            var chassis = firmwareChassis();
             return chassis == null ? "" : chassis.LatestFirmwareFile() ?? "";
         }
 
         public bool WriteFirmware(bool verify)
         {
-            var chassis = ChassisDevice;
+            var chassis = firmwareChassis();
             return chassis != null && chassis.WriteFirmware(verify);
         }
 
@@ -134,6 +134,18 @@ namespace GarriVel.GalraLix.Tools.Classes
         public void Dispose()
         {
             deviceRepository.Dispose();
+        }
+
+        /// <summary>
+        /// The chassis board, looking for its firmware files under the program's folder unless it
+        /// was given another.
+        /// </summary>
+        private GalraLixCapableDevice firmwareChassis()
+        {
+            var chassis = ChassisDevice;
+            if (chassis != null && string.IsNullOrEmpty(chassis.FirmwareFilesPath))
+                chassis.FirmwareFilesPath = ApplicationSettings.StartupPath;
+            return chassis;
         }
 
         private GalraLixCapableDevice deviceFor(string pid)
