@@ -1,9 +1,6 @@
-using GarriVel.ThermalControls.Domain.Configuration;
 using GarriVel.ThermalControls.Domain.Profiles;
 using System.Collections.Generic;
-using GarriVel.SystemAdapter.DataProxy;
 using GarriVel.MasterIOBoard.Communication;
-using GarriVel.SystemAdapter.DataProxy.Classes;
 using GarriVel.ThermalControls.Tools.Classes;
 using GarriVel.Tools;
 using GarriVel.ThermalControls.ModelResources;
@@ -11,11 +8,6 @@ using GarriVel.Tools.Classes;
 using System.ServiceProcess;
 using Microsoft.Win32;
 using GarriVel.ThermalControls.Tools;
-using GarriVel.Infraestructure.Tools;
-using GarriVel.ThermalControls.Controller.Tools;
-using GarriVel.ThermalControls.Controller.FAE;
-using GarriVel.ThermalControls.Tools.Exceptions;
-using GarriVel.ThermalControls.Tools.PID0x513;
 using GarriVel.CommandCenter.Tools;
 using GarriVel.CommandCenter.Tools.Classes;
 

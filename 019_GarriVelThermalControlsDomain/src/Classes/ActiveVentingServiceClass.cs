@@ -1,5 +1,4 @@
 using GarriVel.MasterIOBoard.Communication;
-using GarriVel.ThermalControls.Automation;
 using GarriVel.ThermalControls.Domain.Profiles;
 using GarriVel.ThermalControls.Tools;
 

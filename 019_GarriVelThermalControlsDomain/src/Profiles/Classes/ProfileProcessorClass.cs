@@ -8,6 +8,7 @@ using GarriVel.ThermalControls.Domain.Classes;
 using GarriVel.ThermalControls.ModelResources;
 using GarriVel.ThermalControls.Tools.Classes;
 using Core = GarriVel.ThermalControls.Communication.Core;
+using FanAttributes = GarriVel.ThermalControls.ModelResources.FanAttribute;
 
 namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 {

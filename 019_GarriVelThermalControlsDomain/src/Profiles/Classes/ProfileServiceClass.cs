@@ -60,6 +60,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
         {
             ThermalMonitorHolder = ObjectFactory.NewThermalMonitorHolder();
             CommunicationService = ObjectFactory.NewCommunicationService();
+            ProfileProcessor = ObjectFactory.NewProfileProcessor();
             
             ProfileRepository = ProfileRepositoryFactory.ProfileRepositoryforAPP;
 

@@ -55,10 +55,14 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             dataset.WriteXml(DataFile);
             DataFile.Close();
 
-            var usersSID = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-            var fSecurity = File.GetAccessControl(Path);
-            fSecurity.AddAccessRule(new FileSystemAccessRule(usersSID, FileSystemRights.FullControl, AccessControlType.Allow));
-            File.SetAccessControl(Path, fSecurity);
+            // Windows ACLs only: Mono has none (PlatformNotSupportedException).
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                var usersSID = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                var fSecurity = File.GetAccessControl(Path);
+                fSecurity.AddAccessRule(new FileSystemAccessRule(usersSID, FileSystemRights.FullControl, AccessControlType.Allow));
+                File.SetAccessControl(Path, fSecurity);
+            }
         }
 
         void CreateFansThermalConfigurationFor(ProfileData dataset, Profile profile)
