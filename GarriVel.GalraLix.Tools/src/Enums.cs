@@ -2,7 +2,8 @@ namespace GarriVel.GalraLix.Tools
 {
     /// <summary>
     /// Kinds of visualization a theme holds (VisualizationTypeID in the theme file). Names used by
-    /// the controller and by the editor for the same kind share one value.
+    /// the controller and by the editor for the same kind share one value: the board's default
+    /// lights (1), an application's (2), the power status zones (3).
     /// </summary>
     public enum VisualizationType
     {
@@ -21,10 +22,10 @@ namespace GarriVel.GalraLix.Tools
         GalraLixAction = 7,
         ActionButton = 8,
         GalraLixPower = 9,
-        Visualization = 10,
-        Brightness = 11,
-        Action = 12,
-        Precanned = 13,
+        Visualization = 1,
+        Action = 2,
+        Brightness = 3,
+        Precanned = 4,
         EmailNew = 14
     }
 
@@ -65,19 +66,19 @@ namespace GarriVel.GalraLix.Tools
         Color = 0,
         Static = 0,
         Monocolor = 0,
+        ColorChange = 0,
         Morph = 1,
-        ColorChange = 1,
         FadeToFinal = 1,
-        SpectrumCycling = 1,
         Pulse = 2,
-        Flash = 2,
-        BeatMR = 2,
         DimPulse = 3,
         PowerState = 4,
         PowerStatus = 4,
         PlayPowerStatus = 5,
         PPS_Pulse = 6,
         Brightness = 7,
+        Flash = 8,
+        BeatMR = 9,
+        SpectrumCycling = 10,
         Black = 15
     }
 
@@ -121,9 +122,9 @@ namespace GarriVel.GalraLix.Tools
     public enum MaskType { Color1, Color2, Both }
 
     /// <summary>
-    /// Models a theme can hold device data for.
+    /// Models a theme can hold device data for (the model resources hold their data).
     /// </summary>
-    public enum DeviceModels { None, NoDevicePresent, M11x, M14x, M17x, M18x }
+    public enum DeviceModels { None, NoDevicePresent, M11x, M17x, Tanaris }
 
     /// <summary>
     /// How a device of the theme relates to the devices plugged in.
