@@ -30,7 +30,7 @@ namespace GarriVel.Tests.ThermalControls
     public class ThermalControllerFixture : IDisposable
     {
         public readonly string StubDir = TestPaths.NewStubDir();
-        public string ProfilesFile { get { return Path.Combine(StubDir, "Alienware", "CommandCenter", "ThermalControls", "profiles.xml"); } }
+        public string ProfilesFile { get { return new ProfileReaderClass { CommonApplicationData = StubDir }.ProfilesFolder.Replace('\\', Path.DirectorySeparatorChar) + "profiles.xml"; } }
         public string HidLog { get { return Path.Combine(StubDir, "hid.log"); } }
 
         public ThermalControllerFixture()
