@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using GarriVel.GalraLix.Communication;
 using GarriVel.GalraLix.Tools;
 using System.IO;
 

@@ -1,5 +1,4 @@
 using GarriVel.GalraLix.Tools;
-using GarriVel.GalraLix.Properties;
 using LightFX;
 using System.IO.Ports;
 
