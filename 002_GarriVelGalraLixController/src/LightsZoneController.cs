@@ -716,6 +716,7 @@ namespace GarriVel.GalraLix.Controller
 
         public bool SupportChangeBrightness()
         {
+            if (!IsChassisPresent) return false;
             var model = new ModelSettings(deviceRepository.ChassisDevice.Model);
             // A minimum brightness of 100 means the model cannot dim.
             return model.MinimumBrightness < 100;
