@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -103,7 +104,7 @@ namespace GarriVel.GalraLix.Tools
             try
             {
                 var dataset = new ThemeDataset();
-                dataset.ReadXml(themeFileName);
+                dataset.ReadXml(themeFileName, XmlReadMode.IgnoreSchema);
                 return checkTheme(dataset);
             }
             catch (Exception ex)
@@ -131,7 +132,8 @@ namespace GarriVel.GalraLix.Tools
         protected virtual void ReadXML()
         {
             themeDS.Clear();
-            themeDS.ReadXml(theme);
+            // The dataset is typed: the schema written into the file is not read again.
+            themeDS.ReadXml(theme, XmlReadMode.IgnoreSchema);
         }
 
         /// <summary>
@@ -172,7 +174,7 @@ namespace GarriVel.GalraLix.Tools
                 if (stream == null)
                     throw new ArgumentException("No device data for model " + model, "model");
                 var deviceData = new ThemeDataset();
-                deviceData.ReadXml(stream);
+                deviceData.ReadXml(stream, XmlReadMode.IgnoreSchema);
                 var themeId = dataset.Theme.Count > 0 ? dataset.Theme[0].ThemeID : 1;
                 foreach (ThemeDataset.DevicesRow row in deviceData.Devices.Rows)
                     row.ThemeID = themeId;
