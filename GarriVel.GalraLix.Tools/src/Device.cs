@@ -16,6 +16,16 @@ namespace GarriVel.GalraLix.Tools
 
         public Device(string description, DeviceType deviceType, string pid, string model, string name, int deviceID,
             ImageSource thumbnail, DevicesPresenceStatus presenceStatus)
+            : this(description, deviceType, pid, model, name, deviceID, presenceStatus)
+        {
+            this.thumbnail = thumbnail;
+        }
+
+        /// <summary>
+        /// A device of the theme file, without a picture.
+        /// </summary>
+        public Device(string description, DeviceType deviceType, string pid, string model, string name, int deviceID,
+            DevicesPresenceStatus presenceStatus)
         {
             Description = description;
             DeviceTypeID = deviceType;
@@ -23,7 +33,6 @@ namespace GarriVel.GalraLix.Tools
             Model = model;
             Name = name;
             DeviceID = deviceID;
-            this.thumbnail = thumbnail;
             this.presenceStatus = presenceStatus;
         }
 

@@ -32,7 +32,7 @@ namespace GarriVel.GalraLix.Tools
                 foreach (ThemeDataset.DevicesRow row in themeDataset.Devices)
                 {
                     Add(new Device(row.IsDescriptionNull() ? row.Model : row.Description, (DeviceType)row.DeviceTypeID, row.PID, row.Model,
-                        row.Model, row.DeviceID, null, DevicesPresenceStatus.Native) { ActionsPerZone = row.ActionsPerZone });
+                        row.Model, row.DeviceID, DevicesPresenceStatus.Native) { ActionsPerZone = row.ActionsPerZone });
                 }
                 if (CurrentDevice == null)
                     CurrentDevice = this.OrderBy(x => x.DeviceTypeID).FirstOrDefault();

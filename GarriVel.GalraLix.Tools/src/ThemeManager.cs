@@ -16,7 +16,10 @@ namespace GarriVel.GalraLix.Tools
     public class ThemeManager
     {
         public const string ThemeVersion = "2.5";
-        public const string ActiveThemeKey = ApplicationSettings.ProductKey + @"\ActiveTheme";
+        /// <summary>
+        /// Spelt as the editor writes it (Mono keeps "ActiveTheme\" and "ActiveTheme" apart).
+        /// </summary>
+        public const string ActiveThemeKey = ApplicationSettings.ProductKey + @"\ActiveTheme\";
 
         protected ThemeDataset themeDS;
         protected string theme = "";

@@ -10,12 +10,20 @@ namespace GarriVel.Tests.GalraLix
     {
         public SettingsTests()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(ApplicationSettings.ProductKey, false);
+            Dispose();
         }
 
+        /// <summary>
+        /// Values are removed, not keys: Mono writes a key back when a handle left open is
+        /// finalized, and fails if its folder is gone.
+        /// </summary>
         public void Dispose()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(ApplicationSettings.ProductKey, false);
+            using (var key = Registry.CurrentUser.CreateSubKey(ApplicationSettings.ProductKey))
+            {
+                foreach (var name in new[] { "Disabled", "GoDarkModeActive", "EnableAPIAccess", "IncludeFixedZonesInGoDark", "DimLigths" })
+                    key.DeleteValue(name, false);
+            }
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace GarriVel.Tests.GalraLix
     [Collection("native state")]
     public class ThemeJobsTests : IDisposable
     {
-        private static GalraLixDeviceRepository repository;
+        private readonly GalraLixDeviceRepository repository;
         private readonly string stubDir = TestPaths.NewStubDir();
         private readonly CommunicationServiceFirmwareExtended service;
 
@@ -32,15 +32,7 @@ namespace GarriVel.Tests.GalraLix
             Environment.SetEnvironmentVariable("GARRIVEL_STUB_DIR", stubDir);
             Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "511,514,516");
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", "M17x");
-            if (repository == null)
-            {
-                if (PID0x511.ObjectFactory.Watcher == null) PID0x511.ObjectFactory.Watcher = new UsbBoardWatcher(0x511);
-                if (PID0x514.ObjectFactory.Watcher == null) PID0x514.ObjectFactory.Watcher = new UsbBoardWatcher(0x514);
-                repository = new Boards();
-                var chassis = (PID0x511.GalraLixCapableDeviceClass)repository.AllDevices.Single(d => d.ProductId == "0511");
-                ((ModelProviderClass)chassis.ModelProvider).WMIModelReader = new GarriVel.Stubs.Wmi.ModelReader();
-            }
-            repository.AllDevices.ForEach(device => device.IsPresent = device.ForceConnection());
+            repository = Boards.PlugIn();
             service = new CommunicationServiceClass(repository);
         }
 
@@ -48,40 +40,9 @@ namespace GarriVel.Tests.GalraLix
         {
             Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", null);
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", null);
-            // Every board plugged in again, as the other tests of these boards expect.
-            repository.AllDevices.ForEach(device => device.IsPresent = device.ForceConnection());
-            Registry.CurrentUser.DeleteSubKeyTree(ApplicationSettings.ProductKey, false);
-        }
-
-        /// <summary>
-        /// The plug-ins' boards without following their watchers (another repository of the test
-        /// run does, and a second one would take its plug events).
-        /// </summary>
-        private class Boards : GalraLixDeviceRepository
-        {
-            public List<GalraLixCapableDevice> AllDevices { get; } = new List<GalraLixCapableDevice>
-            {
-                PID0x511.GalraLixCapableDeviceRepository.Instance,
-                PID0x514.GalraLixCapableDeviceRepository.Instance,
-                GarriVel.GalraLix.Communication.PID0x516.Classes.GalraLixCapableDeviceRepository.Instance
-            };
-
-            public GalraLixCapableDevice ChassisDevice
-            {
-                get { return AllDevices.Find(device => device.IsPresent && device.DeviceType == DeviceType.BusGift); }
-            }
-
-            public GalraLixCapableDevice MainDevice
-            {
-                get { return AllDevices.Where(device => device.IsPresent).OrderBy(device => device.DeviceType).FirstOrDefault(); }
-            }
-
-            public event DeviceChangedEventHandle DevicesChanged;
-            public event DeviceChangedEventHandle DevicesAddedRemoved;
-
-            public void Dispose()
-            {
-            }
+            Boards.PlugIn();
+            using (var key = Registry.CurrentUser.CreateSubKey(ThemeManager.ActiveThemeKey))
+                key.DeleteValue("Theme", false);
         }
 
         private string record(string name)
