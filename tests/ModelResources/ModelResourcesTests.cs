@@ -51,6 +51,7 @@ namespace GarriVel.Tests.ModelResources
 
         [Theory]
         [InlineData("M11x")]
+        [InlineData("M17x")]
         [InlineData("Tanaris")]
         public void EveryLayoutNameIsAShapeOfTheKindTheEditorTakesAndEveryThemeGroupHasOne(string model)
         {
