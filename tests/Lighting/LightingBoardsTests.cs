@@ -30,8 +30,10 @@ namespace GarriVel.Tests.Lighting
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", "M17x");
             if (repository == null)
             {
-                PID0x511.ObjectFactory.Watcher = new UsbBoardWatcher(0x511);
-                PID0x514.ObjectFactory.Watcher = new UsbBoardWatcher(0x514);
+                // The boards' devices are shared: another test may have made them already, with
+                // its watchers, and those are the ones the devices follow.
+                PID0x511.ObjectFactory.Watcher = PID0x511.ObjectFactory.Watcher ?? new UsbBoardWatcher(0x511);
+                PID0x514.ObjectFactory.Watcher = PID0x514.ObjectFactory.Watcher ?? new UsbBoardWatcher(0x514);
                 repository = new GalraLixDeviceRepositoryClass();
                 // The chassis board's model is the computer's, read from WMI.
                 var chassis = (PID0x511.GalraLixCapableDeviceClass)device("0511");
