@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,7 +16,10 @@ namespace GarriVel.GalraLix.Tools
     public class ThemeManager
     {
         public const string ThemeVersion = "2.5";
-        public const string ActiveThemeKey = ApplicationSettings.ProductKey + @"\ActiveTheme";
+        /// <summary>
+        /// Spelt as the editor writes it (Mono keeps "ActiveTheme\" and "ActiveTheme" apart).
+        /// </summary>
+        public const string ActiveThemeKey = ApplicationSettings.ProductKey + @"\ActiveTheme\";
 
         protected ThemeDataset themeDS;
         protected string theme = "";
@@ -103,7 +107,7 @@ namespace GarriVel.GalraLix.Tools
             try
             {
                 var dataset = new ThemeDataset();
-                dataset.ReadXml(themeFileName);
+                dataset.ReadXml(themeFileName, XmlReadMode.IgnoreSchema);
                 return checkTheme(dataset);
             }
             catch (Exception ex)
@@ -131,7 +135,8 @@ namespace GarriVel.GalraLix.Tools
         protected virtual void ReadXML()
         {
             themeDS.Clear();
-            themeDS.ReadXml(theme);
+            // The dataset is typed: the schema written into the file is not read again.
+            themeDS.ReadXml(theme, XmlReadMode.IgnoreSchema);
         }
 
         /// <summary>
@@ -172,7 +177,7 @@ namespace GarriVel.GalraLix.Tools
                 if (stream == null)
                     throw new ArgumentException("No device data for model " + model, "model");
                 var deviceData = new ThemeDataset();
-                deviceData.ReadXml(stream);
+                deviceData.ReadXml(stream, XmlReadMode.IgnoreSchema);
                 var themeId = dataset.Theme.Count > 0 ? dataset.Theme[0].ThemeID : 1;
                 foreach (ThemeDataset.DevicesRow row in deviceData.Devices.Rows)
                     row.ThemeID = themeId;
