@@ -43,7 +43,7 @@ namespace GarriVel.Tests.GalraLixController
             var chassis = (PID0x511.GalraLixCapableDeviceClass)PID0x511.GalraLixCapableDeviceRepository.Instance;
             ((ModelProviderClass)chassis.ModelProvider).WMIModelReader = new GarriVel.Stubs.Wmi.ModelReader();
             OpenBoards();
-            Registry.CurrentUser.DeleteSubKeyTree(ApplicationSettings.ProductKey, false);
+            ClearSettings();
             using (var key = Registry.CurrentUser.CreateSubKey(ThemeManager.ActiveThemeKey))
                 key.SetValue("Theme", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../GalraLixController/Theme.ath")));
             if (start) Start();
@@ -159,7 +159,17 @@ namespace GarriVel.Tests.GalraLixController
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", null);
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_PCSystemType", null);
             GarriVel.Tools.Classes.ObjectFactory.PCSystemTypeReader = null;
-            Registry.CurrentUser.DeleteSubKeyTree(ApplicationSettings.ProductKey, false);
+            ClearSettings();
+            using (var key = Registry.CurrentUser.CreateSubKey(ThemeManager.ActiveThemeKey))
+                key.DeleteValue("Theme", false);
+        }
+
+        /// <summary>Settings back to their defaults (values removed; Mono rewrites removed keys).</summary>
+        private static void ClearSettings()
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(ApplicationSettings.ProductKey))
+                foreach (var name in key.GetValueNames())
+                    key.DeleteValue(name);
         }
     }
 }
