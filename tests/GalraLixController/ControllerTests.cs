@@ -196,7 +196,10 @@ namespace GarriVel.Tests.GalraLixController
             using (var c = new Controller())
             using (var shutdown = new EventWaitHandle(false, EventResetMode.AutoReset, HookNamedEvents.ShutdownHook))
             {
+                var form = c.Form;
                 c.Close();
+                Assert.Null(typeof(ControllerMainForm).GetField("watchDogEnableControllerThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                Assert.Null(typeof(GarriVel.CommandCenter.Tools.Classes.TrayIcon).GetField("icon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GalraLixTrayIcon.Icon));
                 Assert.True(shutdown.WaitOne(0));
                 Assert.Empty(c.Record("user32-hotkeys"));
                 Assert.Null(Controller.Setting("Disabled"));
