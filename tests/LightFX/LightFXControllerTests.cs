@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using GarriVel.CommandCenter.Tools.Classes;
 using GarriVel.GalraLix.Tools;
-using GarriVel.Stubs.UsbWatcher;
 using LightFX;
 using Xunit;
 using PID0x511 = GarriVel.GalraLix.Communication.PID0x511.Classes;
@@ -24,9 +23,7 @@ namespace GarriVel.Tests.LightFX
             // 0x516, the board left unplugged, has no watcher, so the watched boards see no change.
             Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "511,514");
             Environment.SetEnvironmentVariable("WMI_Win32_ComputerSystem_Model", "M17x");
-            // The boards' shared devices take the watcher set before the first one is made.
-            PID0x511.ObjectFactory.Watcher = PID0x511.ObjectFactory.Watcher ?? new UsbBoardWatcher(0x511);
-            PID0x514.ObjectFactory.Watcher = PID0x514.ObjectFactory.Watcher ?? new UsbBoardWatcher(0x514);
+            GarriVel.Tests.Lighting.LightingWatchers.HandIn();
             // The chassis board's model is the computer's, read from WMI.
             var chassis = (PID0x511.GalraLixCapableDeviceClass)PID0x511.GalraLixCapableDeviceRepository.Instance;
             ((ModelProviderClass)chassis.ModelProvider).WMIModelReader = new GarriVel.Stubs.Wmi.ModelReader();
