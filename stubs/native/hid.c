@@ -102,6 +102,86 @@ static void board_reenumerate(board *b, int bootloader)
     b->generation++;
 }
 
+/* The boot loader boards 0x513 and 0x514 share (61-byte reports through
+ * WriteFile/ReadFile: ID 2, length, command, parameters; reply ID 0x82, command
+ * - 0x80, status, CRC) over a flash with 512-byte pages, the application from
+ * 0x1200: 0xF7 flash keys (A5 F1 unlock, anything else locks), 0xF1 erase page,
+ * 0xF2 write bytes (reply carries the CRC-16/0x8408 of what the flash now
+ * holds), 0xF4 write the validation mark (C2 3D), 0xF5 exit to the application
+ * when marked (no reply). Statuses: 0 success, 1 fail, 0x81 flash protected. */
+typedef struct {
+    unsigned char *flash;
+    unsigned size, mark;            /* flash size; address of the validation mark */
+    int *unlocked;
+    const char *fault_setting;      /* set to 1, it flips a bit of every flash write */
+    unsigned char *reply;           /* the board's 64-byte reply */
+} bootloader;
+
+#define BOOT_APP_START 0x1200
+#define BOOT_PAGE 512
+
+static int bootloader_marked(const bootloader *l)
+{
+    return l->flash[l->mark] == 0xC2 && l->flash[l->mark + 1] == 0x3D;
+}
+
+static unsigned short crc16_8408(const unsigned char *p, int n)
+{
+    unsigned short crc = 0;
+    while (n-- > 0) {
+        crc ^= *p++;
+        for (int i = 0; i < 8; i++) crc = (crc & 1) ? (crc >> 1) ^ 0x8408 : crc >> 1;
+    }
+    return crc;
+}
+
+/* Returns 0 for a report it does not take, else its command: the board saves its
+ * flash after 0xF4 and starts its application when 0xF5 finds the mark. */
+static unsigned bootloader_output(const bootloader *l, const unsigned char *r, unsigned len)
+{
+    if (len < 61 || r[0] != 0x02) return 0;
+    unsigned cmd = r[2], addr = r[3] | r[4] << 8;
+    unsigned char status = 0;
+    unsigned short crc = 0;
+    memset(l->reply, 0, 64);
+    switch (cmd) {
+    case 0xF7: *l->unlocked = r[3] == 0xA5 && r[4] == 0xF1; break;
+    case 0xF1:
+        if (!*l->unlocked) { status = 0x81; break; }
+        if (addr < BOOT_APP_START || addr >= l->size) { status = 1; break; }
+        memset(l->flash + addr / BOOT_PAGE * BOOT_PAGE, 0xFF, BOOT_PAGE);
+        break;
+    case 0xF2: {
+        int n = r[1] - 3;
+        if (!*l->unlocked) { status = 0x81; break; }
+        if (n < 0 || n > 56 || addr < BOOT_APP_START || addr + n > l->size) { status = 1; break; }
+        for (int i = 0; i < n; i++) {
+            unsigned char v = r[5 + i];
+            if (env_int(l->fault_setting, 0) == 1) v ^= 0x01;
+            l->flash[addr + i] &= v;    /* flash bits only clear; erase sets them */
+        }
+        crc = crc16_8408(l->flash + addr, n);
+        break;
+    }
+    case 0xF4:
+        if (!*l->unlocked) { status = 0x81; break; }
+        l->flash[l->mark] &= r[3];
+        l->flash[l->mark + 1] &= r[4];
+        break;
+    case 0xF5:
+        return cmd;
+    default:
+        status = 1;
+    }
+    l->reply[0] = 0x82;
+    l->reply[1] = 4;
+    l->reply[2] = (unsigned char)(cmd - 0x80);
+    l->reply[3] = status;
+    l->reply[4] = (unsigned char)crc;
+    l->reply[5] = (unsigned char)(crc >> 8);
+    return cmd;
+}
+
 /* ---- the boards ---- */
 
 #include "hid_board_0513.h"

@@ -19,12 +19,8 @@
  * temperature in auto mode; the rpm is 50 per percent, and each temperature
  * moves towards what load and fan allow.
  *
- * Boot loader (61-byte reports through WriteFile/ReadFile: ID 2, length,
- * command, parameters; reply ID 0x82, command - 0x80, status, CRC): 0xF7 flash
- * keys (A5 F1 unlock, anything else locks), 0xF1 erase page, 0xF2 write bytes
- * (reply carries the CRC-16/0x8408 of what the flash now holds), 0xF4 write the
- * validation mark (C2 3D at 0xF9FC), 0xF5 exit to the application when marked.
- * Statuses: 0 success, 1 fail, 0x81 flash protected.
+ * Boot loader: the one in hid.c, over a 64 KiB flash with the validation mark
+ * at 0xF9FC.
  *
  * Kept across runs (file hid-0513): the 64 KiB flash and the bulk data blocks.
  * Settings: HID0513_CHASSIS (default 2, the chassis with a door),
@@ -32,8 +28,6 @@
  * (0..100, default 30), HID0513_FLASH_FAULT=1 flips a bit of every flash write. */
 
 #define B513_FLASH_SIZE 0x10000
-#define B513_PAGE 512
-#define B513_APP_START 0x1200
 #define B513_VALIDATION 0xF9FC
 #define B513_BLOCKS 8
 
@@ -58,7 +52,7 @@ static void b513_factory(b513_state *s)
 {
     memset(&s->keep, 0, sizeof s->keep);
     memset(s->keep.flash, 0xFF, B513_FLASH_SIZE);
-    memcpy(s->keep.flash + B513_APP_START, "00010000", 8);
+    memcpy(s->keep.flash + BOOT_APP_START, "00010000", 8);
     s->keep.flash[B513_VALIDATION] = 0xC2;
     s->keep.flash[B513_VALIDATION + 1] = 0x3D;
 }
@@ -166,7 +160,7 @@ static int b513_app_output(board *b, const unsigned char *r, unsigned len)
     case 0x09: b513_bulk_end(s); break;
     case 0x0B:
         s->reply[0] = 0x01;
-        memcpy(s->reply + 1, s->keep.flash + B513_APP_START, 8);
+        memcpy(s->reply + 1, s->keep.flash + BOOT_APP_START, 8);
         break;
     case 0x0C: board_reenumerate(b, 0); break;
     case 0x14:
@@ -205,66 +199,18 @@ static int b513_app_output(board *b, const unsigned char *r, unsigned len)
     return 1;
 }
 
-static unsigned short b513_crc(const unsigned char *p, int n)
-{
-    unsigned short crc = 0;
-    while (n-- > 0) {
-        crc ^= *p++;
-        for (int i = 0; i < 8; i++) crc = (crc & 1) ? (crc >> 1) ^ 0x8408 : crc >> 1;
-    }
-    return crc;
-}
-
 static int b513_bootloader_output(board *b, const unsigned char *r, unsigned len)
 {
     b513_state *s = b->state;
-    if (len < 61 || r[0] != 0x02) return 0;
-    unsigned cmd = r[2], addr = r[3] | r[4] << 8;
-    unsigned char status = 0;
-    unsigned short crc = 0;
-    memset(s->reply, 0, sizeof s->reply);
-    switch (cmd) {
-    case 0xF7: s->flash_unlocked = r[3] == 0xA5 && r[4] == 0xF1; break;
-    case 0xF1:
-        if (!s->flash_unlocked) { status = 0x81; break; }
-        if (addr < B513_APP_START) { status = 1; break; }
-        memset(s->keep.flash + addr / B513_PAGE * B513_PAGE, 0xFF, B513_PAGE);
-        break;
-    case 0xF2: {
-        int n = r[1] - 3;
-        if (!s->flash_unlocked) { status = 0x81; break; }
-        if (n < 0 || n > 56 || addr < B513_APP_START || addr + n > B513_FLASH_SIZE) { status = 1; break; }
-        for (int i = 0; i < n; i++) {
-            unsigned char v = r[5 + i];
-            if (env_int("HID0513_FLASH_FAULT", 0) == 1) v ^= 0x01;
-            s->keep.flash[addr + i] &= v;  /* flash bits only clear; erase sets them */
-        }
-        crc = b513_crc(s->keep.flash + addr, n);
-        break;
+    bootloader l = { s->keep.flash, B513_FLASH_SIZE, B513_VALIDATION, &s->flash_unlocked, "HID0513_FLASH_FAULT", s->reply };
+    unsigned cmd = bootloader_output(&l, r, len);
+    int leave = cmd == 0xF5 && bootloader_marked(&l);
+    if (cmd == 0xF4 || leave) b513_save(s);
+    if (leave) {
+        b513_start_app(s);
+        board_reenumerate(b, 0);
     }
-    case 0xF4:
-        if (!s->flash_unlocked) { status = 0x81; break; }
-        s->keep.flash[B513_VALIDATION] &= r[3];
-        s->keep.flash[B513_VALIDATION + 1] &= r[4];
-        b513_save(s);
-        break;
-    case 0xF5:
-        if (s->keep.flash[B513_VALIDATION] == 0xC2 && s->keep.flash[B513_VALIDATION + 1] == 0x3D) {
-            b513_save(s);
-            b513_start_app(s);
-            board_reenumerate(b, 0);
-        }
-        return 1;                          /* no reply to exit */
-    default:
-        status = 1;
-    }
-    s->reply[0] = 0x82;
-    s->reply[1] = 4;
-    s->reply[2] = (unsigned char)(cmd - 0x80);
-    s->reply[3] = status;
-    s->reply[4] = (unsigned char)crc;
-    s->reply[5] = (unsigned char)(crc >> 8);
-    return 1;
+    return cmd != 0;
 }
 
 static int b513_output(board *b, int iface, const unsigned char *buf, unsigned len)
