@@ -378,7 +378,9 @@ namespace GarriVel.GalraLix.Controller {
                 goDark();
             else
                 enableGalraLix();
-            // Started last, after the initial state is applied.
+            // Started last, after the initial state is applied. The flag is set before the thread
+            // starts, so an exit that comes first cannot have its stop undone.
+            continueWatching = true;
             watchDogEnableControllerThread = new Thread(watchDogEnableController);
             watchDogEnableControllerThread.Start();
         }
@@ -492,7 +494,6 @@ namespace GarriVel.GalraLix.Controller {
         {
             LogManager.Log(LogLevel.Info, "WatchDogEnableControllerThread", $"Entering to the thread. {DateTime.Now}");
             var autoResetEvent = new AutoResetEvent(false);
-            continueWatching = true;
             while (continueWatching)
             {
                 // Retries only while nothing has deliberately turned the lights off and no sleep
