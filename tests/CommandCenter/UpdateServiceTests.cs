@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
@@ -5,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using GarriVel.CommandCenter;
 using GarriVel.CommandCenter.helpers;
+using GarriVel.CommandCenter.Tools;
 using GarriVel.Stubs.UpdateService;
 using Xunit;
 
@@ -13,7 +15,7 @@ namespace GarriVel.Tests.CommandCenter
     public class UpdateServiceTests
     {
         [Fact]
-        public void UpdateCheckOffersTheNewerVersionWhoseInstallerDownloads()
+        public void UpdateCheckWhenDueOffersTheNewerVersionWhoseInstallerDownloads()
         {
             string dir = TestPaths.NewStubDir();
             string data = Path.Combine(dir, "updates.xml");
@@ -28,10 +30,18 @@ namespace GarriVel.Tests.CommandCenter
             {
                 PointSettingAt("CommandCenterService", prefix + "CommandCenterSrvc.asmx");
                 GarriVel.CommandCenter.Properties.Resources.Culture = CultureInfo.GetCultureInfo("en-US");
+                var timeFrame = new CommandCenterUpdateTimeFrame();
+                timeFrame.SetNotificationDays(7);
+                timeFrame.SetLastCheckDate(DateTime.Now.AddDays(-6));
                 var service = new UpdateVersionService();
+                service.CheckForNewVersion("CommandCenter", "1.0.0.0", "M17x");
+                Assert.False(service.UpdateAvailable);   // checked less than the chosen 7 days ago
 
+                timeFrame.SetLastCheckDate(DateTime.Now.AddDays(-8));
+                service = new UpdateVersionService();
                 service.CheckForNewVersion("CommandCenter", "1.0.0.0", "M17x");
                 Assert.True(service.UpdateAvailable);
+                Assert.True((DateTime.Now - timeFrame.GetLastCheckDate()).TotalMinutes < 1);
                 Assert.Equal("2.1.0.0", service.LatestVersionInfo.VersionNumber);
                 Assert.Equal(new object[] { "Faster" }, service.LatestVersionInfo.ReleaseNotes);
                 string installer = Path.Combine(dir, "downloaded.exe");
@@ -39,6 +49,12 @@ namespace GarriVel.Tests.CommandCenter
                 Assert.Equal("installer", File.ReadAllText(installer));
 
                 service.CheckForNewVersion("CommandCenter", "2.1.0.0", "M17x");
+                Assert.False(service.UpdateAvailable);
+
+                timeFrame.SetNotificationDays(-1);   // automatic upgrade turned off
+                timeFrame.SetLastCheckDate(DateTime.MinValue);
+                service = new UpdateVersionService();
+                service.CheckForNewVersion("CommandCenter", "1.0.0.0", "M17x");
                 Assert.False(service.UpdateAvailable);
             }
         }

@@ -37,12 +37,19 @@ namespace GarriVel.CommandCenter.helpers
         }
 
     
+        /// <summary>
+        /// The automatic check is due once the days chosen in the upgrade options have passed
+        /// since the last one; -1 days turns it off.
+        /// </summary>
         private void UpdateNotificationUpdates()
         {
+            IDaysToNotifyUpdatesReader timeFrame = new CommandCenterUpdateTimeFrame();
+            OnTimeForUpdateChecking = Days >= 0 && (DateTime.Now - timeFrame.GetLastCheckDate()).TotalDays >= Days;
         }
 
         public void CheckForNewVersion( string ApplicationName, string version, string Model)
         {
+            if (!OnTimeForUpdateChecking) return;
             try
             {
                 bool IsInTesting = Properties.Settings.Default.Testing;
@@ -59,6 +66,7 @@ namespace GarriVel.CommandCenter.helpers
                     serviceWeb.Url = Properties.Settings.Default.CommandCenterService;
                 }
                 LatestVersionInfo = serviceWeb.IsThereAnyUpdatebyPlatform(currentVersion);
+                new CommandCenterUpdateTimeFrame().SetLastCheckDate(DateTime.Now);
     
             }
             catch (Exception ex)            
