@@ -7,6 +7,8 @@
 // $GARRIVEL_STUB_DIR (default /tmp/garrivel-stubs), and ends.
 using System;
 using System.IO;
+using System.Text;
+using System.Threading;
 
 namespace GarriVel.Stubs.HelperPrograms
 {
@@ -19,7 +21,31 @@ namespace GarriVel.Stubs.HelperPrograms
                 dir = "/tmp/garrivel-stubs";
             Directory.CreateDirectory(dir);
             string name = Path.GetFileName(Environment.GetCommandLineArgs()[0]);
-            File.AppendAllText(Path.Combine(dir, "helper-programs"), name + " " + string.Join(" ", args) + Environment.NewLine);
+            byte[] line = Encoding.UTF8.GetBytes(name + " " + string.Join(" ", args) + Environment.NewLine);
+            // Helpers started together share the record: each appends under the file's lock, as
+            // Mono's append mode seeks to the end rather than appending atomically.
+            using (var record = new FileStream(Path.Combine(dir, "helper-programs"), FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+            {
+                while (!tryLock(record))
+                    Thread.Sleep(10);
+                record.Seek(0, SeekOrigin.End);
+                record.Write(line, 0, line.Length);
+                record.Flush();
+                record.Unlock(0, 1);
+            }
+        }
+
+        private static bool tryLock(FileStream record)
+        {
+            try
+            {
+                record.Lock(0, 1);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
     }
 }
