@@ -24,6 +24,22 @@ namespace GarriVel.GalraLix.Editor
             catch { }
         }
 
+        /// <summary>
+        /// Made so by Command Center when its command line hands the plug-in a parameter (/O).
+        /// </summary>
+        public PlugIn(IPlugInParameter[] parameters) : this()
+        {
+            SetParameters(parameters);
+        }
+
+        /// <summary>
+        /// The editor has a lite mode of its own (UIModeServiceProvider.IsLiteMode).
+        /// </summary>
+        public override bool SupportsLiteUIMode
+        {
+            get { return true; }
+        }
+
         public override string UpdateLink
         {
             get { return "http:////www.cyberel.com"; }

@@ -31,6 +31,13 @@ namespace GarriVel.ZenroRo.App {
         }
 
         /// <summary>
+        /// Made so by Command Center when its command line hands the plug-in a parameter (/O).
+        /// </summary>
+        public PlugIn(IPlugInParameter[] parameters) : this() {
+            SetParameters(parameters);
+        }
+
+        /// <summary>
         /// Version string presented in CommandCenter menu
         /// </summary>
         public override string Version {

@@ -79,6 +79,23 @@ namespace GarriVel.CommandCenter
             instance = new AutomaticServiceDlg();
 
         }
+        /// <summary>
+        /// Asks as Show does, the dialog showing the version on offer and its release notes from
+        /// the update service's answer.
+        /// </summary>
+        public static GarriVel.Tools.MsgBoxResult Show(GarriVel.CommandCenter.AutomaticUpdateService.LatestVersionData dataversion, string title, string message, GarriVel.Tools.MsgBoxIcon icon, GarriVel.Tools.MsgBoxButtons buttons)
+        {
+            AutomaticServiceDlg dialog = instance as AutomaticServiceDlg;
+            if (dialog != null)
+                dialog.offered = dataversion;
+            return Show(title, message, icon, buttons);
+        }
+
+        /// <summary>
+        /// The update on offer, handed to Init when the dialog is shown.
+        /// </summary>
+        private GarriVel.CommandCenter.AutomaticUpdateService.LatestVersionData offered;
+
         public static GarriVel.Tools.MsgBoxResult Show(string title, string message, GarriVel.Tools.MsgBoxIcon icon, GarriVel.Tools.MsgBoxButtons buttons)
         {
             // The call goes through IMsgBox so that whichever view is plugged handles it.
@@ -102,6 +119,8 @@ namespace GarriVel.CommandCenter
         {
             labelTitle.Content = title;
             UpdateServicetext.Text = message;
+            if (offered != null)
+                Init(offered);
             ShowDialog();
             // Only Upgrade Now answers Yes; closing the dialog declines.
             return Result == System.Windows.Forms.DialogResult.Yes ? GarriVel.Tools.MsgBoxResult.Yes : GarriVel.Tools.MsgBoxResult.No;
@@ -142,17 +161,17 @@ namespace GarriVel.CommandCenter
         /// <param name="dataversion"></param>
           internal void Init(GarriVel.CommandCenter.AutomaticUpdateService.LatestVersionData dataversion)
         {
-            if (dataversion == null)
+            if (dataversion != null)
             {
                 UpdateServicetext.Text = string.Format(GarriVel.CommandCenter.Properties.Resources.UpdateAvailableAndReleaseNotes, dataversion.VersionNumber);
-            }
-            else
-            {
-                this.Close();
                 foreach (string t in dataversion.ReleaseNotes)
                 {
                     textboxReleaseNotes.Text += t + Environment.NewLine;
                 }
+            }
+            else
+            {
+                this.Close();
             }
         }
 

@@ -133,7 +133,7 @@ namespace GarriVel.CommandCenter
                 
                     svc.CheckForNewVersion(elements[0], elements[1].Split('=')[1], model);
                     
-                    if (svc.UpdateAvailable && AutomaticServiceDlg.Show(GarriVel.CommandCenter.Properties.Resources.AutomaticUpdateTitle, GarriVel.CommandCenter.Properties.Resources.UpdateAvailable,
+                    if (svc.UpdateAvailable && AutomaticServiceDlg.Show(svc.LatestVersionInfo, GarriVel.CommandCenter.Properties.Resources.AutomaticUpdateTitle, GarriVel.CommandCenter.Properties.Resources.UpdateAvailable,
                                                     MsgBoxIcon.Question, MsgBoxButtons.YesNo) == MsgBoxResult.Yes)
                     {                                           
                         hasnewversion = true;

@@ -40,8 +40,10 @@ namespace GarriVel.Stubs.UpdateService
         {
             using (new UpdateServiceServer(args[0], args[1]))
             {
-                Console.WriteLine("Update service on " + args[0] + " from " + args[1] + "; Enter stops it.");
-                Console.ReadLine();
+                Console.WriteLine("Update service on " + args[0] + " from " + args[1] + "; Enter (or a signal) stops it.");
+                // Without an input to read (closed, as for a run in the background) it serves until killed.
+                if (Console.ReadLine() == null)
+                    System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
 

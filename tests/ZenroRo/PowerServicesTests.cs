@@ -44,6 +44,23 @@ namespace GarriVel.Tests.ZenroRo
             Assert.Equal(0, setting(ClassFactory.newPowerPlanManager(), PasswordOnWake).CurrentDCIndex);
         }
 
+        [Fact]
+        public void APlanCreatedAfterElevationWritesThePasswordOnWakeThroughTheElevatedComWriter()
+        {
+            Environment.SetEnvironmentVariable("POWRPROF_UAC", "1");
+            var manager = ClassFactory.newPowerPlanManager();
+            ((IUacAware)manager).elevateUAC();
+            manager.SelectedPlan = manager.create(Personality.PowerSaver, "Travel");
+            var password = setting(manager, PasswordOnWake);
+            password.CurrentDCIndex = 0;
+            manager.updateSetting(password);
+            manager.update();
+
+            var again = ClassFactory.newPowerPlanManager();
+            again.SelectedPlan = plan(again, manager.SelectedPlan.Id);
+            Assert.Equal(0, setting(again, PasswordOnWake).CurrentDCIndex);
+        }
+
         class HostWindow : IWindow
         {
             public WindowEventHandler Hook;

@@ -20,6 +20,9 @@ namespace GarriVel.ZenroRo.Domain.impl
         IUacAPI uac;
         public IUacAPI Uac { set { uac = value; } }
 
+        /// <summary>The elevated COM writer, once elevated.</summary>
+        GarriVel.ZenroRo.COM.IPowerProf com;
+
         GarriVel.CommandCenter.Tools.BatteryChargingDisableService batteryChargingDisable;
         public GarriVel.CommandCenter.Tools.BatteryChargingDisableService BatteryChargingDisable { set { batteryChargingDisable = value; } }
 
@@ -87,6 +90,8 @@ namespace GarriVel.ZenroRo.Domain.impl
         void loadPlans()
         {
             repository.allPlans();
+            foreach (IPowerPlan plan in Plans)
+                plan.Com = com;
             activator.selectActiveFrom(Plans);
             preferred.addAll(Plans);
             // "All plans" reads its values from the active plan; it holds the repository's list,
@@ -160,6 +165,7 @@ namespace GarriVel.ZenroRo.Domain.impl
         public IPowerPlan create(Personality personality, string name)
         {
             var plan = repository.create(personality.Id, name);
+            plan.Com = com;
             preferred.addAll(Plans);
             plansChanged();
             return plan;
@@ -207,11 +213,12 @@ namespace GarriVel.ZenroRo.Domain.impl
         public bool IsUACEnabled { get { return uac.IsUACEnabled; } }
 
         /// <summary>
-        /// Hands every plan the elevated COM writer and unlocks the admin-only settings.
+        /// Hands every plan, and the plans made or read later, the elevated COM writer and
+        /// unlocks the admin-only settings.
         /// </summary>
         public void elevateUAC()
         {
-            var com = uac.getCom<GarriVel.ZenroRo.COM.IPowerProf>(new Guid(GarriVel.ZenroRo.COM.Settings.CLASSIDPowerProf), new Guid(GarriVel.ZenroRo.COM.Settings.IIDPowerProf));
+            com = uac.getCom<GarriVel.ZenroRo.COM.IPowerProf>(new Guid(GarriVel.ZenroRo.COM.Settings.CLASSIDPowerProf), new Guid(GarriVel.ZenroRo.COM.Settings.IIDPowerProf));
             foreach (IPowerPlan plan in Plans)
                 plan.Com = com;
             enableUacControlled();

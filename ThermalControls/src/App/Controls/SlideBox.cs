@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace GarriVel.ThermalControls.App.Controls
 {
@@ -8,7 +9,7 @@ namespace GarriVel.ThermalControls.App.Controls
     /// </summary>
     public class SlideBox : UserControl
     {
-        private readonly Slider slider = new Slider { Minimum = 1, Maximum = 10 };
+        private readonly Slider slider = new Slider { Minimum = 1, Maximum = 10, TickFrequency = 1, IsSnapToTickEnabled = true };
         private readonly TextBlock lowText = new TextBlock { HorizontalAlignment = HorizontalAlignment.Left };
         private readonly TextBlock highText = new TextBlock { HorizontalAlignment = HorizontalAlignment.Right };
 
@@ -23,6 +24,19 @@ namespace GarriVel.ThermalControls.App.Controls
             grid.Children.Add(lowText);
             grid.Children.Add(highText);
             Content = grid;
+            slider.SetBinding(Slider.ValueProperty, new Binding("Value") { Source = this, Mode = BindingMode.TwoWay });
+        }
+
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(int), typeof(SlideBox),
+            new FrameworkPropertyMetadata(1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        /// <summary>
+        /// The slider's position, a whole number from 1 to 10.
+        /// </summary>
+        public int Value
+        {
+            get { return (int)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
         }
 
         public string LowValueDescription
