@@ -8,7 +8,7 @@ namespace GarriVel.MasterIOBoard.Communication.Core
     public enum DataID
     {
         Firmware = 0x01,
-        Model = 0x02,
+        Model = 0x03,
         PLATFORM_NAME = Model,
         MICROCONTROLLERINFO = Model,
         VENTS_ACTIVE_POSITION_DEFAULT = 0x20,

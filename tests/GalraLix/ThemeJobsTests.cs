@@ -145,6 +145,22 @@ namespace GarriVel.Tests.GalraLix
         }
 
         [Fact]
+        public void ModelOutlivesThePowerStatusSlotOfATheme()
+        {
+            var commands = new PacketConverter().ConvertToByteArray(ActionEnum.Color, 1, 1, 0x20, "FF00FF00", "FF00FF00", true);
+            var data = service.NewVisualizationData(ResetModifiers.DefaultLightsState, 200, false, commands);
+            foreach (var board in repository.AllDevices.Where(device => device.ProductId != "0516"))
+            {
+                string model;
+                Assert.True(board.WriteModel("M11xR3"));
+                // The power-status visualization's token in every model's default theme.
+                Assert.True(service.WriteVisualizationToEEPROM(board.ProductId, 2, data));
+                Assert.True(board.ReadModelFromBoard(out model));
+                Assert.Equal("M11xR3", model);
+            }
+        }
+
+        [Fact]
         public void DimLightsGoToTheChassisBoard()
         {
             // Without the 0x511 board the 0x514 is the chassis board.
