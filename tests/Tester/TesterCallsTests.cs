@@ -59,6 +59,41 @@ namespace GarriVel.Tests.Tester
         }
 
         [Fact]
+        public void BoardFoundInItsBootloaderAtStartIsReportedSoAndFlashed()
+        {
+            communicationService.Reset(ResetModifiers.RESET_TO_BOOTLOADER);
+            string folder = TestPaths.NewStubDir();
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_10001.HEX"), LightingBoardsTests.IntelHex(0x1200, LightingBoardsTests.Rom("00010001", 100)));
+
+            // The tester starts anew: its calls run in a domain of their own, where nothing was
+            // opened yet.
+            AppDomain start = AppDomain.CreateDomain("tester", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                start.SetData("folder", folder);
+                start.DoCallBack(testerStarts);
+                Assert.Equal("BootloaderMode True 100.01", start.GetData("result"));
+            }
+            finally
+            {
+                AppDomain.Unload(start);
+            }
+        }
+
+        private static void testerStarts()
+        {
+            LightingWatchers.HandIn();
+            CommunicationServiceFirmwareExtended service = ObjectFactory.NewCommunicationServiceFirmwareExtended();
+            ChassisStatus status = service.ChassisStatus;
+            service.ChassisDevice.FirmwareFilesPath = (string)AppDomain.CurrentDomain.GetData("folder");
+            bool written = service.WriteFirmware(true);
+            string version;
+            service.ReadFirmwareVersion(out version);
+            service.Dispose();
+            AppDomain.CurrentDomain.SetData("result", status + " " + written + " " + version);
+        }
+
+        [Fact]
         public void ModelIsWrittenToTheChassisBoard()
         {
             string model;
