@@ -119,10 +119,19 @@ namespace GarriVel.GalraLix.Tools.Classes
             return chassis == null ? "" : chassis.LatestFirmwareFile() ?? "";
         }
 
+        /// <summary>
+        /// The board is searched again after the write: it left for its boot loader meanwhile,
+        /// when the search that its watcher's removal asked for was refused, and it stays there
+        /// after a failed write.
+        /// </summary>
         public bool WriteFirmware(bool verify)
         {
             var chassis = firmwareChassis();
-            return chassis != null && chassis.WriteFirmware(verify);
+            if (chassis == null)
+                return false;
+            bool written = chassis.WriteFirmware(verify);
+            chassis.IsPresent = chassis.ForceConnection();
+            return written;
         }
 
         public bool WriteModel(string model)
