@@ -136,7 +136,8 @@ static unsigned short crc16_8408(const unsigned char *p, int n)
 }
 
 /* Returns 0 for a report it does not take, else its command: the board saves its
- * flash after 0xF4 and starts its application when 0xF5 finds the mark. */
+ * flash after writing it (0x514 after 0xF1, 0xF2 and 0xF4, 0x513 after 0xF4) and
+ * starts its application when 0xF5 finds the mark. */
 static unsigned bootloader_output(const bootloader *l, const unsigned char *r, unsigned len)
 {
     if (len < 61 || r[0] != 0x02) return 0;

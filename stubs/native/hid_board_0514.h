@@ -5,8 +5,8 @@
  * with modifier 6) enters the boot loader.
  *
  * Boot loader: the one in hid.c (unlocked on entry), over a 32 KiB flash with
- * the validation mark at 0x7DFC. HID0514_FLASH_FAULT=1 flips a bit of every
- * flash write. */
+ * the validation mark at 0x7DFC, kept after every erase and write.
+ * HID0514_FLASH_FAULT=1 flips a bit of every flash write. */
 
 static int b514_bootloader_output(board *b, const unsigned char *r, unsigned len)
 {
@@ -14,7 +14,7 @@ static int b514_bootloader_output(board *b, const unsigned char *r, unsigned len
     bootloader l = { s->keep.image, ELC_IMAGE, 0x7DFC, &s->flash_unlocked, "HID0514_FLASH_FAULT", s->reply };
     unsigned cmd = bootloader_output(&l, r, len);
     int leave = cmd == 0xF5 && bootloader_marked(&l);
-    if (cmd == 0xF4 || leave) elc_save(b);
+    if (cmd == 0xF1 || cmd == 0xF2 || cmd == 0xF4 || leave) elc_save(b);
     if (leave) {
         s->busy_reads = 0; s->expect_data = 0;
         board_reenumerate(b, 0);
