@@ -359,10 +359,12 @@ namespace GarriVel.GalraLix.Editor
 
 				int newVisualizationID = themeManager.GetNextVisualizationID();
 
-				// The new visualization gets a fresh ID from the manager and is bound to the
-				// current device ID.
+				// The new visualization gets a fresh ID from the manager, is bound to the device ID
+				// of its model and starts with a copy of that model's default zones.
 				Visualization visualization = new Visualization(newVisualizationID, name,
-					VisualizationType.Product, applicationName, CurrentDeviceID, model);
+					VisualizationType.Product, applicationName, GetDevices()[model].DeviceID, model);
+				foreach (Zone zone in GetDefaultZones(model))
+					visualization.Zones.Add(zone);
 
 				themeManager.AddVisualization(visualization);
 				themeManager.IsModified = true; // force this to detect theme changes without going to color edition and back

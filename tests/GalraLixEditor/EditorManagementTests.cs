@@ -5,6 +5,7 @@ using System.Threading;
 using GarriVel.GalraLix.Editor;
 using GarriVel.GalraLix.Tools;
 using GarriVel.Tests.GalraLix;
+using GarriVel.Tests.GalraLixController;
 using Microsoft.Win32;
 using Xunit;
 
@@ -67,6 +68,41 @@ namespace GarriVel.Tests.GalraLixEditor
             Assert.Equal("#FF0000FF", editor.CurrentVisualization.Zones["Keyboard"].FirstAction.Color1Text);
             Assert.True(editor.SetCurrentVisualization("M11x", "game"));
             Assert.Equal(VisualizationType.Application, editor.CurrentVisualization.Type);
+        }
+
+        [Fact]
+        public void AnApplicationAddedOnEveryBoardHasItsZonesAndLightsEachBoardOnFocus()
+        {
+            using (var c = new Controller(start: false))
+            {
+                // The controller's theme: M17x (device 1, current) idles green, M11x (device 2) blue.
+                var synced = new EditorManagement(Boards.PlugIn());
+                Assert.Equal(LoadingThemeResult.Ok, synced.OpenActiveTheme(false));
+                // With sync on, VisualizationsController adds the application on every board.
+                foreach (var device in synced.GetDevices())
+                {
+                    Assert.True(synced.AddVisualization(device.Model, "race", "race.exe"));
+                    synced.SetCurrentVisualization(device.Model, "race");
+                    foreach (var zone in synced.CurrentVisualization.Zones)
+                        zone.FirstAction.Type = ActionEnum.Pulse;
+                }
+                var file = Path.Combine(stubDir, "Synced.ath");
+                Assert.True(synced.SaveTheme(file, "Synced", false));
+                synced.CloseTheme();
+                Assert.Equal(LoadingThemeResult.Ok, synced.OpenTheme(file, false));
+                foreach (var device in synced.GetDevices())
+                {
+                    Assert.True(synced.SetCurrentVisualization(device.Model, "race"));
+                    Assert.Equal(device.DeviceID, synced.CurrentVisualization.DeviceID);
+                    Assert.Equal(synced.GetDefaultZones(device.Model).Select(zone => zone.Name), synced.CurrentVisualization.Zones.Select(zone => zone.Name));
+                    Assert.All(synced.CurrentVisualization.Zones, zone => Assert.Equal(ActionEnum.Pulse, zone.FirstAction.Type));
+                }
+
+                Assert.True(synced.SetThemeAsActive(file, false));
+                c.Start();
+                c.SendFocus(6268, "C:\\Games\\race.exe");
+                Assert.True(Controller.Eventually(() => c.Lights("511").Contains("02010000070F00F0") && c.Lights("514").Contains("020100000700F00F")));
+            }
         }
 
         [Fact]
