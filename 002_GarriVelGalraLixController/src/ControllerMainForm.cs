@@ -72,7 +72,9 @@ namespace GarriVel.GalraLix.Controller {
         private void initializeLightController()
         {
             lightZoneController = new LightsZoneController();
-            lightZoneController.RefreshControllerStatus += lightZoneController_RefreshControllerStatus;
+            // Raised on the event manager's thread: handled on the form's thread, which owns the
+            // tray icon and the menu items a status change sets.
+            lightZoneController.RefreshControllerStatus += enabled => BeginInvoke((RefreshControllerStatusHandler)lightZoneController_RefreshControllerStatus, enabled);
             lightZoneController.LightsUpdated += lightZoneController_LightsUpdated;
         }
 
@@ -244,7 +246,7 @@ namespace GarriVel.GalraLix.Controller {
 
         private void enableGalraLix()
         {
-            // Both the UI and the watchdog thread call this, so it does nothing once monitoring is
+            // Both the UI and the watchdog call this, so it does nothing once monitoring is
             // already on.
             if (monitoringEnabled)
                 return;
@@ -496,26 +498,33 @@ namespace GarriVel.GalraLix.Controller {
             var autoResetEvent = new AutoResetEvent(false);
             while (continueWatching)
             {
-                // Retries only while nothing has deliberately turned the lights off and no sleep
-                // or resume is in progress. Setting any of these flags stops the retries.
-                if (!monitoringEnabled && !DisabledByUser && !DisabledByEvent &&  !s3ModeInProgress)
+                // Each pass runs on the form's thread, which owns the tray icon and the menu items
+                // that enabling sets. It is posted, not waited for, so an exit waiting for the
+                // watchdog on the form's thread cannot deadlock with it.
+                BeginInvoke((MethodInvoker)delegate
                 {
-                    LogManager.Log(LogLevel.Debug, "WatchDogEnableControllerThread", $"Trying to enable controller. {DateTime.Now}");
-                    enableGalraLix();
-                    if (!monitoringEnabled)
-                        attemptCount++;
-                    else
-                        attemptCount = 0;
-                    // Tested with == rather than >=, so the error balloon shows once per failing
-                    // streak. With a 5 second wait per pass, 12 failed passes is about 60 seconds
-                    // plus the time spent in enableGalraLix. The count keeps rising past 12, so the
-                    // balloon does not repeat until a success resets it to 0.
-                    if (attemptCount == ATTEMPTS_TO_ENABLE_CONTROLLER && lightZoneController.IsChassisPresent)
+                    // Retries only while the watchdog runs, nothing has deliberately turned the lights
+                    // off and no sleep or resume is in progress. Setting any of these flags stops the
+                    // retries.
+                    if (continueWatching && !monitoringEnabled && !DisabledByUser && !DisabledByEvent &&  !s3ModeInProgress)
                     {
-                        var errorMessege = Resources.ControllerCommunicationError;
-                        trayIconOperations.ShowBalloon(errorMessege, ToolTipIcon.Error);
+                        LogManager.Log(LogLevel.Debug, "WatchDogEnableControllerThread", $"Trying to enable controller. {DateTime.Now}");
+                        enableGalraLix();
+                        if (!monitoringEnabled)
+                            attemptCount++;
+                        else
+                            attemptCount = 0;
+                        // Tested with == rather than >=, so the error balloon shows once per failing
+                        // streak. With a 5 second wait per pass, 12 failed passes is about 60 seconds.
+                        // The count keeps rising past 12, so the balloon does not repeat until a
+                        // success resets it to 0.
+                        if (attemptCount == ATTEMPTS_TO_ENABLE_CONTROLLER && lightZoneController.IsChassisPresent)
+                        {
+                            var errorMessege = Resources.ControllerCommunicationError;
+                            trayIconOperations.ShowBalloon(errorMessege, ToolTipIcon.Error);
+                        }
                     }
-                }
+                });
                 autoResetEvent.Reset();
                 // Nothing signals this event, so each pass waits the full 5 seconds. A stop
                 // request is therefore noticed only at the end of the current wait.

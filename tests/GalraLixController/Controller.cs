@@ -143,11 +143,17 @@ namespace GarriVel.Tests.GalraLixController
                 return key == null ? null : key.GetValue(name);
         }
 
-        /// <summary>Waits up to ten seconds for what the focus thread or the watchdog does.</summary>
+        /// <summary>
+        /// Waits up to ten seconds for what the focus thread or the watchdog does, handling the
+        /// form's messages meanwhile as the program's message loop does.
+        /// </summary>
         public static bool Eventually(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
+            {
+                Application.DoEvents();
                 Thread.Sleep(100);
+            }
             return condition();
         }
 

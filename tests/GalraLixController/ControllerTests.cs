@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using GarriVel.GalraLix.Controller;
 using GarriVel.GalraLix.Tools;
+using Microsoft.Win32;
 using Xunit;
 
 namespace GarriVel.Tests.GalraLixController
@@ -60,6 +62,36 @@ namespace GarriVel.Tests.GalraLixController
                 c.Plug("514");
                 Assert.True(Controller.Eventually(() => c.Monitoring));
                 Assert.Contains(Blue, c.Lights("514"));
+            }
+        }
+
+        [Fact]
+        public void WithAMissingThemeFileTheWatchdogRetriesOnTheFormsThreadUntilAThemeIsSet()
+        {
+            using (var c = new Controller(start: false))
+            using (var key = Registry.CurrentUser.CreateSubKey(ThemeManager.ActiveThemeKey))
+            {
+                var theme = key.GetValue("Theme");
+                key.SetValue("Theme", Path.Combine(c.StubDir, "Missing.ath"));
+                // A new process's tray icon (an earlier exit released it), with the cross-thread
+                // check on: a tray change off the form's thread fails.
+                var tray = new NotifyIcon();
+                typeof(GarriVel.CommandCenter.Tools.Classes.TrayIcon).GetField("icon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GalraLixTrayIcon.Icon, tray);
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    c.Start();
+                    Assert.False(c.Monitoring);
+                    Assert.Equal("", c.Lights("514"));
+                    key.SetValue("Theme", theme);
+                    Assert.True(Controller.Eventually(() => c.Monitoring));
+                    Assert.Contains(Blue, c.Lights("514"));
+                    Assert.Equal("Cyberel GalraLix: Theme.ath", tray.Text);
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
             }
         }
 
