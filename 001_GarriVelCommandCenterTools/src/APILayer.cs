@@ -34,7 +34,7 @@ namespace GarriVel.CommandCenter.Tools
         public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
         [DllImport("kernel32.dll", SetLastError = true)]
-        public static extern bool GetVersionEx(out OSVERSIONINFO osvi);
+        public static extern bool GetVersionEx([In, Out] OSVERSIONINFO osvi);
 
     }
 }

@@ -83,7 +83,8 @@ namespace GarriVel.CommandCenter.Tools
                     + customKeyPath);
                 RegistryKey rK = registryRootKey.OpenSubKey(path, false);
                 if (rK != null)
-                    return rK.GetValue(valueName);
+                    using (rK)
+                        return rK.GetValue(valueName);
             }
             return null;
         }
@@ -113,6 +114,7 @@ namespace GarriVel.CommandCenter.Tools
                 else if (rK != null)
                 {
                     rK.SetValue(ValueName, currentValue);
+                    rK.Close();
                     result = true;
                 }
             }

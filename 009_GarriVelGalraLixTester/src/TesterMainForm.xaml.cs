@@ -287,12 +287,12 @@ namespace GarriVel.GalraLix.Tester
         }
         else
         {
-          labelUpgradingTo.Content = "";
+          labelResultUpgradingTo.Content = "";
         }
       }
       catch
       {
-        labelUpgradingTo.Content = "";
+        labelResultUpgradingTo.Content = "";
       }
     }
 

@@ -383,7 +383,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             IntPtr hDevInfo = SetupDiGetClassDevsA(ref hidGuid, IntPtr.Zero,
                    IntPtr.Zero, DIGCF_PRESENT | DIGCF_DEVICEINTERFACE);
-            if (hDevInfo.ToInt32() == INVALID_HANDLE_VALUE)
+            if (hDevInfo.ToInt64() == INVALID_HANDLE_VALUE)
             {
                 return false;
             }
@@ -408,6 +408,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
                 if (Success==false)
                 {
                     UInt32 ErrorCode = GetLastError();
+                    SetupDiDestroyDeviceInfoList(hDevInfo);
                     return false;
                 }
 
@@ -458,6 +459,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
                     }
                 }
             }
+            SetupDiDestroyDeviceInfoList(hDevInfo);
             return deviceFound;
         }
 
@@ -475,7 +477,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             IntPtr hDevInfo = SetupDiGetClassDevsA(ref hidGuid, IntPtr.Zero,
                    IntPtr.Zero, DIGCF_PRESENT | DIGCF_DEVICEINTERFACE);
-            if (hDevInfo.ToInt32() == INVALID_HANDLE_VALUE)
+            if (hDevInfo.ToInt64() == INVALID_HANDLE_VALUE)
             {
                 return false;
             }
@@ -495,6 +497,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
                 if (Success == false)
                 {
+                    SetupDiDestroyDeviceInfoList(hDevInfo);
                     return false;
                 }
 
@@ -551,6 +554,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
                     }
                 }
             }
+            SetupDiDestroyDeviceInfoList(hDevInfo);
             return deviceAFX;
         }
 

@@ -359,6 +359,11 @@ void *SetupDiGetClassDevsA(const unsigned char *guid, void *enumerator, void *pa
     return (void *)0x5E70;
 }
 
+int SetupDiDestroyDeviceInfoList(void *info)
+{
+    return 1;
+}
+
 int SetupDiEnumDeviceInterfaces(void *info, void *devinfo, const unsigned char *guid, unsigned index,
                                 SP_DEVICE_INTERFACE_DATA *data)
 {

@@ -29,12 +29,14 @@ namespace GarriVel.CommandCenter.Tools.Classes
         {
             try
             {
-                RegistryKey systemKey = Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\System", false);
-                if (systemKey == null)
-                    return String.Empty;
-                // A value of a non-string type throws inside the try and yields empty; a missing
-                // value returns null.
-                return (string)systemKey.GetValue("ChassisColor");
+                using (RegistryKey systemKey = Registry.LocalMachine.OpenSubKey(@"Software\Cyberel\System", false))
+                {
+                    if (systemKey == null)
+                        return String.Empty;
+                    // A value of a non-string type throws inside the try and yields empty; a missing
+                    // value returns null.
+                    return (string)systemKey.GetValue("ChassisColor");
+                }
             }
             catch
             {

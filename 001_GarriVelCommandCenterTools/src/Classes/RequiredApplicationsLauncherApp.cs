@@ -34,7 +34,7 @@ namespace GarriVel.CommandCenter.Tools.Classes {
             }
 
             try {
-                Process.Start(appOnly);
+                Process.Start(appOnly)?.Dispose();
                 int delay;
                 // A missing or non-numeric delay is ignored.
                 if (appAndDelay.Length == 2 && Int32.TryParse(appAndDelay[1], out delay)) {
