@@ -350,8 +350,15 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         {
             // The flag is static, so it is shared by every instance in the process.
             isWritingFirmware = true;
-            bool res = executeWriteFirmware(romFile);
-            isWritingFirmware = false;
+            bool res;
+            try
+            {
+                res = executeWriteFirmware(romFile);
+            }
+            finally
+            {
+                isWritingFirmware = false;
+            }
             return res;
         }
         private bool executeWriteFirmware(string romFile)
@@ -515,7 +522,10 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         public void Dispose()
         {
             if (Watcher != null)
+            {
                 Watcher.Stop();
+                Watcher.DeviceInserted -= watcher_DeviceInserted;
+            }
             // The event is set after clearing the flag so a consumer blocked in WaitOne wakes and
             // exits its loop.
             continueRunning = false;

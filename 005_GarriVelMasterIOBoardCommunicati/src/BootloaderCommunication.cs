@@ -156,8 +156,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         /// <summary>
         /// Reads Intel HEX character by character, each field as pairs of ASCII hex digits. The
         /// 16-bit address is built from four characters, two per byte. Returns false on an empty
-        /// file, bad record type, bad checksum, an address outside 4608..63487, or reaching end of
-        /// stream before an end-of-file record.
+        /// file, a record not starting with ':', bad record type, bad checksum, an address outside
+        /// 4608..63487, or reaching end of stream before an end-of-file record.
         /// </summary>
         public bool ParseHexFile(string filename)
         {
@@ -179,7 +179,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 ++i;
                 if (nextbyte != 0x3A)
                 {
-                    break;		// Finished ???
+                    isParseOk = false;
+                    break;		// Not the start of a record
                 }
                 byte crc = 0;
 
@@ -529,15 +530,15 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         }
 
         /// <summary>
-        /// Page count: scanning from page 9 stops at the first page the HEX file left unused, and
-        /// two extra pages are erased after it when the total is under 122. The validation page is
-        /// erased before anything is written and written last, so an interrupted flash leaves no
-        /// valid marker.
+        /// Page count: scanning down from the last page stops after the last page the HEX file
+        /// used, and two extra pages are erased after it when the total is under 122. The validation
+        /// page is erased before anything is written and written last, so an interrupted flash
+        /// leaves no valid marker.
         /// </summary>
         public bool Upgrade()
         {
-            byte CallsRequired = APP_START_PAGE;
-            for (; PageFlags[CallsRequired] != 0x00; CallsRequired++) ;
+            byte CallsRequired = (byte)APP_STOP_PAGE;
+            for (; CallsRequired > APP_START_PAGE && PageFlags[CallsRequired - 1] == 0x00; CallsRequired--) ;
             if ((CallsRequired - 1) > APP_STOP_PAGE)
                 return false;
             if (CallsRequired < 122)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using GarriVel.MasterIOBoard.Communication;
@@ -138,16 +139,62 @@ namespace GarriVel.Tests.MasterIOBoard
             Assert.Equal(Hid.BootloaderPID, Hid.GetPID());
         }
 
-        /// <summary>Intel HEX with the version digits at 0x1200 followed by some code bytes.</summary>
-        private string writeHexFile(string version)
+        [Fact]
+        public void FirmwareUpgradeWritesEveryUsedPageOfTheApplicationArea()
         {
-            byte[] image = new byte[64];
+            connect();
+            // Code on page 9 and constants on page 20, pages 10 to 19 unused.
+            byte[] image = firmwareImage("00010205", 12 * 512);
+            for (int i = 512; i < 11 * 512; i++)
+                image[i] = 0xFF;
+            Assert.True(api.WriteFirmware(writeHexFile(image, "\r\n"), false));
+            Assert.Equal(image, flash(0x1200, image.Length));
+
+            // Pages 9 to 123: the whole application area.
+            image = firmwareImage("00010206", 0xF800 - 0x1200);
+            Assert.True(api.WriteFirmware(writeHexFile(image, "\r\n"), false));
+            Assert.Equal(image, flash(0x1200, image.Length));
+        }
+
+        [Fact]
+        public void FirmwareUpgradeFailsOnAMissingOrLfOnlyHexFile()
+        {
+            connect();
+            Assert.ThrowsAny<IOException>(() => api.WriteFirmware(Path.Combine(stubDir, "missing.hex"), false));
+            Assert.False(api.IsWritingFirmware);
+            Assert.False(api.WriteFirmware(writeHexFile(firmwareImage("00010204", 64), "\n"), false));
+        }
+
+        /// <summary>The version digits followed by length - 8 code bytes.</summary>
+        private static byte[] firmwareImage(string version, int length)
+        {
+            byte[] image = new byte[length];
             Encoding.ASCII.GetBytes(version).CopyTo(image, 0);
             for (int i = 8; i < image.Length; i++)
                 image[i] = (byte)i;
+            return image;
+        }
+
+        /// <summary>What the board's flash holds, kept by the stand-in in hid-0513.</summary>
+        private byte[] flash(int address, int length)
+        {
+            return File.ReadAllBytes(Path.Combine(stubDir, "hid-0513")).Skip(address).Take(length).ToArray();
+        }
+
+        /// <summary>Intel HEX with the version digits at 0x1200 followed by some code bytes.</summary>
+        private string writeHexFile(string version)
+        {
+            return writeHexFile(firmwareImage(version, 64), "\r\n");
+        }
+
+        /// <summary>Intel HEX of image at 0x1200 in records of 16 bytes, leaving out those of blank (0xFF) bytes.</summary>
+        private string writeHexFile(byte[] image, string lineEnd)
+        {
             var hex = new StringBuilder();
             for (int offset = 0; offset < image.Length; offset += 16)
             {
+                if (image.Skip(offset).Take(16).All(b => b == 0xFF))
+                    continue;
                 int address = 0x1200 + offset;
                 int sum = 16 + (address >> 8) + (address & 0xFF);
                 hex.AppendFormat(":10{0:X4}00", address);
@@ -156,9 +203,9 @@ namespace GarriVel.Tests.MasterIOBoard
                     hex.AppendFormat("{0:X2}", image[offset + i]);
                     sum += image[offset + i];
                 }
-                hex.AppendFormat("{0:X2}\r\n", (-sum) & 0xFF);
+                hex.AppendFormat("{0:X2}{1}", (-sum) & 0xFF, lineEnd);
             }
-            hex.Append(":00000001FF\r\n");
+            hex.Append(":00000001FF" + lineEnd);
             string path = Path.Combine(stubDir, "firmware.hex");
             File.WriteAllText(path, hex.ToString());
             return path;
