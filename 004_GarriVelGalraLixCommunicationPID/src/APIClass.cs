@@ -322,11 +322,13 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
 
                 retryCount++;
                 // A printable first byte other than space ends the loop with success; a zero byte
-                // ends it with failure; any other value sends the command again, at most 10 times.
+                // ends it with failure; any other value sends the command again, at most 10 times,
+                // and fails when the tenth reply is still not printable.
                 if (dataPacket[1] > 0x20 && dataPacket[1] < 0x7F)
                 {
                     break;
                 }
+                result = false;
 
                 if (dataPacket[1] == 0)
                 {
@@ -471,8 +473,15 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             // The flag is also what FirmwareUpgraderClass and PersistentDataWriterClass check to
             // refuse other writes meanwhile.
             isWritingFirmware = true;
-            bool result = ExecuteWriteFirmware(romFile, verify);
-            isWritingFirmware = false;
+            bool result;
+            try
+            {
+                result = ExecuteWriteFirmware(romFile, verify);
+            }
+            finally
+            {
+                isWritingFirmware = false;
+            }
             return result;
         }
 
@@ -489,45 +498,52 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             }
 
             // The watcher is stopped so that plug events during the reset are not queued for the
-            // background thread.
+            // background thread; it starts again before the USB reboot, or when the write fails.
             if (Watcher != null)
             {
                 Watcher.Stop();
             }
-            HIDevice.OpenElcDevice();
-            HIDevice.ConnectDevice();
-            bool result =  HIDevice.IsOpen;
-            if (!result)
-            {
-                return false;
-            }
-
-            SendResetCommand(ResetModifiers.CLEAR);
+            bool result;
             string model;
+            try
+            {
+                HIDevice.OpenElcDevice();
+                HIDevice.ConnectDevice();
+                result =  HIDevice.IsOpen;
+                if (!result)
+                {
+                    return false;
+                }
+
+                SendResetCommand(ResetModifiers.CLEAR);
             
-            // The model name is read before flashing so it can be written back once the device
-            // comes up again.
-            ReadModel(out model);
+                // The model name is read before flashing so it can be written back once the device
+                // comes up again.
+                ReadModel(out model);
 
-            FileStream fs = File.OpenRead(romFile);
-            BinaryReader binreader = new BinaryReader(fs);
-            byte[] dataArray = binreader.ReadBytes((int)fs.Length);
-            result = writeMultiplePackets(DataID.Firmware, dataArray, (int)fs.Length);
+                FileStream fs = File.OpenRead(romFile);
+                BinaryReader binreader = new BinaryReader(fs);
+                byte[] dataArray = binreader.ReadBytes((int)fs.Length);
+                result = writeMultiplePackets(DataID.Firmware, dataArray, (int)fs.Length);
 
-            if (verify)
-            {
-                result = CompareFirmware(romFile);
+                if (verify)
+                {
+                    result = CompareFirmware(romFile);
+                }
+
+                binreader.Close();
+                fs.Close();
+                if (!result)
+                {
+                    return false;
+                }
             }
-
-            binreader.Close();
-            fs.Close();
-            if (!result)
+            finally
             {
-                return false;
-            }
-            if (Watcher != null)
-            {
-                Watcher.Start();
+                if (Watcher != null)
+                {
+                    Watcher.Start();
+                }
             }
             byte[] cmdPacket = new byte[reportLength];
             // Command byte 12 is sent right after the flash, and the handle is then closed.

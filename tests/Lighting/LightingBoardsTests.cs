@@ -229,6 +229,40 @@ namespace GarriVel.Tests.Lighting
         }
 
         [Fact]
+        public void FailedFirmwareWritesOf0x511KeepItsWatcherAndLaterWritesRunning()
+        {
+            GalraLixCapableDevice board = device("0511");
+            string folder = TestPaths.NewStubDir();
+            string rom = Path.Combine(folder, "FWM_0511_12.ROM");
+            board.FirmwareFilesPath = folder;
+            var addedRemoved = new AutoResetEvent(false);
+            DeviceChangedEventHandle handler = () => addedRemoved.Set();
+            repository.DevicesAddedRemoved += handler;
+            try
+            {
+                // A ROM still held open elsewhere cannot be read.
+                File.WriteAllBytes(rom, Rom("00120000", 300));
+                using (new FileStream(rom, FileMode.Open, FileAccess.Read, FileShare.None))
+                    Assert.ThrowsAny<IOException>(() => board.WriteFirmware(true));
+                // An image larger than the board's 32 KiB fails its verify.
+                File.WriteAllBytes(rom, Rom("00120000", 0x8000));
+                Assert.False(board.WriteFirmware(true));
+
+                Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "514,516");
+                Assert.True(addedRemoved.WaitOne(5000));
+                Environment.SetEnvironmentVariable("GARRIVEL_HID_BOARDS", "511,514,516");
+                Assert.True(addedRemoved.WaitOne(5000));
+
+                File.WriteAllBytes(rom, Rom("00120000", 300));
+                Assert.True(board.WriteFirmware(true));
+            }
+            finally
+            {
+                repository.DevicesAddedRemoved -= handler;
+            }
+        }
+
+        [Fact]
         public void FirmwareOf0x514IsWrittenFromIntelHexThroughItsBootloader()
         {
             GalraLixCapableDevice board = device("0514");
