@@ -130,9 +130,9 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         private byte[] PageFlags = new byte[MEMORY_SIZE / PAGE_SIZE];
         
         /// <summary>
-        /// The Send_* methods spin on this flag until it turns true. SendBootloadCommand sets it on
-        /// every path except a reply whose report ID or command byte does not match, so a stray
-        /// reply leaves the loop waiting forever.
+        /// The Send_* methods spin on this flag until it turns true or the command fails.
+        /// SendBootloadCommand sets it for a matching reply; a failed transfer or a reply whose
+        /// report ID or command byte does not match sets BL_CommandStatus to COMMAND_FAIL instead.
         /// </summary>
         private bool BLR_Received = false;                  //set when a response to the sent command was received
         private byte BL_CommandStatus;                      //received command status
@@ -221,6 +221,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 }
 
                 //check for bootloader response report
+                BL_CommandStatus = COMMAND_FAIL;
                 switch (packetBytes[0])
                 {
                     case REPORT_ID_BLR:
@@ -270,9 +271,9 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
 
         /// <summary>
         /// Reads an Intel HEX file two ASCII characters at a time and loads data records into
-        /// MemoryImage, marking the pages they touch. Returns false on an empty file, a bad
-        /// checksum, an address outside 0x1200 to 0x7FFF, an unknown record type, or no end-of-file
-        /// record before the file runs out.
+        /// MemoryImage, marking the pages they touch. Returns false on an empty file, a record not
+        /// starting with ':', a bad checksum, an address outside 0x1200 to 0x7FFF, an unknown record
+        /// type, or no end-of-file record before the file runs out.
         /// </summary>
         public bool ParseHexFile(string filename)
         {
@@ -293,7 +294,11 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             {
                 byte RecordStart = (byte)fs.ReadByte();
                 bytesRead++;
-                if (RecordStart != ':') break;
+                if (RecordStart != ':')
+                {
+                    ReturnValue = false;
+                    break;
+                }
 
                 byte HexFileChecksum = 0;
 
@@ -681,7 +686,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_ErasePage, BL_ErasePage_Size, Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
         }
 
         private byte Send_BL_WriteValidation()
@@ -698,7 +703,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_WriteValidation, BL_WriteValidation_Size, Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
             return (BL_CommandStatus);
         }
 
@@ -726,7 +731,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_WriteBytes, (byte)(BL_WriteBytes_Size + BytesToWrite), Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
 
             if (BL_CommandStatus == COMMAND_SUCCESS)
             {
@@ -770,7 +775,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_ExitBootload, BL_ExitBootload_Size, Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
 
             // close handle
             IntPtr deviceHandle = Hid.GetDeviceHandle();
@@ -783,9 +788,9 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         /// <summary>
         /// Sends the unlock keys, erases the page holding 0x3BFE, then erases and rewrites every
         /// flagged page from 9 to APP_STOP_PAGE. It finishes with the validation code and clears
-        /// the keys. The first failure returns at once and leaves the flash key set.
+        /// the keys. The first failure returns false at once and leaves the flash key set.
         /// </summary>
-        public void Upgrade()
+        public bool Upgrade()
         {
             byte[] Parameters = new byte[BL_SetFlashKeyCodes_Size];
 
@@ -809,14 +814,14 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_SetFlashKeyCodes, BL_SetFlashKeyCodes_Size, Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
 
             // This erase runs before any application page is written. If it fails, nothing is
             // programmed.
             Send_BL_ErasePage(0x3bfe);
             if (BL_CommandStatus != COMMAND_SUCCESS)
             {
-                return;
+                return false;
             }
 
             for (byte pageIndex = 0x9; pageIndex <= APP_STOP_PAGE; pageIndex++)  //stop at APP_STOP_PAGE, not including data eeprom
@@ -828,7 +833,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                     Send_BL_ErasePage((ushort)(pageOffset));           //erase page for programming
                     if (BL_CommandStatus != COMMAND_SUCCESS)
                     {
-                        return;
+                        return false;
                     }
                     //break down write operations into 50 byte parts and check the CRC of each part
 
@@ -836,20 +841,20 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                     {
                         if (Send_BL_WriteBytes((ushort)(pageOffset + index), 50) != COMMAND_SUCCESS)
                         {
-                            return;
+                            return false;
                         }
                     }
                     // This final 12-byte block at offset 500 fills the page to 512 bytes. If
                     // PAGE_SIZE or the block size changes, this split must change with it.
                     if (Send_BL_WriteBytes((ushort)(pageOffset + PAGE_SIZE - 12), 12) != COMMAND_SUCCESS)
                     {
-                        return;
+                        return false;
                     }
                 }
             }
             if (Send_BL_WriteValidation() != COMMAND_SUCCESS)
             {
-                return;
+                return false;
             }
 
             //Clear flash key when done
@@ -861,7 +866,8 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             SendBootloadCommand(ptrHIDDevice, BL_SetFlashKeyCodes, BL_SetFlashKeyCodes_Size, Parameters);
             do
             {
-            } while (!(BLR_Received));
+            } while (!(BLR_Received) && BL_CommandStatus != COMMAND_FAIL);
+            return true;
         }
 
 
