@@ -15,6 +15,11 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         /// the next call.
         /// </summary>
         static bool apiWasInit = false;
+        /// <summary>
+        /// Held around Init with each native call and around Free, so the finalizer of one instance
+        /// never frees the native state while another instance is inside a call.
+        /// </summary>
+        static readonly object sync = new object();
 
         bool Init()
         {
@@ -36,12 +41,13 @@ namespace GarriVel.Tools.CCBiosSupport.COM
             BiosSupportAPIMap.Free();
         }
         /// <summary>
-        /// The finalizer frees the shared native state even while other instances still use it;
-        /// their next call re-initializes.
+        /// The finalizer frees the shared native state once no call is running; the other
+        /// instances' next call re-initializes.
         /// </summary>
         ~BiosSupportAPIClass()
         {
-            Free();
+            lock (sync)
+                Free();
         }
 
         #region BiosSupportAPI Members
@@ -51,6 +57,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         /// </summary>
         public bool GetStealthModeState()
         {
+            lock (sync)
             try
             {
                 if (!Init())
@@ -70,6 +77,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
 
         public bool SetStealthModeState(bool stealthModeStateState)
         {
+            lock (sync)
             try
             {
                 if (!Init())
@@ -88,6 +96,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         /// </summary>
         public bool HasIluminatedKeyboard()
         {
+            lock (sync)
             try
             {
                 if (!Init())
@@ -123,6 +132,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
 
         public bool SetApplicationRunningState(string appTitle, bool isRunning)
         {
+            lock (sync)
             try
             {
                 if (!Init())
@@ -137,6 +147,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
 
         public bool GetBatteryChargingDisable()
         {
+            lock (sync)
             try
             {
                 if (!Init())
@@ -153,6 +164,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
 
         public bool SetBatteryChargingDisable(bool isDisabled)
         {
+            lock (sync)
             try
             {
                 if (!Init())
