@@ -401,7 +401,7 @@ namespace GarriVel.GalraLix.Editor
 			// The power-state previews loop forever at double speed; the storyboards themselves
 			// reverse. They are started once, on load.
 			storyboard.RepeatBehavior = RepeatBehavior.Forever;
-			storyboard.SetSpeedRatio(this, 2);
+			storyboard.SpeedRatio = 2;
 			storyboard.Begin(this, false);
 		}
 

@@ -151,6 +151,7 @@ namespace GarriVel.GalraLix.Editor
                 OnPropertyChanged("IsMorph");
                 OnPropertyChanged("IsPulse");
                 OnPropertyChanged("IsColor");
+                OnPropertyChanged("IsNormalAction");
                 OnPropertyChanged("IsPlayPowerStatus");
             }
             if (e.PropertyName == "Color1" || e.PropertyName == "Color2" || e.PropertyName == "Type")

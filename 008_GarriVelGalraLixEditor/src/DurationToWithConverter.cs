@@ -13,13 +13,13 @@ namespace GarriVel.GalraLix.Editor
          const int ppsWidth   = 120;
  
          /// <summary>
-         /// Maps a duration value to a column width: 1 gives 86, 2 gives 120, and anything else,
-         /// including non-int values, gives 40.
+         /// Maps a duration value, an int or a DurationEnum, to a column width: 1 gives 86, 2 gives
+         /// 120, and anything else, including values of other types, gives 40.
          /// </summary>
          public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
          {
              int retWidth = shortWidth;  // Default to short duration as is less wide!
-             if (value is int)
+             if (value is int || value is DurationEnum)
              {
                  if ((int)value == 1)
                      retWidth =  longWidth; 

@@ -348,9 +348,13 @@ namespace GarriVel.GalraLix.Editor
 
             //In this case there is no need to notify the client about it.
             fireColorChangeEvet = false;
-            // Checked is raised during this assignment, before the flag is restored. An item that
-            // is already checked raises nothing, and the indicator stays.
+            // Checked is raised during this assignment, before the flag is restored, and applies
+            // the item to the first color whichever half is being edited. An item that is already
+            // checked raises nothing, and the indicator stays.
+            int oldColor = colorToChange;
+            colorToChange = 0;
             radioButtons[pos].IsChecked = true;
+            colorToChange = oldColor;
             fireColorChangeEvet = true;
             
         }

@@ -903,7 +903,8 @@ namespace GarriVel.GalraLix.Editor
                 // name keeps its first 260.
                 name = name.Substring(0, Math.Min(name.Length, 260));
 
-                editorManagement.SaveTheme(fullName, name, themeOperations.ShouldShowMessage());
+                if (!editorManagement.SaveTheme(fullName, name, themeOperations.ShouldShowMessage()))
+                    return result;
                 if (!isWorkingWithAnAdvancedTheme())
                     visualizationsController.InitData(devices.CurrentDevice);
                 result = true;

@@ -289,8 +289,9 @@ namespace GarriVel.GalraLix.Editor
 				if (!result)
 				{
 					string message = GarriVel.GalraLix.Editor.Properties.Resources.SavingThemeError;
-					MsgBox.Show(
-						ApplicationSettings.ProductName.ToUpper(), message);
+					if (showError)
+						MsgBox.Show(
+							ApplicationSettings.ProductName.ToUpper(), message);
 				}
 				else
 				{

@@ -256,12 +256,14 @@ namespace GarriVel.GalraLix.Editor
 
                     // The path is created below Software, then reopened with write access because
                     // SetValue needs a writable key.
-                    key.CreateSubKey(@"Cyberel\Cyberel GalraLix\ActiveTheme\");
+                    key.CreateSubKey(@"Cyberel\Cyberel GalraLix\ActiveTheme\").Close();
+                    key.Close();
                     key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel GalraLix\ActiveTheme\", true);
                     if (key == null) { return false; }
                 }
 
                 key.SetValue("Theme", fileName);
+                key.Close();
                 result = true;
             }
             catch (Exception e)

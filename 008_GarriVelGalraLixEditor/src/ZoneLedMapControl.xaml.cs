@@ -203,20 +203,23 @@ namespace GarriVel.GalraLix.Editor
                     path.Visibility = Visibility.Hidden;
                 }
 
-                foreach (Path path in _callouts[name].Paths)
-                {
-                    path.Visibility = Visibility.Hidden;
-                }
+                if (_callouts[name] != null)
+                    foreach (Path path in _callouts[name].Paths)
+                    {
+                        path.Visibility = Visibility.Hidden;
+                    }
 
-                foreach (Label hotS in _hotspots[name].HotSpots)
-                {
-                    hotS.Visibility = Visibility.Hidden;
-                }
+                if (_hotspots[name] != null)
+                    foreach (Label hotS in _hotspots[name].HotSpots)
+                    {
+                        hotS.Visibility = Visibility.Hidden;
+                    }
 
-                foreach (FrameworkElement mask in _masks[name].Masks)
-                {
-                    mask.Visibility = Visibility.Hidden;
-                }
+                if (_masks[name] != null)
+                    foreach (FrameworkElement mask in _masks[name].Masks)
+                    {
+                        mask.Visibility = Visibility.Hidden;
+                    }
             }
         }
 
@@ -232,7 +235,7 @@ namespace GarriVel.GalraLix.Editor
             foreach (Zone z in _zones)
             {
                 List<string> groups = z.GetGroupNames();
-                if (groups == null) return;
+                if (groups == null) continue;
                 
                 Color primaryInitialColor = z.GetPrimaryInitialColor();
                 paintGroupList(groups, primaryInitialColor);

@@ -281,9 +281,9 @@ namespace GarriVel.GalraLix.Editor
 			clipboardHelper = new ClipboardHelperClass();
 
 			// Register the ExecutedRoutedEventHandler. Attaching the Handler in the binding
-			CommandManager.RegisterClassCommandBinding(typeof(ZonesActionsControl), new CommandBinding(ApplicationCommands.Cut, OnExecutedCut, OnCanExecuteCut));
-			CommandManager.RegisterClassCommandBinding(typeof(ZonesActionsControl), new CommandBinding(ApplicationCommands.Copy, OnExecutedCopy, OnCanExecuteCopy));
-			CommandManager.RegisterClassCommandBinding(typeof(ZonesActionsControl), new CommandBinding(ApplicationCommands.Paste, OnExecutedPaste, OnCanExecutePaste));
+			CommandBindings.Add(new CommandBinding(ApplicationCommands.Cut, OnExecutedCut, OnCanExecuteCut));
+			CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy, OnExecutedCopy, OnCanExecuteCopy));
+			CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, OnExecutedPaste, OnCanExecutePaste));
 		}
 
 		private void initEventForContainersGenerators()
