@@ -271,9 +271,9 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             string convertedString;
             try
             {
-                // Byte 0 is the report ID (0x01) and is decoded with the text. Only NUL padding is
+                // Byte 0 is the report ID (0x01); the text follows it. Only NUL padding is
                 // trimmed.
-                string aux = System.Text.Encoding.ASCII.GetString(data);
+                string aux = System.Text.Encoding.ASCII.GetString(data, 1, data.Length - 1);
                 convertedString = aux.Trim(new char[] { '\0' });
             }
             catch

@@ -531,10 +531,12 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             IntPtr hHandle = Hid.GetDeviceHandle();
             SendBootloadCommand(hHandle, BL_ErasePage, BL_ErasePage_Size, txArray);
+            byte commandStatus = BL_CommandStatus;
 
             // Protection is restored even if the erase failed, so a failed erase never leaves
-            // flash unlocked.
+            // flash unlocked. The erase's status is kept over the lock command's reply.
             WriteProtectFlashMemory();
+            BL_CommandStatus = commandStatus;
             if (!FlashWriteProtected)
                 BL_CommandStatus = COMMAND_FLASH_PROTECTED;
         }
@@ -557,8 +559,10 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             IntPtr hHandle = Hid.GetDeviceHandle();
             SendBootloadCommand(hHandle, BL_WriteValidation, BL_WriteValidation_Size, txArray);
+            byte commandStatus = BL_CommandStatus;
 
             WriteProtectFlashMemory();
+            BL_CommandStatus = commandStatus;
             if (!FlashWriteProtected)
                 BL_CommandStatus = COMMAND_FLASH_ENABLED;
 
@@ -591,15 +595,14 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             IntPtr hHandle = Hid.GetDeviceHandle();
             SendBootloadCommand(hHandle, BL_WriteBytes, (byte) (3 + BytesToWrite), txArray);
+            byte commandStatus = BL_CommandStatus;
 
             WriteProtectFlashMemory();
             if (!FlashWriteProtected)
                 return COMMAND_FLASH_ENABLED;
 
-            byte commandStatus = BL_CommandStatus;
-
             //Compare the CRC16 of the written bytes with the one reported by the MCU
-            if (BL_CommandStatus == COMMAND_SUCCESS)
+            if (commandStatus == COMMAND_SUCCESS)
             {
                 ushort CRCcalculated = 0;
                 for (int i = 0; i < BytesToWrite; i++)
@@ -643,13 +646,13 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             //to determine which pages to upgrade
 
             //Then determine which page to stop upgrade writes because of the # of pages
-            byte stopPage = APP_START_PAGE;
+            byte stopPage = (byte) (MEMORY_SIZE / PAGE_SIZE);
 
-            // The end of the image is the first page after page 9 with no data in it. Any data
-            // pages after a gap are never written.
-            while (PageFlags [stopPage] != 0x00)
+            // The end of the image is the page after the last page with data in it; pages
+            // without data before it are erased and left empty.
+            while (stopPage > APP_START_PAGE && PageFlags [stopPage - 1] == 0x00)
             {
-                ++stopPage;
+                --stopPage;
             }
 
             // Fails if the last data page is past page 62.

@@ -18,7 +18,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             // Fails with no search folder or no matching file, so it never flashes a file that
             // isn't there.
-            if (String.IsNullOrEmpty(FirmwareFilesPath))
+            if (String.IsNullOrEmpty(FirmwareFilesPath) || !Directory.Exists(FirmwareFilesPath))
             {
                 return false;
             }

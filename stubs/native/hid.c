@@ -108,12 +108,14 @@ static void board_reenumerate(board *b, int bootloader)
  * 0x1200: 0xF7 flash keys (A5 F1 unlock, anything else locks), 0xF1 erase page,
  * 0xF2 write bytes (reply carries the CRC-16/0x8408 of what the flash now
  * holds), 0xF4 write the validation mark (C2 3D), 0xF5 exit to the application
- * when marked (no reply). Statuses: 0 success, 1 fail, 0x81 flash protected. */
+ * when marked (no reply). Statuses: 0 success, 1 fail, 0x81 flash protected.
+ * The fault setting set to 0xF1, 0xF2 or 0xF4 makes that command fail (status
+ * 1) and leaves the flash as it is. */
 typedef struct {
     unsigned char *flash;
     unsigned size, mark;            /* flash size; address of the validation mark */
     int *unlocked;
-    const char *fault_setting;      /* set to 1, it flips a bit of every flash write */
+    const char *fault_setting;      /* 1 flips a bit of every flash write; 0xF1, 0xF2, 0xF4 fail that command */
     unsigned char *reply;           /* the board's 64-byte reply */
 } bootloader;
 
@@ -145,7 +147,8 @@ static unsigned bootloader_output(const bootloader *l, const unsigned char *r, u
     unsigned char status = 0;
     unsigned short crc = 0;
     memset(l->reply, 0, 64);
-    switch (cmd) {
+    if (cmd != 0xF5 && env_int(l->fault_setting, 0) == (int)cmd) status = 1;
+    else switch (cmd) {
     case 0xF7: *l->unlocked = r[3] == 0xA5 && r[4] == 0xF1; break;
     case 0xF1:
         if (!*l->unlocked) { status = 0x81; break; }

@@ -6,7 +6,8 @@
  *
  * Boot loader: the one in hid.c (unlocked on entry), over a 32 KiB flash with
  * the validation mark at 0x7DFC, kept after every erase and write.
- * HID0514_FLASH_FAULT=1 flips a bit of every flash write. */
+ * HID0514_FLASH_FAULT=1 flips a bit of every flash write; 0xF1, 0xF2 or 0xF4
+ * makes every erase, write or validation fail (status 1), the flash unchanged. */
 
 static int b514_bootloader_output(board *b, const unsigned char *r, unsigned len)
 {

@@ -233,7 +233,10 @@ namespace GarriVel.Tests.Lighting
         {
             GalraLixCapableDevice board = device("0514");
             string folder = TestPaths.NewStubDir();
-            File.WriteAllText(Path.Combine(folder, "FWM_0514_3.HEX"), IntelHex(0x1200, Rom("00030000", 600)));
+            // Pages 10 to 15 hold no data: page 16 after them is written all the same.
+            byte[] afterGap = Rom("00031111", 40);
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_3.HEX"),
+                IntelHex(0x1200, Rom("00030000", 504)).Replace(":00000001FF\r\n", "") + IntelHex(0x2000, afterGap));
             int version;
 
             board.FirmwareFilesPath = folder;
@@ -241,6 +244,26 @@ namespace GarriVel.Tests.Lighting
 
             Assert.True(board.GetFirmwareVersion(out version));
             Assert.Equal(30000, version);
+            Assert.Equal(afterGap, File.ReadAllBytes(Path.Combine(stubDir, "hid-0514")).Skip(0x2000).Take(afterGap.Length));
+        }
+
+        [Fact]
+        public void FirmwareWriteOf0x514FailsWhenTheBoardReportsAFailedErase()
+        {
+            GalraLixCapableDevice board = device("0514");
+            string folder = TestPaths.NewStubDir();
+            // The version the board holds, so the writes match its flash even where no erase took.
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_1.HEX"), IntelHex(0x1200, Rom("00010000", 100)));
+            board.FirmwareFilesPath = folder;
+            Environment.SetEnvironmentVariable("HID0514_FLASH_FAULT", "0xF1");
+            try
+            {
+                Assert.False(board.WriteFirmware(true));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HID0514_FLASH_FAULT", null);
+            }
         }
 
         /// <summary>A firmware image: its version digits, then count bytes of code.</summary>
