@@ -165,13 +165,14 @@ namespace GarriVel.ZenroRo.Domain
 		public static extern uint PowerRestoreIndividualDefaultPowerScheme(byte[] SchemeGuid);
 
 		/// <summary>
-		/// Returns a Win32 BOOL, which the default marshaling maps to bool. The struct is filled
-		/// only on success.
+		/// Returns a one-byte BOOLEAN, marshaled as such. The struct is filled only on success.
 		/// </summary>
 		[DllImport("PowrProf.dll")]
+		[return: MarshalAs(UnmanagedType.U1)]
 		public static extern bool GetPwrCapabilities(out SYSTEM_POWER_CAPABILITIES lpSystemPowerCapabilities);
 
 		[DllImport("powrprof.dll")]
+		[return: MarshalAs(UnmanagedType.U1)]
 		public static extern bool IsPwrHibernateAllowed();
 
 	}

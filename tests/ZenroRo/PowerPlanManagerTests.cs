@@ -54,6 +54,40 @@ namespace GarriVel.Tests.ZenroRo
         }
 
         [Fact]
+        public void APreferredPlanWithNoOtherPlanOfItsPersonalityIsDeleted()
+        {
+            var manager = ClassFactory.newPowerPlanManager();
+            var created = manager.create(Personality.HighPerformance, "Games");
+            manager.prefer(created);
+            manager.delete(plan(manager, Personality.HighPerformance.Id));
+
+            manager.delete(created);
+            Assert.Equal(2, ClassFactory.newPowerPlanManager().Plans.Count);
+            Assert.DoesNotContain(created, manager.PreferredPlans);
+        }
+
+        [Fact]
+        public void APlanNeverSavedInTheApplicationsPlansIsDeletedFromThemAndTheRestSaved()
+        {
+            string saved = SettingsDS.appDS;
+            SettingsDS.appDS = System.IO.Path.Combine(stubDir, "plans.xml");
+            try
+            {
+                var manager = ClassFactory.newPowerPlanManager();
+                var plans = new PowerPlanDS { DS = new SettingsDS() };
+                plans.save(plan(manager, Personality.Balanced.Id));
+                plans.delete(plan(manager, Personality.PowerSaver.Id));
+                var file = new SettingsDS();
+                file.ReadXml(SettingsDS.appDS);
+                Assert.Equal(new[] { Personality.Balanced.Id }, file.Plans.Rows.Cast<SettingsDS.PlansRow>().Select(row => row.guid));
+            }
+            finally
+            {
+                SettingsDS.appDS = saved;
+            }
+        }
+
+        [Fact]
         public void RestoringTheDefaultPlansDropsCustomPlansAndPrefersTheDefaults()
         {
             var manager = ClassFactory.newPowerPlanManager();
@@ -80,6 +114,14 @@ namespace GarriVel.Tests.ZenroRo
 
             Environment.SetEnvironmentVariable("WMI_CLASSES", "WmiMonitorBrightnessMethods");
             Assert.DoesNotContain(ClassFactory.newPowerPlanManager().SubGroups, s => s.Name == "Battery");
+        }
+
+        [Fact]
+        public void APlainSettingIsLocalizedLikeTheOthers()
+        {
+            var plain = new Setting { Name = @"%ResourcesPath%\name", Description = "Plain" };
+            Assert.Same(plain, new SettingsLocalizer { ResourcesPath = "res" }.parsed(plain));
+            Assert.Equal(@"res\name", plain.Name);
         }
 
         [Fact]

@@ -57,7 +57,9 @@ namespace GarriVel.ZenroRo.Domain.impl
 		
 		public void delete(IPowerPlan plan)
 		{
-		    ds.Plans.RemovePlansRow(getPlan(plan));
+		    var row = getPlan(plan);
+		    if (row != null)
+		        ds.Plans.RemovePlansRow(row);
 		    save();
 		}
 	}

@@ -234,9 +234,8 @@ namespace GarriVel.ZenroRo.Domain.impl {
 
 		public void PowerWritePossibleFriendlyName(int index, Guid subGroup, Guid setting, string name) {
 			// The byte count covers the UTF-16 text plus a two-byte terminator. For "Off" that is
-			// 3*2+2 = 8. GetBytes does not emit the terminator, so the count is two bytes longer
-			// than the array passed.
-			uint s = PowerProfMap.PowerWritePossibleFriendlyName(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), (uint)index, System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			// 3*2+2 = 8. GetBytes does not emit the terminator, so it is appended to the text.
+			uint s = PowerProfMap.PowerWritePossibleFriendlyName(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), (uint)index, System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write possible friendly name");
 		}
 
@@ -300,33 +299,33 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public void PowerWriteFriendlyName(Guid scheme, string name) {
 			// Passing null subgroup and setting names the plan itself. The length is counted the
 			// same way as in PowerWritePossibleFriendlyName: characters*2+2.
-			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), null, null, System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), null, null, System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write friendly name for scheme");
 		}
 
 		public void PowerWriteFriendlyName(Guid scheme, Guid subGroup, string name) {
-			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write friendly name for subGroup");
 		}
 
 		public void PowerWriteFriendlyName(Guid scheme, Guid subGroup, Guid setting, string name) {
-			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteFriendlyName(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write friendly name for setting");
 		}
 
 		public void PowerWriteDescription(Guid scheme, string name) {
 
-			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), null, null, System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), null, null, System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write description for scheme");
 		}
 
 		public void PowerWriteDescription(Guid scheme, Guid subGroup, string name) {
-			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), null, System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write description for subGroup");
 		}
 
 		public void PowerWriteDescription(Guid scheme, Guid subGroup, Guid setting, string name) {
-			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(name), (uint)((name.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteDescription(IntPtr.Zero, scheme.ToByteArray(), subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(name + "\0"), (uint)((name.Length * 2) + 2));
 			assertSuccess(s, "write description for setting");
 		}
 
@@ -380,7 +379,7 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		}
 
 		public void PowerWriteValueUnitsSpecifier(Guid subGroup, Guid setting, string units) {
-			uint s = PowerProfMap.PowerWriteValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(units), (uint)((units.Length * 2) + 2));
+			uint s = PowerProfMap.PowerWriteValueUnitsSpecifier(IntPtr.Zero, subGroup.ToByteArray(), setting.ToByteArray(), System.Text.Encoding.Unicode.GetBytes(units + "\0"), (uint)((units.Length * 2) + 2));
 			assertSuccess(s, "write value units specifier");
 		}
 

@@ -85,12 +85,14 @@ namespace GarriVel.ZenroRo.Domain.impl
 
         /// <summary>
         /// When a preferred plan goes away, the first additional plan of the same personality takes
-        /// its place.
+        /// its place, if there is one.
         /// </summary>
         private void removeFromPreferred(IPowerPlan deleted)
         {        	
         	preferredPlans.Remove(deleted);
-        	moveToPreferred(firstAdditionalFor(deleted.Personality));
+        	var replacement = firstAdditionalFor(deleted.Personality);
+        	if (replacement != null)
+        		moveToPreferred(replacement);
         }
 
         public void remove(IPowerPlan deleted)

@@ -24,11 +24,11 @@ namespace GarriVel.ZenroRo.Domain.impl {
         public ISetting parsed(ISetting setting) {
 			setting.Name = parsed(setting.Name);
 			setting.Description = parsed(setting.Description);
-			// Discrete settings get their possible value names rewritten. Every other setting goes
-			// down the range branch, which rewrites its units.
+			// Discrete settings get their possible value names rewritten, range settings their
+			// units; a plain setting has neither.
 			if (setting.isDiscrete)
 				parse(setting.asDiscrete);
-			else
+			else if (setting.isRange)
 				parse(setting.asRange);
 			return setting;
 		}

@@ -32,7 +32,7 @@ namespace GarriVel.ZenroRo.Domain.impl {
 
 		bool couldSetServiceStatus(IntPtr eventHandler, SettingsWatcherAPIMap.SERVICE_STATUS status) {
 			// SetServiceStatus returns nonzero on success.
-			return SettingsWatcherAPIMap.SetServiceStatus(eventHandler.ToInt32(), ref status) != 0;
+			return SettingsWatcherAPIMap.SetServiceStatus(eventHandler, ref status) != 0;
 		}
 
 		public IPowerBroadcastSetting getPowerBroadcastSetting(IntPtr eventData) {

@@ -26,7 +26,7 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public static extern IntPtr RegisterServiceCtrlHandlerEx(string lpServiceName, ServiceEventHandler cbex, IntPtr context);
 
 		[DllImport("advapi32.dll")]
-		public static extern int SetServiceStatus(int hServiceStatus, ref SERVICE_STATUS lpServiceStatus);
+		public static extern int SetServiceStatus(IntPtr hServiceStatus, ref SERVICE_STATUS lpServiceStatus);
 
 		[DllImport(@"User32", CallingConvention = CallingConvention.StdCall)]
 		public static extern IntPtr RegisterPowerSettingNotification(IntPtr hRecipient, ref Guid PowerSettingGuid, Int32 Flags);
