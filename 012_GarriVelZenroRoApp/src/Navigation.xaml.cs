@@ -86,6 +86,7 @@ namespace GarriVel.ZenroRo.App {
 
             // The offset is set when the tooltip opens because RenderSize is only known after
             // layout.
+            batteryChargingDisabledWarning.ToolTipOpening -= new ToolTipEventHandler(toolTipOpening);
             batteryChargingDisabledWarning.ToolTipOpening += new ToolTipEventHandler(toolTipOpening);
             batteryChargingDisabledWarning.ToolTip = toolTip;
         }

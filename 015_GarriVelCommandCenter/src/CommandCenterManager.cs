@@ -51,11 +51,10 @@ namespace GarriVel.CommandCenter
                 throw new Exception("There is not PlugIns available");
             }
 
-            // The collection is stored only when PlugInsLoaded has a subscriber. Subscribe before
-            // calling, or the list stays null and IsEmptyPlugInList reports true.
+            // The collection is stored whether or not PlugInsLoaded has a subscriber.
+            plugInCollection = plugReader.PlugIns;
             if (PlugInsLoaded != null)
             {
-                plugInCollection = plugReader.PlugIns;
                 PlugInsLoaded.Invoke();
             }
             // This runs after loading so the current stealth mode reaches the loaded plug-ins.
@@ -172,7 +171,13 @@ namespace GarriVel.CommandCenter
                 PlugInMode mode = new PlugInMode("StealthMode", On);
                 foreach (ICommandCenterPlugIn plgin in plugInCollection)
                 {
-                    plgin.SetMode(mode);
+                    try
+                    {
+                        plgin.SetMode(mode);
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             catch (Exception e)

@@ -47,7 +47,6 @@ namespace GarriVel.CommandCenter
 
             GetCommandCenterApp();
 
-            Closebutton.Click += new RoutedEventHandler(CloseCommanCenterButton_Click);
             Closebutton.ToolTip = GarriVel.CommandCenter.Properties.Resources.CloseCommandCenter;
 
             // Now we insert the Version    
@@ -80,9 +79,12 @@ namespace GarriVel.CommandCenter
             }
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Returns null when bm is null. The HBITMAP from GetHbitmap is a GDI handle that this
-        /// method does not release.
+        /// method releases once the BitmapSource is made from it.
         /// </summary>
         public BitmapSource ConvertGDI_To_WPF(Bitmap bm)
         {
@@ -95,6 +97,7 @@ namespace GarriVel.CommandCenter
                 // Get our BitmapSource
                 bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     ip, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                DeleteObject(ip);
 
             }
 
@@ -272,14 +275,20 @@ namespace GarriVel.CommandCenter
             if (plugIn != null)
             {
                 LockedLB = true;
-                CCManager.CloseApplication(plugIn, this.plugInContainer,false, RequestedbyPlugIn);
-                if (plugInContainer.currentPlugIn != null)
+                try
                 {
-                    this.UpdateActivePlugIn();
+                    CCManager.CloseApplication(plugIn, this.plugInContainer,false, RequestedbyPlugIn);
+                    if (plugInContainer.currentPlugIn != null)
+                    {
+                        this.UpdateActivePlugIn();
+                    }
+                    else
+                        AppListBox.UnselectAll();
                 }
-                else
-                    AppListBox.UnselectAll();
-                LockedLB = false;
+                finally
+                {
+                    LockedLB = false;
+                }
             }
         }
 

@@ -51,12 +51,10 @@ namespace GarriVel.CommandCenter.Domain
             IPlugInReader plugInReader = CreatePlugInReader();
             plugInReader.ReadPlugIns();
 
-            // The reader's collection is kept only when a PlugInsLoaded handler is attached.
-            // Without one, plugInCollection stays null and the manager behaves as if no plug-ins
-            // exist.
+            // The reader's collection is kept whether or not a PlugInsLoaded handler is attached.
+            plugInCollection = plugInReader.PlugIns;
             if (PlugInsLoaded != null)
             {
-                plugInCollection = plugInReader.PlugIns;
                 PlugInsLoaded();
             }
             //Check for StealthMode
@@ -170,11 +168,17 @@ namespace GarriVel.CommandCenter.Domain
                 if (this.plugInCollection.Count == 0)
                     return;
                 PlugInMode mode = new PlugInMode(modeName, Convert.ToInt32(modeValue));
-                // The first plug-in whose SetMode throws ends the loop, and the plug-ins after it
-                // do not get the mode.
+                // A plug-in whose SetMode throws does not keep the plug-ins after it from getting
+                // the mode.
                 foreach (ICommandCenterPlugIn plugIn in this.plugInCollection)
                 {
-                    plugIn.SetMode(mode);
+                    try
+                    {
+                        plugIn.SetMode(mode);
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             catch

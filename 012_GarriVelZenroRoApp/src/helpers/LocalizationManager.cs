@@ -25,12 +25,18 @@ namespace GarriVel.ZenroRo.App.helpers {
 
         private string getDictionaryEntry(string content) {
             PropertyInfo[] dictionary = getEnglishDictionary();
-            foreach (PropertyInfo entry in dictionary) {
-                // The first property whose text equals the content wins, so duplicate English
-                // texts all resolve to the same key.
-                if (matched(entry, content)) return entry.Name; // found something
+            try {
+                foreach (PropertyInfo entry in dictionary) {
+                    // The first property whose text equals the content wins, so duplicate English
+                    // texts all resolve to the same key.
+                    if (matched(entry, content)) return entry.Name; // found something
+                }
+                return string.Empty;
+            } finally {
+                // Culture is static and shared by all resource lookups, so it is set back to
+                // CurrentUICulture once the English texts are read.
+                Properties.Resources.Culture = CultureInfo.CurrentUICulture;
             }
-            return string.Empty;
         }
 
         private bool matched(PropertyInfo entry, string content) {
@@ -41,11 +47,9 @@ namespace GarriVel.ZenroRo.App.helpers {
         /// This method returns an array of all properties of resource dictionary and forces the inclusion of en culture
         /// </summary>
         private PropertyInfo[] getEnglishDictionary() {
-            // Culture is static and shared by all resource lookups, so it is set back to
-            // CurrentUICulture before returning.
+            // The culture stays English while the caller reads the texts; the caller sets it back.
             Properties.Resources.Culture = new CultureInfo("en");
             var result = typeof(Properties.Resources).GetProperties(BindingFlags.Static | BindingFlags.Public);
-            Properties.Resources.Culture = CultureInfo.CurrentUICulture;
             return result;
         }
 

@@ -21,6 +21,7 @@ namespace GarriVel.ZenroRo.App.helpers {
         #endregion constructors
 
         private IntPtr powerSrcHdl, battCapacityHdl, powerSchemeHdl;
+        private HwndSource hwndSource;
 
         private int remainingBattery;
         public int RemainingBattery {
@@ -82,12 +83,13 @@ namespace GarriVel.ZenroRo.App.helpers {
             // Without a parent Window, no notifications are received for this load.
             if (ParentWindow == null) return;
             WindowInteropHelper interopHelper = new WindowInteropHelper(ParentWindow);
-            HwndSource hwndSource = HwndSource.FromHwnd(interopHelper.Handle);
+            hwndSource = HwndSource.FromHwnd(interopHelper.Handle);
             hwndSource.AddHook(MessageProc);
             RegisterForVistaPowerNotifications(hwndSource.Handle);
         }
 
         private void stop(object sender, RoutedEventArgs e) {
+            if (hwndSource != null) hwndSource.RemoveHook(MessageProc);
             UnregisterForVistaPowerNotifications();
         }
 
