@@ -431,8 +431,11 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             Parameters[1] = (byte)(EraseAddress >> 8);				//Value of erase address High byte
             IntPtr hHandle = Hid.GetDeviceHandle();
             SendBootloadCommand(hHandle, BL_ErasePage, BL_ErasePage_Size, Parameters);
+            byte commandStatus = BL_CommandStatus;
 
+            // The erase's status is kept over the lock command's reply.
             WriteProtectFlashMemory();
+            BL_CommandStatus = commandStatus;
 
             if (!FlashWriteProtected)
             {
@@ -458,8 +461,10 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             Parameters[1] = 0x3D;
             IntPtr hHandle = Hid.GetDeviceHandle();
 			SendBootloadCommand(hHandle, BL_WriteValidation, BL_WriteValidation_Size, Parameters);
+            byte commandStatus = BL_CommandStatus;
 
             WriteProtectFlashMemory();
+            BL_CommandStatus = commandStatus;
 
             if (!FlashWriteProtected)
             {
@@ -490,6 +495,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             }
             IntPtr hHandle = Hid.GetDeviceHandle();
             SendBootloadCommand(hHandle, BL_WriteBytes, (byte)(BL_WriteBytes_Size + BytesToWrite), Parameters);
+            byte BL_status = BL_CommandStatus;
 
             WriteProtectFlashMemory();
 
@@ -498,10 +504,9 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 return COMMAND_FLASH_ENABLED;
             }
 
-            byte BL_status = BL_CommandStatus;
             // The CRC is compared only for a successful write; it is computed over the same bytes
             // from MemoryImage that were sent.
-            if (BL_CommandStatus == COMMAND_SUCCESS)					//Only update status if the preceeding write succeeded
+            if (BL_status == COMMAND_SUCCESS)					//Only update status if the preceeding write succeeded
             {
                 ushort CRCcalculated = 0;
                 for (int i = 0; i < BytesToWrite; i++)

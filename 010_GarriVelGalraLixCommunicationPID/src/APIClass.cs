@@ -427,14 +427,21 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
         #region Firmware Upgrade
         /// <summary>
-        /// The flag is cleared only on normal return, so an exception inside the upgrade leaves it
-        /// set for every instance.
+        /// The flag is shared by every instance, and is cleared however the upgrade ends, an
+        /// exception included.
         /// </summary>
         public bool WriteFirmware(string romFile, bool verify)
         {
             isWritingFirmware = true;
-            bool result = executeWriteFirmware(romFile);
-            isWritingFirmware = false;
+            bool result;
+            try
+            {
+                result = executeWriteFirmware(romFile);
+            }
+            finally
+            {
+                isWritingFirmware = false;
+            }
             return result;
         }
 
@@ -599,7 +606,10 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
         public void Dispose()
         {
             if (Watcher != null)
+            {
                 Watcher.Stop();
+                Watcher.DeviceInserted -= watcher_DeviceInserted;
+            }
             // Clearing the flag and then signalling lets the consumer thread wake and leave its
             // loop.
             continueRunning = false;

@@ -218,9 +218,12 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
                 byte c = (byte) sr.ReadByte();
                 j++;
 
-                // Each record must start with ':'; anything else ends parsing.
+                // Each record must start with ':'; anything else fails the parse.
                 if (c != 0x3A)
+                {
+                    bResult = false;
                     break;
+                }
 
                 byte calc = 0; //initialize Checksum of the record
                 ushort hex;

@@ -384,7 +384,8 @@ namespace GarriVel.CommandCenter
         }
 
         ///<summary>
-        ///Click Event handler for the "Close" UserControl on the app
+        ///Closes the whole app; the "Close" button's own handler is Closebutton_Click, which
+        ///follows the closing mode
         ///</summary>
         ///<param name="sender">The sender</param>
         ///<param name="e">The event args</param>

@@ -300,6 +300,20 @@ namespace GarriVel.Tests.Lighting
             }
         }
 
+        [Fact]
+        public void FirmwareWriteOf0x514FailsOnAHexFileWithLfLineEnds()
+        {
+            GalraLixCapableDevice board = device("0514");
+            string folder = TestPaths.NewStubDir();
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_2.HEX"), IntelHex(0x1200, Rom("00020000", 100)).Replace("\r\n", "\n"));
+            board.FirmwareFilesPath = folder;
+            Assert.False(board.WriteFirmware(true));
+
+            // The board, left in its boot loader, takes the next good file.
+            File.WriteAllText(Path.Combine(folder, "FWM_0514_3.HEX"), IntelHex(0x1200, Rom("00030000", 100)));
+            Assert.True(board.WriteFirmware(true));
+        }
+
         /// <summary>A firmware image: its version digits, then count bytes of code.</summary>
         internal static byte[] Rom(string version, int count)
         {

@@ -140,6 +140,15 @@ namespace GarriVel.Tests.MasterIOBoard
         }
 
         [Fact]
+        public void FirmwareUpgradeFailsWhenTheBoardReportsAFailedErase()
+        {
+            connect();
+            // The version the board holds, so the writes match its flash even where no erase took.
+            Environment.SetEnvironmentVariable("HID0513_FLASH_FAULT", "0xF1");
+            Assert.False(api.WriteFirmware(writeHexFile("00010000"), false));
+        }
+
+        [Fact]
         public void FirmwareUpgradeWritesEveryUsedPageOfTheApplicationArea()
         {
             connect();
