@@ -121,6 +121,24 @@ namespace GarriVel.Tests.ThermalControls
         }
 
         [Fact]
+        public void LeavingManualForBoardControlStopsDrivingTheCurveFan()
+        {
+            ProfileProcessor processor = ObjectFactory.NewProfileProcessor();
+            try
+            {
+                processor.ExecuteTermals(new ProfileClass { FanControlMode = FanMode.BIOSControlled });
+                Thread.Sleep(1500);
+                int logged = File.ReadAllText(fixture.HidLog).Length;
+                Thread.Sleep(2500);
+                Assert.DoesNotContain("0513 02 15 ", File.ReadAllText(fixture.HidLog).Substring(logged));
+            }
+            finally
+            {
+                processor.ExecuteTermals(Program.ProfileManager.ActiveProfile);
+            }
+        }
+
+        [Fact]
         public void ThermalServiceListsTemperaturesInTheUnitOfTheSettings()
         {
             ThermalService service = ObjectFactory.NewThermalService();
@@ -171,6 +189,26 @@ namespace GarriVel.Tests.ThermalControls
             repository.MakeDefaultasActive();
             repository.SaveProfile();
             Assert.DoesNotContain("Quiet", File.ReadAllText(fixture.ProfilesFile));
+        }
+
+        [Fact]
+        public void DeletingTheActiveProfileMakesTheDefaultActive()
+        {
+            ProfileRepository repository = ProfileRepositoryFactory.ProfileRepositoryforAPP;
+            repository.NewProfile("Gone");
+            repository.MakeCurrentasActive();
+            repository.DeleteCurrentProfile();
+            repository.SaveProfile();
+            repository.RefreshProfiles();
+            Assert.Equal("Default", repository.ActiveProfile.Name);
+        }
+
+        [Fact]
+        public void AStatusEntryCanDropItsValue()
+        {
+            var entry = new ThermalStatusInformationClass { ThermalValue = new ThermalValueClass { Value = "40" } };
+            entry.ThermalValue = null;
+            Assert.Null(entry.ThermalValue);
         }
 
         [Fact]

@@ -44,9 +44,17 @@ namespace GarriVel.ThermalControls.Domain.Classes
                     return;
                 }
 
+                if (thermalValue != null)
+                {
+                    thermalValue.PropertyChanged -= thermalValue_PropertyChanged;
+                }
+
                 thermalValue = value;
                 onPropertyChanged("ThermalValue");
-                thermalValue.PropertyChanged += thermalValue_PropertyChanged;
+                if (thermalValue != null)
+                {
+                    thermalValue.PropertyChanged += thermalValue_PropertyChanged;
+                }
             }
         }
 

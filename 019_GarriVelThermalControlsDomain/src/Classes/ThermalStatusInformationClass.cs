@@ -25,11 +25,14 @@ namespace GarriVel.ThermalControls.Domain.Classes
 				if (thermalValue == value)
 					return;
 
+				// The handler moves from the old value to the new one, so only the value held
+				// raises ThermalValue here.
+				if (thermalValue != null)
+					thermalValue.PropertyChanged -= thermalValue_PropertyChanged;
 				thermalValue = value;
 				onPropertyChanged("ThermalValue");
-				// The handler is attached to each new value but never removed from the old one, so
-				// a replaced value that changes later still raises ThermalValue here.
-				thermalValue.PropertyChanged += thermalValue_PropertyChanged;
+				if (thermalValue != null)
+					thermalValue.PropertyChanged += thermalValue_PropertyChanged;
 			}
 		}
 		public bool IsGadget

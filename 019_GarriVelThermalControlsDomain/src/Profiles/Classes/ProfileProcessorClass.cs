@@ -84,9 +84,9 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 		/// <param name = "profile">the profile to be handled</param>
 		public void ExecuteTermals(Profile profile)
 		{
-			// Leaving MANUAL for FIXED_SPEED must stop curve tracking, or the monitor handler
-			// would keep overriding the board's fixed speeds.
-			if (profile.FanControlMode == FanMode.FIXED_SPEED)
+			// Leaving MANUAL for any other mode must stop curve tracking, or the monitor handler
+			// would keep overriding the board's own fan control.
+			if (profile.FanControlMode != FanMode.MANUAL)
 			{
 				CleanFanList();
 			}
@@ -135,12 +135,12 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 					// is read with .Value, so a curve fan is expected to have a sensor.
 					ThermalMonitorHolder.RemoveSensor(item.AttachedToSensor.Value);
 				}			
-				FanCurveList.Clear();
 			}
 			catch
 			{
 				
 			}
+			FanCurveList.Clear();
 			// Exit sits after the try block, so the lock is released only because the empty catch
 			// swallows every exception.
 			Monitor.Exit(FanCurveListFlag);

@@ -143,10 +143,14 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 
 		public void DeleteCurrentProfile()
 		{			
+			bool isActive = CurrentProfile == ActiveProfile;
 			Profiles.Remove(CurrentProfile);	
 			// CurrentProfile becomes null if no profile is named Default. The getter then falls
-			// back to ActiveProfile. Deleting the active profile does not reset ActiveProfile.
+			// back to ActiveProfile. Deleting the active profile makes the Default active, made anew
+			// if there is none.
 			CurrentProfile = GetProfileNameUsed(DefaultProfile);
+			if (isActive)
+				MakeDefaultasActive();
 		}
 
 		public void MakeCurrentasActive()
