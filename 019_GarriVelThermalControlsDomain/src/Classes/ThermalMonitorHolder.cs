@@ -20,7 +20,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
             }
             set
             {
-                if (value == this.ThermalMonitor.PollingInterval)
+                if (this.ThermalMonitor == null || value == this.ThermalMonitor.PollingInterval)
                 {
                     return;
                 }

@@ -243,11 +243,9 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
                 if (File.Exists(FilePath))
                 {
                     profileData = new ProfileData();
-                    FileStream fs = File.Open(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    profileData.ReadXml(fs);
-                    // On an exception the stream is not closed here and stays open until it is
-                    // collected.
-                    fs.Close();
+                    // The stream is closed on an exception too, so a later write is not blocked.
+                    using (FileStream fs = File.Open(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                        profileData.ReadXml(fs);
                     return profileData;
                 }
             }

@@ -51,16 +51,18 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
 
-            FileStream DataFile = File.Open(Path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-            dataset.WriteXml(DataFile);
-            DataFile.Close();
+            bool created = !File.Exists(Path);
+            using (FileStream DataFile = File.Open(Path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+                dataset.WriteXml(DataFile);
 
-            // Windows ACLs only: Mono has none (PlatformNotSupportedException).
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            // Windows ACLs only: Mono has none (PlatformNotSupportedException). Every account on the
+            // machine shares the file, so its creator, who owns it, lets the machine's users read and
+            // write it; they cannot change its rights.
+            if (created && Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                var usersSID = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                var usersSID = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
                 var fSecurity = File.GetAccessControl(Path);
-                fSecurity.AddAccessRule(new FileSystemAccessRule(usersSID, FileSystemRights.FullControl, AccessControlType.Allow));
+                fSecurity.AddAccessRule(new FileSystemAccessRule(usersSID, FileSystemRights.Read | FileSystemRights.Write, AccessControlType.Allow));
                 File.SetAccessControl(Path, fSecurity);
             }
         }
