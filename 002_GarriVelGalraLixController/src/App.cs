@@ -47,8 +47,8 @@ namespace GarriVel.GalraLix.Controller
         /// </summary> 
         private void AppStartup(object sender, StartupEventArgs args)
         {      
-            // Any exception here is swallowed, so a failure before the main window is shown leaves
-            // the process running with no window and no message.
+            // A failure before the main window is shown is reported and ends the program, which
+            // would otherwise keep running with no window in the explicit shutdown mode.
             try
             {   
                 //  Set "manual" shutdown mode.
@@ -108,7 +108,11 @@ namespace GarriVel.GalraLix.Controller
                 ControllerMainForm mainForm = new ControllerMainForm();
                 mainForm.Show();                              
             } 
-            catch {}  
+            catch (Exception e)
+            {
+                MsgBox.Show(GarriVel.GalraLix.Controller.Properties.Resources.ControllerName.ToUpper(), e.ToString());
+                Shutdown();
+            }  
         }
 
         /// <summary>

@@ -225,6 +225,9 @@ namespace GarriVel.GalraLix.Controller
             
             foreach (var zoneRow in visualizationItem.Row.GetZonesRows())
             {
+                // A zone without actions makes no packet (see setVisualization), so it has no
+                // colour to compare.
+                if (zoneRow.GetActionsRows().Length == 0) continue;
                 foreach (var groupRow in zoneRow.GetZonesGroupsRows())
                 {
                     foreach (var ledRow in groupRow.GroupsRow.GetLedsRows())
@@ -431,27 +434,30 @@ namespace GarriVel.GalraLix.Controller
         {
             // Visualizations are cleaned and the packets rebuilt for every device. Each pass
             // rebuilds _packets for all devices, and this also replaces the packets the focus
-            // thread relies on.
-            _visualizationManager.CleanVisualizations();
+            // thread relies on, so it holds the sync lock as the focus thread's updates do.
+            lock (_syncObject)
+            {
+                _visualizationManager.CleanVisualizations();
 
-            setPackets();
-            // A device that has no packets gets no entry, so nothing is sent to it.
-            if(!_packets.ContainsKey(pid)) return;
-            Packets packetList;
-            if (onlyFixedZones)
-            {
-                packetList = new Packets();
-                foreach (var packet in _packets[pid])
+                setPackets();
+                // A device that has no packets gets no entry, so nothing is sent to it.
+                if(!_packets.ContainsKey(pid)) return;
+                Packets packetList;
+                if (onlyFixedZones)
                 {
-                    if(packet.FixedZone)
-                        packetList.Add(packet);
+                    packetList = new Packets();
+                    foreach (var packet in _packets[pid])
+                    {
+                        if(packet.FixedZone)
+                            packetList.Add(packet);
+                    }
                 }
+                else
+                {
+                    packetList = _packets[pid];
+                }
+                defaultZonesList.Add(pid, getCommandsFromPackets(packetList, false));
             }
-            else
-            {
-                packetList = _packets[pid];
-            }
-            defaultZonesList.Add(pid, getCommandsFromPackets(packetList, false));
         }
 
         public void SetDefaultVizualization()
@@ -506,11 +512,16 @@ namespace GarriVel.GalraLix.Controller
 
         private Dictionary<string, List<byte[]>> getCommandsInBlackButFixedZones()
         {
-            _visualizationManager.CleanVisualizations();
-            setPackets();
-            Dictionary<string, List<byte[]>> blackZonesList = new Dictionary<string, List<byte[]>>();
-            getAllConnectedDevices().ForEach(device => getCommandsInBlack(device.ProductId, blackZonesList));
-            return blackZonesList;
+            // The packets are rebuilt and read under the sync lock, as the focus thread's updates
+            // do.
+            lock (_syncObject)
+            {
+                _visualizationManager.CleanVisualizations();
+                setPackets();
+                Dictionary<string, List<byte[]>> blackZonesList = new Dictionary<string, List<byte[]>>();
+                getAllConnectedDevices().ForEach(device => getCommandsInBlack(device.ProductId, blackZonesList));
+                return blackZonesList;
+            }
         }
 
         private void getCommandsInBlack(string pid, Dictionary<string, List<byte[]>> blackZonesList)

@@ -23,9 +23,13 @@ namespace GarriVel.ZenroRo.Controller
 		
 		void start(object sender,StartupEventArgs args)
 		{
-			// Only Windows 7 gets the main window.
+			// Only Windows 7 gets the main window. Elsewhere the program ends: with no window ever
+			// opened, the default shutdown on the last window's close never comes.
 			if(SysInfoAPI.OS!=OS.Windows7)
+			{
+				Shutdown();
 				return;
+			}
 			MainWindow=new Main();
 			MainWindow.Show();
 		}
