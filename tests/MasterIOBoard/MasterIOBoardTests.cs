@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using GarriVel.MasterIOBoard.Communication;
 using GarriVel.MasterIOBoard.Communication.Core;
 using GarriVel.MasterIOBoard.Communication.PID0x513;
 using GarriVel.Stubs.UsbWatcher;
+using GarriVel.Tests.Lighting;
 using Xunit;
 
 namespace GarriVel.Tests.MasterIOBoard
@@ -152,16 +152,18 @@ namespace GarriVel.Tests.MasterIOBoard
         public void FirmwareUpgradeWritesEveryUsedPageOfTheApplicationArea()
         {
             connect();
-            // Code on page 9 and constants on page 20, pages 10 to 19 unused.
-            byte[] image = firmwareImage("00010205", 12 * 512);
+            // Code on page 9 and constants on page 20, pages 10 to 19 unused (blank).
+            byte[] image = LightingBoardsTests.Rom("00010205", 12 * 512 - 8);
             for (int i = 512; i < 11 * 512; i++)
                 image[i] = 0xFF;
-            Assert.True(api.WriteFirmware(writeHexFile(image, "\r\n"), false));
+            string hex = LightingBoardsTests.IntelHex(0x1200, image.Take(512).ToArray()).Replace(":00000001FF\r\n", "")
+                + LightingBoardsTests.IntelHex(0x1200 + 11 * 512, image.Skip(11 * 512).ToArray());
+            Assert.True(api.WriteFirmware(writeHex(hex), false));
             Assert.Equal(image, flash(0x1200, image.Length));
 
             // Pages 9 to 123: the whole application area.
-            image = firmwareImage("00010206", 0xF800 - 0x1200);
-            Assert.True(api.WriteFirmware(writeHexFile(image, "\r\n"), false));
+            image = LightingBoardsTests.Rom("00010206", 0xF800 - 0x1200 - 8);
+            Assert.True(api.WriteFirmware(writeHex(LightingBoardsTests.IntelHex(0x1200, image)), false));
             Assert.Equal(image, flash(0x1200, image.Length));
         }
 
@@ -171,17 +173,7 @@ namespace GarriVel.Tests.MasterIOBoard
             connect();
             Assert.ThrowsAny<IOException>(() => api.WriteFirmware(Path.Combine(stubDir, "missing.hex"), false));
             Assert.False(api.IsWritingFirmware);
-            Assert.False(api.WriteFirmware(writeHexFile(firmwareImage("00010204", 64), "\n"), false));
-        }
-
-        /// <summary>The version digits followed by length - 8 code bytes.</summary>
-        private static byte[] firmwareImage(string version, int length)
-        {
-            byte[] image = new byte[length];
-            Encoding.ASCII.GetBytes(version).CopyTo(image, 0);
-            for (int i = 8; i < image.Length; i++)
-                image[i] = (byte)i;
-            return image;
+            Assert.False(api.WriteFirmware(writeHex(LightingBoardsTests.IntelHex(0x1200, LightingBoardsTests.Rom("00010204", 56)).Replace("\r\n", "\n")), false));
         }
 
         /// <summary>What the board's flash holds, kept by the stand-in in hid-0513.</summary>
@@ -193,30 +185,13 @@ namespace GarriVel.Tests.MasterIOBoard
         /// <summary>Intel HEX with the version digits at 0x1200 followed by some code bytes.</summary>
         private string writeHexFile(string version)
         {
-            return writeHexFile(firmwareImage(version, 64), "\r\n");
+            return writeHex(LightingBoardsTests.IntelHex(0x1200, LightingBoardsTests.Rom(version, 56)));
         }
 
-        /// <summary>Intel HEX of image at 0x1200 in records of 16 bytes, leaving out those of blank (0xFF) bytes.</summary>
-        private string writeHexFile(byte[] image, string lineEnd)
+        private string writeHex(string hex)
         {
-            var hex = new StringBuilder();
-            for (int offset = 0; offset < image.Length; offset += 16)
-            {
-                if (image.Skip(offset).Take(16).All(b => b == 0xFF))
-                    continue;
-                int address = 0x1200 + offset;
-                int sum = 16 + (address >> 8) + (address & 0xFF);
-                hex.AppendFormat(":10{0:X4}00", address);
-                for (int i = 0; i < 16; i++)
-                {
-                    hex.AppendFormat("{0:X2}", image[offset + i]);
-                    sum += image[offset + i];
-                }
-                hex.AppendFormat("{0:X2}{1}", (-sum) & 0xFF, lineEnd);
-            }
-            hex.Append(":00000001FF" + lineEnd);
             string path = Path.Combine(stubDir, "firmware.hex");
-            File.WriteAllText(path, hex.ToString());
+            File.WriteAllText(path, hex);
             return path;
         }
     }
