@@ -1,5 +1,3 @@
-using GarriVel.ZenroRo.Domain;
-
 namespace GarriVel.ZenroRo.Domain.impl
 {
     /// <summary>

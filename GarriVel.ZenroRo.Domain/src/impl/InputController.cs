@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using GarriVel.ZenroRo.Domain.impl;
-
 namespace GarriVel.ZenroRo.Domain.impl
 {
 	public class InputController:IInputController

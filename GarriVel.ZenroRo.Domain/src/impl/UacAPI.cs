@@ -1,5 +1,4 @@
 using GarriVel.ZenroRo.COM;
-using GarriVel.ZenroRo.Domain.impl;
 using ICSharpCode.UAC;
 using System;
 
