@@ -22,16 +22,16 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public Guid PowerGetActiveScheme() {
 			uint e;
 
-			IntPtr s = IntPtr.Zero;
-			// The API allocates the GUID and hands back a pointer to it in s. The GUID is copied
-			// out with PtrToStructure, and the pointer itself is never released here.
-			e = PowerProfMap.PowerGetActiveScheme(IntPtr.Zero, ref s);
+			IntPtr activeScheme = IntPtr.Zero;
+			// The API allocates the GUID and hands back a pointer to it in activeScheme. The GUID is
+			// copied out with PtrToStructure, and the pointer itself is never released here.
+			e = PowerProfMap.PowerGetActiveScheme(IntPtr.Zero, ref activeScheme);
 
 			assertSuccess(e, "retreive active scheme");
 
-			// If the call failed, s stays IntPtr.Zero and the PtrToStructure call has no valid
-			// memory to read.
-			return (Guid)Marshal.PtrToStructure(s, typeof(Guid));
+			// If the call failed, activeScheme stays IntPtr.Zero and the PtrToStructure call has no
+			// valid memory to read.
+			return (Guid)Marshal.PtrToStructure(activeScheme, typeof(Guid));
 		}
 
 		/*
@@ -432,11 +432,11 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		#region Domain Functions
 
 		public SYSTEM_POWER_CAPABILITIES GetPwrCapabilities() {
-			SYSTEM_POWER_CAPABILITIES pss;
+			SYSTEM_POWER_CAPABILITIES capabilities;
 			// The success flag is discarded here, so on failure the caller gets whatever the out
 			// struct holds.
-			PowerProfMap.GetPwrCapabilities(out pss);
-			return pss;
+			PowerProfMap.GetPwrCapabilities(out capabilities);
+			return capabilities;
 		}
 
 		public bool isPwrHibernateAllowed() {
@@ -444,10 +444,10 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		}
 
 		public bool sleepButtonPresent() {
-			SYSTEM_POWER_CAPABILITIES pss;
-			bool succeded = PowerProfMap.GetPwrCapabilities(out pss);
+			SYSTEM_POWER_CAPABILITIES capabilities;
+			bool succeeded = PowerProfMap.GetPwrCapabilities(out capabilities);
 			// Reports false when capabilities could not be read, rather than trusting the struct.
-			return succeded ? pss.SleepButtonPresent : false;
+			return succeeded ? capabilities.SleepButtonPresent : false;
 		}
 
 		//PowerRestoreDefaultPowerSchemes
