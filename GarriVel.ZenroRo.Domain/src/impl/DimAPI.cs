@@ -22,7 +22,7 @@ namespace GarriVel.ZenroRo.Domain.impl
 
         private int dimMax;
 
-        private IWmiMonitorBrightness dimObj;
+        private IWmiMonitorBrightness monitorBrightness;
 
         public IWmiAPI WmiAPI
         {
@@ -70,16 +70,16 @@ namespace GarriVel.ZenroRo.Domain.impl
             get { return 10-dimValue; }
         }
 
-        private IWmiMonitorBrightness DimObj
+        private IWmiMonitorBrightness MonitorBrightness
         {
             // A null lookup is not cached, so every access queries again until an instance is
             // found.
-            get { return dimObj ?? (dimObj = api.getInstanceOfMonitorBrightness()); }
+            get { return monitorBrightness ?? (monitorBrightness = api.getInstanceOfMonitorBrightness()); }
         }
 
         public bool canDim()
         {
-            return !(DimObj == null);
+            return !(MonitorBrightness == null);
         }
 
         public void dim()
@@ -92,7 +92,7 @@ namespace GarriVel.ZenroRo.Domain.impl
             try
             {
                 // An exception here is swallowed and the status stays normal.
-                DimObj.setBrightness(BrightnessLevel);
+                MonitorBrightness.setBrightness(BrightnessLevel);
                 status = Status.dimmed;
             }
             catch
@@ -110,7 +110,7 @@ namespace GarriVel.ZenroRo.Domain.impl
             try
             {
                 // Restores the level the monitor object keeps rather than a computed one.
-                DimObj.restoreBrightness();
+                MonitorBrightness.restoreBrightness();
                 status = Status.normal;
             }
             catch

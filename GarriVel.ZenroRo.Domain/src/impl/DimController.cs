@@ -89,7 +89,7 @@ namespace GarriVel.ZenroRo.Domain.impl
             }
         }
 
-        public void onTime(object Status)
+        public void onTime(object state)
         {
             process();
         }
