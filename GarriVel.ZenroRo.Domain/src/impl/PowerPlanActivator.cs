@@ -12,8 +12,8 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		/// </summary>
 		static readonly object activation = new object();
 
-		IPowerPlan plan;
-		public IPowerPlan ActivePlan { get { return this.plan; } }
+		IPowerPlan activePlan;
+		public IPowerPlan ActivePlan { get { return this.activePlan; } }
 
 		IPowerPlan getActiveFrom(IEnumerable<IPowerPlan> plans) {
 			Guid activeSchemeGUID = api.PowerGetActiveScheme();
@@ -37,13 +37,13 @@ namespace GarriVel.ZenroRo.Domain.impl {
 
 		void switchFor(IPowerPlan newPlan) {
 			// Compares references, so selecting the already active plan object does nothing.
-			if (plan == newPlan)
+			if (activePlan == newPlan)
 				return;
 			lock (activation) {
 				newPlan.Active = true;
-				if (plan != null)
-					plan.Active = false;
-				plan = newPlan;
+				if (activePlan != null)
+					activePlan.Active = false;
+				activePlan = newPlan;
 			}
 		}
 	}
