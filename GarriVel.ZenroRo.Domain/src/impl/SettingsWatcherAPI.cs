@@ -19,7 +19,7 @@ namespace GarriVel.ZenroRo.Domain.impl {
 
 		SettingsWatcherAPIMap.SERVICE_STATUS stopRequested {
 			// State 1 reports the service as stopped.
-			get { return new SettingsWatcherAPIMap.SERVICE_STATUS { serviceType = SettingsWatcherAPIMap.SERVICE_WIN32_OWN_PROCESS, currentState = 1 }; }
+			get { return new SettingsWatcherAPIMap.SERVICE_STATUS { serviceType = SettingsWatcherAPIMap.SERVICE_WIN32_OWN_PROCESS, currentState = ServiceState.Stopped }; }
 		}
 
 		public bool watchPowerEvents(IntPtr eventHandler) {
