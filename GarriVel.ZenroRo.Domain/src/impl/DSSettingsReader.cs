@@ -101,12 +101,10 @@ namespace GarriVel.ZenroRo.Domain.impl
 
 		private IHardwareRequirement readHardwareRequirement(SettingsDS.HardwareRequirementsRow hardwareRequirementRow, SettingsDS ds)
 		{
-			var hardwareRequirement = new HardwareRequirement {
+			return new HardwareRequirement {
 																Guid = hardwareRequirementRow.guid,
 																WmiQuery = hardwareRequirementRow.wmiQuery,
 															  };
-			
-			return hardwareRequirement;
 		}
 
 		/// <summary>
@@ -197,12 +195,12 @@ namespace GarriVel.ZenroRo.Domain.impl
 			
 			readSetting(setting, settingRow);
 			
-			var count = 0;
+			var index = 0;
 			
 			// Values are numbered from 0 in the order Select returns the rows. Three rows give
 			// indexes 0, 1 and 2.
 			foreach (SettingsDS.DiscreteValuesRow discreteValuesRow in ds.DiscreteValues.Select("setting = " + settingRow.id))
-				setting.PossibleValues.Add(new PossibleValue(count++, discreteValuesRow.value));
+				setting.PossibleValues.Add(new PossibleValue(index++, discreteValuesRow.value));
 			
 			return setting;
 		}

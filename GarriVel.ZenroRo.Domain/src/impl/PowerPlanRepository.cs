@@ -39,12 +39,12 @@ namespace GarriVel.ZenroRo.Domain.impl
         /// </summary>
         public List<IPowerPlan> allPlans()
         {
-            var count = 0;
+            var index = 0;
 
             plans = new List<IPowerPlan>();
 
             Guid guid;
-            while ((guid = api.PowerEnumerate(count++)) != Guid.Empty)
+            while ((guid = api.PowerEnumerate(index++)) != Guid.Empty)
                 plans.Add(powerPlanReader.read(guid));
 
             return plans;
