@@ -72,9 +72,9 @@ namespace GarriVel.ZenroRo.Domain.impl {
 
 		void trigger(IPowerBroadcastSetting setting) {
 			// Every entry with a matching Guid is called, in the order it was added.
-			foreach (WatchedSetting watchSetting in this.settings)
-				if (watchSetting.Setting.Equals(setting.Setting))
-					watchSetting.Callback(setting);
+			foreach (WatchedSetting watchedSetting in this.settings)
+				if (watchedSetting.Setting.Equals(setting.Setting))
+					watchedSetting.Callback(setting);
 		}
 
 		protected void handlePowerSettingChangeEvent(int control, IntPtr eventType, IntPtr eventData) {

@@ -43,8 +43,8 @@ namespace GarriVel.ZenroRo.Domain.impl
 		{
 			try {
 				ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiRoot, select(className));
-                foreach (ManagementObject obj in searcher.Get())
-                    return obj["InstanceName"].ToString();
+                foreach (ManagementObject instance in searcher.Get())
+                    return instance["InstanceName"].ToString();
 			} catch { }
 
 			return string.Empty;

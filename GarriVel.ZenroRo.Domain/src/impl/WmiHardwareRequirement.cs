@@ -26,8 +26,8 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		/// first miss, and an empty list counts as met.
 		/// </summary>
 		public virtual bool AreMet(List<IHardwareRequirement> hardwareRequirements) {
-			foreach (IHardwareRequirement requires in hardwareRequirements)
-				if( !api.HasInstances(requires.WmiQuery, WmiRoot))
+			foreach (IHardwareRequirement requirement in hardwareRequirements)
+				if( !api.HasInstances(requirement.WmiQuery, WmiRoot))
 					return false;
 			return true;
 		}

@@ -15,11 +15,11 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		/// Parameters come from the WMI method definition, so the names must match WmiSetBrightness
 		/// exactly.
 		/// </summary>
-		ManagementBaseObject inParams(int BrightnessLevel) {
-			ManagementBaseObject detail = core.GetMethodParameters("WmiSetBrightness");
-			detail["Brightness"] = BrightnessLevel;
-			detail["Timeout"] = 0;
-			return detail;
+		ManagementBaseObject inParams(int level) {
+			ManagementBaseObject parameters = core.GetMethodParameters("WmiSetBrightness");
+			parameters["Brightness"] = level;
+			parameters["Timeout"] = 0;
+			return parameters;
 		}
 
 		public void setBrightness(int level) {
