@@ -20,7 +20,6 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public Guid Id { get { return this.id; } }
 
 		void extractCore(IntPtr lParam) {
-			core = new SettingsWatcherAPIMap.POWERBROADCAST_SETTING();
 			core = (SettingsWatcherAPIMap.POWERBROADCAST_SETTING) Marshal.PtrToStructure(lParam, typeof(SettingsWatcherAPIMap.POWERBROADCAST_SETTING));
 		}
 
