@@ -13,7 +13,7 @@ namespace GarriVel.ZenroRo.Domain
         /// <summary>
         /// File of the application's plans, beside the domain assembly.
         /// </summary>
-        public static string appDS = impl.SysInfoAPI.AssemblyPath + "\\plans.xml";
+        public static string appDSFile = impl.SysInfoAPI.AssemblyPath + "\\plans.xml";
 
         static SettingsDS appDataSet;
         public static SettingsDS AppDS
@@ -23,8 +23,8 @@ namespace GarriVel.ZenroRo.Domain
                 if (appDataSet == null)
                 {
                     appDataSet = new SettingsDS();
-                    if (File.Exists(appDS))
-                        appDataSet.ReadXml(appDS);
+                    if (File.Exists(appDSFile))
+                        appDataSet.ReadXml(appDSFile);
                 }
                 return appDataSet;
             }

@@ -69,8 +69,8 @@ namespace GarriVel.Tests.ZenroRo
         [Fact]
         public void APlanNeverSavedInTheApplicationsPlansIsDeletedFromThemAndTheRestSaved()
         {
-            string saved = SettingsDS.appDS;
-            SettingsDS.appDS = System.IO.Path.Combine(stubDir, "plans.xml");
+            string saved = SettingsDS.appDSFile;
+            SettingsDS.appDSFile = System.IO.Path.Combine(stubDir, "plans.xml");
             try
             {
                 var manager = ClassFactory.newPowerPlanManager();
@@ -78,12 +78,12 @@ namespace GarriVel.Tests.ZenroRo
                 plans.save(plan(manager, Personality.Balanced.Id));
                 plans.delete(plan(manager, Personality.PowerSaver.Id));
                 var file = new SettingsDS();
-                file.ReadXml(SettingsDS.appDS);
+                file.ReadXml(SettingsDS.appDSFile);
                 Assert.Equal(new[] { Personality.Balanced.Id }, file.Plans.Rows.Cast<SettingsDS.PlansRow>().Select(row => row.guid));
             }
             finally
             {
-                SettingsDS.appDS = saved;
+                SettingsDS.appDSFile = saved;
             }
         }
 

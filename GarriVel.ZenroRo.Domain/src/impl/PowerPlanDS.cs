@@ -36,7 +36,7 @@ namespace GarriVel.ZenroRo.Domain.impl
 			// Changes are accepted before the write, so the in-memory DataSet and the file agree
 			// afterwards.
 			ds.AcceptChanges();
-			ds.writeXml(SettingsDS.appDS);
+			ds.writeXml(SettingsDS.appDSFile);
 		}
 		
 		/// <summary>
