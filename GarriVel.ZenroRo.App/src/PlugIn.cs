@@ -18,7 +18,7 @@ namespace GarriVel.ZenroRo.App {
         /// </summary>
         public PlugIn() {
             plugInName = "ZenroRo";
-            minOSVersionRequired = 6;
+            minOSVersionRequired = APIMap.VISTA_OS_VERSION;
 
             // Any failure here leaves the icons or the plug-in type unset. The type is found by
             // name, so renaming ZenroRoPlugin makes the lookup return null.
