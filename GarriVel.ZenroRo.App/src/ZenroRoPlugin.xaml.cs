@@ -177,17 +177,17 @@ namespace GarriVel.ZenroRo.App
 			settingsWatcher.add(Settings.Personality, activePlanChanged);
 			settingsWatcher.add(Settings.PowerStatusChange, powerStatusChanged);
 		}
-		ISetting unwrap(ISetting packet)
+		ISetting unwrap(ISetting setting)
 		{
 			// Range settings arrive wrapped. Validation and updates work on the wrapped core.
-			if (!(packet is IWrap<IRange>)) return packet;
-			return (packet as IWrap<IRange>).Core;
+			if (!(setting is IWrap<IRange>)) return setting;
+			return (setting as IWrap<IRange>).Core;
 		}
 		void settingChanged(object sender, RoutedEventArgs e)
 		{
-			CustomRoutedEvents.SettingModifiedEventArgs ce = (CustomRoutedEvents.SettingModifiedEventArgs)e;
-			ISetting setting = unwrap(ce.setting);
-			TextBox nb = ce.OriginalSource as TextBox;
+			CustomRoutedEvents.SettingModifiedEventArgs args = (CustomRoutedEvents.SettingModifiedEventArgs)e;
+			ISetting setting = unwrap(args.setting);
+			TextBox textBox = args.OriginalSource as TextBox;
 			if (setting.isValid)
 			{
 				Model.updateSetting(setting);
@@ -197,7 +197,7 @@ namespace GarriVel.ZenroRo.App
 				// An invalid value is reported and the edit is reverted in the text box that
 				// raised the event.
 				MsgBox.Show(Properties.Resources.Error, Properties.Resources.InvalidSetting + " " + setting.Name);
-				nb.Undo();
+				textBox.Undo();
 			}
 			refresh();
 		}
