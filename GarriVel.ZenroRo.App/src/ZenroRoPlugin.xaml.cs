@@ -205,7 +205,7 @@ namespace GarriVel.ZenroRo.App
 		protected void runningOnBatteryChanged(IPowerBroadcastSetting setting)
 		{
 			// Index 0 means not on batteries; any other index counts as battery power.
-			Model.IsOnBatteries = (setting.CurrentIndex == 0 ? false : true);
+			Model.IsOnBatteries = setting.CurrentIndex != 0;
 			NavPNL.refresh();
 		}
 		protected void activePlanChanged(IPowerBroadcastSetting setting)
