@@ -16,9 +16,9 @@ namespace GarriVel.ZenroRo.App {
         public class SettingModifiedEventArgs : RoutedEventArgs {
             public ISetting setting;
 
-            public SettingModifiedEventArgs(RoutedEvent routed_event, object source, ISetting powersetting)
-                : base(routed_event, source) {
-                    setting = powersetting;
+            public SettingModifiedEventArgs(RoutedEvent routedEvent, object source, ISetting powerSetting)
+                : base(routedEvent, source) {
+                    setting = powerSetting;
             }
         }
 

@@ -53,11 +53,11 @@ namespace GarriVel.ZenroRo.App {
             powerPlans.SelectedItem = null;
             powerPlans.SelectedItem = Model.SelectedPlan;
             if (powerPlans.ItemsSource != null) {
-                ICollectionView cView = CollectionViewSource.GetDefaultView(powerPlans.ItemsSource);
+                ICollectionView plansView = CollectionViewSource.GetDefaultView(powerPlans.ItemsSource);
                 // The default view is shared by all users of ItemsSource; clearing first stops
                 // sort descriptions piling up on each refresh.
-                cView.SortDescriptions.Clear();
-                cView.SortDescriptions.Add(new System.ComponentModel.SortDescription("Name", System.ComponentModel.ListSortDirection.Ascending));
+                plansView.SortDescriptions.Clear();
+                plansView.SortDescriptions.Add(new System.ComponentModel.SortDescription("Name", System.ComponentModel.ListSortDirection.Ascending));
             }
             // A composite plan stands for several plans, so the plural suffix is used.
             titlePosLBL.Content = multiplePlansSelected ? Properties.Resources.QuickSettingsSuffixPlural : Properties.Resources.QuickSettingsSuffix;

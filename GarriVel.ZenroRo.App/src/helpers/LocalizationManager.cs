@@ -54,9 +54,9 @@ namespace GarriVel.ZenroRo.App.helpers {
         }
 
         private string translationFor(string dictionaryEntry) {
-            var dicProp = typeof(Properties.Resources).GetProperty(dictionaryEntry);
+            var property = typeof(Properties.Resources).GetProperty(dictionaryEntry);
             // A key with no matching property makes GetProperty return null, and this line throws.
-            return dicProp.GetValue(null, null).ToString();
+            return property.GetValue(null, null).ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {

@@ -6,15 +6,15 @@ namespace GarriVel.ZenroRo.App.helpers
 {
 	public class UIBinder
 	{
-		public static Binding bind(object source, DependencyObject target, DependencyProperty dp)
+		public static Binding bind(object source, DependencyObject target, DependencyProperty property)
 		{
-			Binding b = new Binding();
-			b.Source = source;
+			Binding binding = new Binding();
+			binding.Source = source;
 			// OneTime copies the source value once, so later source changes do not reach the
 			// target.
-			b.Mode = BindingMode.OneTime;
-			BindingOperations.SetBinding(target, dp, b);
-			return b;
+			binding.Mode = BindingMode.OneTime;
+			BindingOperations.SetBinding(target, property, binding);
+			return binding;
 		}
 		public static void bind(string content, ContentControl target)
 		{
