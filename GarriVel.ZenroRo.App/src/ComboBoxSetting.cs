@@ -17,7 +17,7 @@ namespace GarriVel.ZenroRo.App {
         private Item setting {
             // A null DataContext yields null, which raises nothing; a DataContext that is not an
             // ISetting throws on the cast.
-            get { return (Item)(DataContext ?? null); }
+            get { return (Item)DataContext; }
         }
     }
 }

@@ -22,7 +22,7 @@ namespace GarriVel.ZenroRo.App {
         /// Gets the setting associated to this control
         /// </summary>
         private Item setting {
-            get { return (Item)(DataContext ?? null); }
+            get { return (Item)DataContext; }
         }
 
         protected override void OnLostFocus(RoutedEventArgs e) {
