@@ -49,8 +49,7 @@ namespace GarriVel.ZenroRo.App.helpers {
         private PropertyInfo[] getEnglishDictionary() {
             // The culture stays English while the caller reads the texts; the caller sets it back.
             Properties.Resources.Culture = new CultureInfo("en");
-            var result = typeof(Properties.Resources).GetProperties(BindingFlags.Static | BindingFlags.Public);
-            return result;
+            return typeof(Properties.Resources).GetProperties(BindingFlags.Static | BindingFlags.Public);
         }
 
         private string translationFor(string dictionaryEntry) {
