@@ -146,9 +146,8 @@ namespace GarriVel.ZenroRo.App
 		public void RegisterEventHandler(IntPtr handle, WindowEventHandler function)
 		{
 			EventHandler = function;
-			HwndSource source = HwndSource.FromHwnd(handle);
 			// The hook receives messages sent to the native window behind handle.
-			source.AddHook(new HwndSourceHook(function));
+			HwndSource.FromHwnd(handle).AddHook(new HwndSourceHook(function));
 		}
 		public IntPtr CoreHandle
 		{
@@ -160,8 +159,7 @@ namespace GarriVel.ZenroRo.App
 				{
 					node = node.Parent as FrameworkElement;
 				}
-				WindowInteropHelper interop = new WindowInteropHelper(node as Window);
-				return interop.Handle;
+				return new WindowInteropHelper(node as Window).Handle;
 			}
 		}
 		#endregion
