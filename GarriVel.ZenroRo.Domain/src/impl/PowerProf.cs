@@ -139,8 +139,8 @@ namespace GarriVel.ZenroRo.Domain.impl {
 		public bool isHiddenSetting(Guid subGroup, Guid setting) {
 			// Only bit 0 of the returned attribute mask is tested. Any other bits the API sets are
 			// ignored.
-			uint s = PowerProfMap.PowerReadSettingAttributes(subGroup.ToByteArray(), setting.ToByteArray());
-			return (s & 0x00000001) != 0;
+			uint attributes = PowerProfMap.PowerReadSettingAttributes(subGroup.ToByteArray(), setting.ToByteArray());
+			return (attributes & 0x00000001) != 0;
 		}
 
 		private string PowerReadDescription(byte[] scheme, byte[] subGroup, byte[] setting) {
