@@ -202,8 +202,8 @@ namespace GarriVel.CommandCenter
         {
             // A new options dialog is created each time. It stores the chosen interval itself on
             // OK, so nothing is read back here.
-            UpgradeOptionsDlg testWindow = new UpgradeOptionsDlg();
-            testWindow.ShowDialog();
+            UpgradeOptionsDlg optionsDialog = new UpgradeOptionsDlg();
+            optionsDialog.ShowDialog();
         }
 
     }

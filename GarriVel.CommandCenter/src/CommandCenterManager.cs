@@ -199,9 +199,9 @@ namespace GarriVel.CommandCenter
         private void CheckStealhMode()
         {
             StealthModeService stMode = new StealthModeService();
-            Int32 t = stMode.GetStealthMode();
+            Int32 stealthMode = stMode.GetStealthMode();
             // Any non-zero value from the service counts as on.
-            StealthModeOn = !(t == 0);
+            StealthModeOn = !(stealthMode == 0);
         }
      }
 }

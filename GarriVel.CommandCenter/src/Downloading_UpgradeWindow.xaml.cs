@@ -158,8 +158,8 @@ namespace GarriVel.CommandCenter
         private void StartWorkerThreads()
         {
             StartWorker();                    
-            string l = System.IO.Path.GetTempPath();
-            _destinationFile = l + System.IO.Path.GetFileName(_destinationFile);
+            string tempFolder = System.IO.Path.GetTempPath();
+            _destinationFile = tempFolder + System.IO.Path.GetFileName(_destinationFile);
                             
             _ThreadDownloadingFile = new Thread(StartDownloading);
             _ThreadDownloadingFile.Start(new[] {_httpLocation, _destinationFile});
