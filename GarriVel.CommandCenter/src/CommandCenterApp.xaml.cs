@@ -162,12 +162,12 @@ namespace GarriVel.CommandCenter
             return hasnewversion;
         }
 
-        private bool StartUpgradingProcess(string latestVersionInfoFile)
+        private bool StartUpgradingProcess(string installerFile)
         {         
             bool isstarted = false;
             try
             {
-                Process.Start(latestVersionInfoFile);
+                Process.Start(installerFile);
                 isstarted = true;
             }
             catch (Exception e)

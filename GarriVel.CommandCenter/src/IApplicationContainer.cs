@@ -7,7 +7,7 @@ namespace GarriVel.CommandCenter
     /// </summary>
     internal interface IApplicationContainer
     {
-        bool AddApplication(ICommandCenterPlugIn uc);
-        bool RemoveApplication(ICommandCenterPlugIn uc);
+        bool AddApplication(ICommandCenterPlugIn plugIn);
+        bool RemoveApplication(ICommandCenterPlugIn plugIn);
     }
 }

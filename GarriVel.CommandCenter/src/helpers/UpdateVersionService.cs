@@ -93,8 +93,8 @@ namespace GarriVel.CommandCenter.helpers
                 currentVersion.Platform = GetPlatform(Model);
                 currentVersion.Culture = Properties.Resources.Culture.ToString();
                 
-                string withurlforTesting = !isInTestingMode ? GarriVel.CommandCenter.Properties.Settings.Default.CommandCenterService : "";                
-                CommandCenterService serviceWeb = CreateUpgradeWebService(withurlforTesting);
+                string serviceUrl = !isInTestingMode ? GarriVel.CommandCenter.Properties.Settings.Default.CommandCenterService : "";                
+                CommandCenterService serviceWeb = CreateUpgradeWebService(serviceUrl);
                 
                  if (serviceWeb != null)
                 {
@@ -108,12 +108,12 @@ namespace GarriVel.CommandCenter.helpers
             return LatestVersionInfo != null;
         }
 
-        private CommandCenterService CreateUpgradeWebService(string withurlforTesting)
+        private CommandCenterService CreateUpgradeWebService(string serviceUrl)
         {
             CommandCenterService objwebService = new CommandCenterService();
-            if (withurlforTesting != string.Empty)
+            if (serviceUrl != string.Empty)
             {
-                objwebService.Url = withurlforTesting;
+                objwebService.Url = serviceUrl;
             }
 
             return objwebService;
