@@ -61,8 +61,7 @@ namespace GarriVel.CommandCenter
             {
                 Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
 
-                string ass = assembly.FullName;
-                string[] tokens = ass.Split(new char[] { ',' });
+                string[] tokens = assembly.FullName.Split(new char[] { ',' });
 
                 // A full name has four comma-separated parts; fewer means the version token cannot
                 // be relied on.

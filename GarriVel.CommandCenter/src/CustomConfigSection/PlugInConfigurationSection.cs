@@ -27,8 +27,7 @@ namespace GarriVel.CommandCenter.CustomConfigSection
         {
             get
             {
-                PlugInConfigElementCollection PlugInCollection = (PlugInConfigElementCollection)(base[""]);
-                return PlugInCollection;
+                return (PlugInConfigElementCollection)base[""];
             }
         }
 
