@@ -3,7 +3,6 @@ using System.Windows;
 using System.IO;
 using System.ComponentModel;
 using System.Threading;
-using GarriVel.CommandCenter;
 using GarriVel.Tools;
 using GarriVel.CommandCenter.Properties;
 

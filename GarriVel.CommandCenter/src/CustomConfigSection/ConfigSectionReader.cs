@@ -133,7 +133,7 @@ namespace GarriVel.CommandCenter.CustomConfigSection
                         Type.GetType(PlugInConfigElmt.ImplementationType); //link with the assembly...
                         // With startup parameters the type needs a constructor taking one
                         // IPlugInParameter[]; without them it needs a parameterless constructor.
-                        object obj = plugParam == null ? Activator.CreateInstance(Type.GetType(PlugInConfigElmt.ImplementationType)) : Activator.CreateInstance(Type.GetType(PlugInConfigElmt.ImplementationType), new object[] { plugParam });;
+                        object obj = plugParam == null ? Activator.CreateInstance(Type.GetType(PlugInConfigElmt.ImplementationType)) : Activator.CreateInstance(Type.GetType(PlugInConfigElmt.ImplementationType), new object[] { plugParam });
                         plugIn = obj as ICommandCenterPlugIn;
                     }
                     catch (Exception)
