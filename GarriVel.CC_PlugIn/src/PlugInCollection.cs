@@ -110,12 +110,12 @@ namespace GarriVel.CC_PlugIn
         public class PlugInCollectionEnumerator : IEnumerator
         {
             IEnumerator _enumerator;
-            IEnumerable _temp;
+            IEnumerable _collection;
 
-            public PlugInCollectionEnumerator(PlugInCollection mappings)
+            public PlugInCollectionEnumerator(PlugInCollection plugIns)
             {
-                this._temp = ((IEnumerable)(mappings));
-                this._enumerator = _temp.GetEnumerator();
+                this._collection = plugIns;
+                this._enumerator = _collection.GetEnumerator();
             }
 
             public ICommandCenterPlugIn Current
