@@ -3,7 +3,6 @@ using System.Windows;
 using System.IO;
 using System.ComponentModel;
 using System.Threading;
-using GarriVel.CommandCenter;
 using GarriVel.Tools;
 using GarriVel.CommandCenter.Properties;
 
@@ -158,8 +157,8 @@ namespace GarriVel.CommandCenter
         private void StartWorkerThreads()
         {
             StartWorker();                    
-            string l = System.IO.Path.GetTempPath();
-            _destinationFile = l + System.IO.Path.GetFileName(_destinationFile);
+            string tempFolder = System.IO.Path.GetTempPath();
+            _destinationFile = tempFolder + System.IO.Path.GetFileName(_destinationFile);
                             
             _ThreadDownloadingFile = new Thread(StartDownloading);
             _ThreadDownloadingFile.Start(new[] {_httpLocation, _destinationFile});
