@@ -13,14 +13,14 @@ namespace GarriVel.MasterIOBoard.Communication.Core
 
             System.Array.Copy(entry, 0, result, 0, 6);
 
-            result[6] = (byte)(entry[6] & (byte)0xF0);
-            result[6] |= (byte)(entry[7] >> (byte)4);
+            result[6] = (byte)(entry[6] & 0xF0);
+            result[6] |= (byte)(entry[7] >> 4);
 
-            result[7] = (byte)(entry[8] & (byte)0xF0);
-            result[7] |= (byte)(entry[9] >> (byte)4);
+            result[7] = (byte)(entry[8] & 0xF0);
+            result[7] |= (byte)(entry[9] >> 4);
 
-            result[8] = (byte)(entry[10] & (byte)0xF0);
-            result[8] |= (byte)(entry[11] >> (byte)4);
+            result[8] = (byte)(entry[10] & 0xF0);
+            result[8] |= (byte)(entry[11] >> 4);
 
             return result;
         }
