@@ -1,4 +1,3 @@
-using GarriVel.MasterIOBoard.Communication.Core;
 using System;
 
 namespace GarriVel.MasterIOBoard.Communication.Core.Classes
