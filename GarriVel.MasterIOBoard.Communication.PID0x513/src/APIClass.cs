@@ -118,8 +118,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         private bool connect()
         {
             this.HIDevice.ConnectDevice();
-            bool result = this.HIDevice.IsConnected;
-            return result;
+            return this.HIDevice.IsConnected;
         }
         private GarriVel.MasterIOBoard.Communication.Core.DeviceStatus forceOpenELCDevice()
         {
@@ -583,7 +582,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             double temperature = 0.0;
             // Bit 7 of the sensor id is cleared so it fits the 7-bit id field the device echoes
             // back.
-            byte[] reportPacket = new byte[9] { 0x02, (byte)0x16, 
+            byte[] reportPacket = new byte[9] { 0x02, 0x16, 
                                                 (byte)((int)sensorID & (~(1 << 7))), 
                                                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00};
             bool result = SendCommand(reportPacket);
@@ -606,7 +605,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         public ThermalElement ReadRPMFan(FanID fanID)
         {
             int speed = 0, speedPerc = 0;
-            byte[] reportPacket = new byte[9] {0x02, (byte)0x14, 
+            byte[] reportPacket = new byte[9] {0x02, 0x14, 
                                                 (byte)((int)fanID & (~(1 << 7))),
                                                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00};
             bool result = SendCommand(reportPacket);
@@ -634,8 +633,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             if (!IsConnected)
                 return;
             // 0xFF addresses all fans at once.
-            byte[] reportPacket = new byte[9] { 0x02, (byte)0x17, 
-                                                (byte)((int)0xFF),  //all fans
+            byte[] reportPacket = new byte[9] { 0x02, 0x17, 
+                                                0xFF,  //all fans
                                                 
                                                 (byte)fanMode,   
                                                 0x00, 0x00, 0x00, 0x00, 0x00};

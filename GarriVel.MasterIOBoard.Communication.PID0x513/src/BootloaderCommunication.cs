@@ -189,7 +189,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 ushort byte_count = Convert.ToUInt16((datum << 8)); 
                 ++i;
                 datum = (byte)streamHexFile.ReadByte();
-                byte_count |= (byte)datum;
+                byte_count |= datum;
                 ++i;
                 
                 // --------- ADDRESS
@@ -212,7 +212,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 ushort record_type = Convert.ToUInt16((datum << 8));
                 datum = (byte)streamHexFile.ReadByte();
                 ++i;
-                record_type |= (byte)datum;
+                record_type |= datum;
 
                 // Each truncation check stops parsing; the final check then turns reaching the end
                 // of the stream into a failure.
@@ -223,7 +223,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
                 // CRC is the sum of all nibbles.
                 byte nibbleToByte = ConvertHexToByte(byte_count);
-                crc += (byte)nibbleToByte;
+                crc += nibbleToByte;
                 // The same variable then holds the decoded 16-bit record address, high byte first.
                 ushort upperAddress = Convert.ToUInt16((ConvertHexToByte((ushort)((address & 4294901760)>>16)) & (0x00FF))<<8);
                 crc += Convert.ToByte(upperAddress >> 8);
@@ -242,7 +242,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                         record_type = Convert.ToUInt16((datum<<8));
                         datum = (byte)streamHexFile.ReadByte();
                         ++i;
-                        record_type |= (byte)datum;
+                        record_type |= datum;
                         
                         if (i >= streamLength)
                         {
@@ -281,7 +281,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                     ushort streamCRC = Convert.ToUInt16((datum << 8));
                     datum = (byte)streamHexFile.ReadByte();
                     ++i;
-                    streamCRC |= (byte)datum;
+                    streamCRC |= datum;
 
                     if (i >= streamLength)
                     {
@@ -305,7 +305,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                     record_type = Convert.ToUInt16((datum << 8));
                     datum = (byte)streamHexFile.ReadByte();
                     ++i;
-                    record_type |= (byte)datum;
+                    record_type |= datum;
 
                     if (i < streamLength)
                     {
