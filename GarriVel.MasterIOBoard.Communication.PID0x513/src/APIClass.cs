@@ -284,7 +284,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 return false;
             }
-            byte[] reportPacket = new byte[9u];
+            byte[] reportPacket = new byte[APIClass.REPORT_LENGTH];
             reportPacket[1] = 8;
             reportPacket[2] = (byte)id;
             return this.SendCommand(reportPacket);
@@ -295,7 +295,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 return false;
             }
-            byte[] reportPacket = new byte[9u];
+            byte[] reportPacket = new byte[APIClass.REPORT_LENGTH];
             reportPacket[1] = 9;
             reportPacket[2] = 0;
             return this.SendCommand(reportPacket);
@@ -307,7 +307,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         /// </summary>
         private bool writeMultiplePackets(DataID id, byte[] dataArray, int arrayLength)
         {
-            byte[] ReportPacket = new byte[9u];
+            byte[] ReportPacket = new byte[APIClass.REPORT_LENGTH];
             int numberOfPackets;
             // Zero or negative lengths still send one empty chunk before the finish packet.
             if (arrayLength <= 8)
@@ -588,7 +588,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             bool result = SendCommand(reportPacket);
             if (!result)
                 return new SensorElement(temperature, false);
-            Thread.Sleep(400);
+            Thread.Sleep(DeviceSettings.DeviceResponseDelay);
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;
@@ -611,7 +611,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             bool result = SendCommand(reportPacket);
             if (!result)
                 return new FanElement(speed, speedPerc, false);
-            Thread.Sleep(400);
+            Thread.Sleep(DeviceSettings.DeviceResponseDelay);
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;

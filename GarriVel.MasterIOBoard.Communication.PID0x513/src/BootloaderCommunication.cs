@@ -262,7 +262,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                             break;
                         }
                         MemoryImage[upperAddress + j] = nextbyte;
-                        PageFlags[(upperAddress + j) / 512] = 0x01;			//The page is used
+                        PageFlags[(upperAddress + j) / PAGE_SIZE] = 0x01;			//The page is used
                         crc += nextbyte;
                     }
 
@@ -528,7 +528,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             SendBootloadCommand(hHandle, BL_ExitBootload, BL_ExitBootload_Size, Parameters);
 
             IntPtr hDevice = Hid.GetDeviceHandle();
-            if (hDevice.ToInt32() != -1)
+            if (hDevice.ToInt32() != Hid.INVALID_HANDLE_VALUE)
             {
                 hid.CloseElcDevice(hDevice);
             }
