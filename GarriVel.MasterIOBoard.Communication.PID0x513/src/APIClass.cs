@@ -262,8 +262,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 // The firmware version comes back as eight ASCII digits in bytes 1..8; anything
                 // int.TryParse rejects makes this return false.
-                string aux = Encoding.ASCII.GetString(responsePacket, 1, 8);
-                isSend = int.TryParse(aux, out version);
+                string versionText = Encoding.ASCII.GetString(responsePacket, 1, 8);
+                isSend = int.TryParse(versionText, out version);
             }
             return isSend;
         }
@@ -450,7 +450,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             return HIDevice.IsOpen;
         }
 
-        private bool tryFindDevice(ushort device)
+        private bool tryFindDevice(ushort productId)
         {
             bool found = false;
             int count = 0;
@@ -458,7 +458,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 count++;
                 Thread.Sleep(5000);
-                found = HIDevice.FindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.VendorId, device);
+                found = HIDevice.FindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.VendorId, productId);
             }
             return found;
         }

@@ -222,20 +222,20 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 }
 
                 // CRC is the sum of all nibbles.
-                byte nibbleToByte = ConvertHexToByte(byte_count);
-                crc += nibbleToByte;
-                // The same variable then holds the decoded 16-bit record address, high byte first.
-                ushort upperAddress = Convert.ToUInt16((ConvertHexToByte((ushort)((address & 4294901760)>>16)) & (0x00FF))<<8);
-                crc += Convert.ToByte(upperAddress >> 8);
+                byte dataLength = ConvertHexToByte(byte_count);
+                crc += dataLength;
+                // The 16-bit record address is decoded high byte first.
+                ushort recordAddress = Convert.ToUInt16((ConvertHexToByte((ushort)((address & 4294901760)>>16)) & (0x00FF))<<8);
+                crc += Convert.ToByte(recordAddress >> 8);
                 ushort lowerAddress = (ushort)(address & 65535);
-                upperAddress |= Convert.ToUInt16(ConvertHexToByte(lowerAddress));
-                crc += (byte)upperAddress;
+                recordAddress |= Convert.ToUInt16(ConvertHexToByte(lowerAddress));
+                crc += (byte)recordAddress;
                 nextbyte = ConvertHexToByte(record_type);
                 crc += nextbyte;
                 
                 if (nextbyte == 0)			// Not an 'End of file' record
                 {
-                    for (byte j = 0; j < nibbleToByte; j++)
+                    for (byte j = 0; j < dataLength; j++)
                     {
                         datum = (byte)streamHexFile.ReadByte();			// Each byte is stored in 4 bits (nibbles) withing the HEX file! 
                         ++i;
@@ -251,18 +251,18 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                         
                         nextbyte = ConvertHexToByte(record_type);
 
-                        if ((upperAddress + j) < APP_START_ADDR)				// record address is before/outside the ELC program area - abort
+                        if ((recordAddress + j) < APP_START_ADDR)				// record address is before/outside the ELC program area - abort
                         {
                             isParseOk = false;
                             break;
                         }
-                        if ((upperAddress + j) >= MEMORY_SIZE)				// record address is beyond the end of the maximum 'file'  off 62.5K size - abort
+                        if ((recordAddress + j) >= MEMORY_SIZE)				// record address is beyond the end of the maximum 'file'  off 62.5K size - abort
                         {
                             isParseOk = false;
                             break;
                         }
-                        MemoryImage[upperAddress + j] = nextbyte;
-                        PageFlags[(upperAddress + j) / PAGE_SIZE] = 0x01;			//The page is used
+                        MemoryImage[recordAddress + j] = nextbyte;
+                        PageFlags[(recordAddress + j) / PAGE_SIZE] = 0x01;			//The page is used
                         crc += nextbyte;
                     }
 
@@ -573,8 +573,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                             return false;
                         }
                     }
-                    byte s = Send_BL_WriteBytes((ushort)(AddressToWrite + 500), 12); //Note that a page is 512 and RAM is write protected w/last 12 bytes of flash
-                    if (s != COMMAND_SUCCESS)
+                    byte lastChunkStatus = Send_BL_WriteBytes((ushort)(AddressToWrite + 500), 12); //Note that a page is 512 and RAM is write protected w/last 12 bytes of flash
+                    if (lastChunkStatus != COMMAND_SUCCESS)
                     {
                         return false;
                     }
