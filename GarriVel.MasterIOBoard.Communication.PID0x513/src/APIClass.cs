@@ -42,13 +42,13 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 return Hid.isConnected;
             }
         }
-        public GarriVel.MasterIOBoard.Communication.Core.DeviceStatus Status
+        public DeviceStatus Status
         {
             get
             {
                 if (!IsConnected)
                 {
-                    return GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+                    return DeviceStatus.UnknownError;
                 }
                 return HIDevice.GetStatus();
             }
@@ -87,7 +87,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
         public DeviceStatus OpenDevice()
         {
-            GarriVel.MasterIOBoard.Communication.Core.DeviceStatus status = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+            DeviceStatus status = DeviceStatus.UnknownError;
             // Connect first, then open: OpenDevice is only attempted when the connect step reports
             // a device.
             bool connected = this.HIDevice.IsConnected;
@@ -106,7 +106,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 // its bootloader, so its status is not queried.
                 if (pid != Hid.ELCAppPID)
                 {
-                    status = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.IsBootloader;
+                    status = DeviceStatus.IsBootloader;
                 }
                 else
                 {
@@ -120,9 +120,9 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             this.HIDevice.ConnectDevice();
             return this.HIDevice.IsConnected;
         }
-        private GarriVel.MasterIOBoard.Communication.Core.DeviceStatus forceOpenELCDevice()
+        private DeviceStatus forceOpenELCDevice()
         {
-            GarriVel.MasterIOBoard.Communication.Core.DeviceStatus result = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+            DeviceStatus result = DeviceStatus.UnknownError;
             this.HIDevice.ConnectDevice();
             if (this.HIDevice.IsConnected && Hid.GetPID() == Hid.ELCAppPID)
             {
@@ -268,7 +268,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             return isSend;
         }
 		
-        public bool ClearVisualization(GarriVel.MasterIOBoard.Communication.Core.DataID id)
+        public bool ClearVisualization(DataID id)
         {
             if (!IsConnected) 
                 return false;
@@ -278,7 +278,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             return writeMultiplePackets(id, data, data.Length);
         }
 		
-        public bool WriteStart(GarriVel.MasterIOBoard.Communication.Core.DataID id)
+        public bool WriteStart(DataID id)
         {
             if (!this.IsConnected)
             {
@@ -376,7 +376,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             bootloader.CallBootloader();
             // tryFindDevice waits 5 s before each of up to 4 probes, so re-enumeration as the
             // bootloader may take up to 20 s.
-            if (!tryFindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.BootloaderPID))
+            if (!tryFindDevice(Hid.BootloaderPID))
                 return false;
 
             HIDevice.OpenDevice();
@@ -415,7 +415,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 bool found = false;
                 while (count++ < 6 && !found)
                 {
-                    found = tryFindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID);
+                    found = tryFindDevice(Hid.ELCAppPID);
                     if (!found)
                         Thread.Sleep(10);
                 }
@@ -458,7 +458,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 count++;
                 Thread.Sleep(5000);
-                found = HIDevice.FindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.VendorId, productId);
+                found = HIDevice.FindDevice(Hid.VendorId, productId);
             }
             return found;
         }
@@ -592,7 +592,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;
-            result = Hid.GetReport(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
+            result = Hid.GetReport(Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
             if (result)
             {
                 // Temperature is a whole-degree byte in response byte 0; byte 1 echoes the sensor
@@ -615,7 +615,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;
-            result = Hid.GetReport(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
+            result = Hid.GetReport(Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
             if (result)
             {
                 // Speed is big-endian in bytes 0-1 and duty in byte 2; a duty of 128 becomes

@@ -64,7 +64,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
         private void HidDeviceAddedHandler(object sender, EventArgs e)
         {
-            ushort pid = GarriVel.MasterIOBoard.Communication.Core.Hid.ReportHidDeviceInserted();
+            ushort pid = Hid.ReportHidDeviceInserted();
             // Only insertions whose reported product id matches the watched one are raised.
             if (productId == pid && DeviceInserted != null)
             {
@@ -76,7 +76,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             bool found = true;
             // With product id 0 no lookup is done and removal is never reported.
             if (productId != 0)
-                found = device.FindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.VendorId, productId);
+                found = device.FindDevice(Hid.VendorId, productId);
             if (!found)
             {
                 if (DeviceRemoved != null)
