@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using GarriVel.MasterIOBoard.Communication.Core;
 
 namespace GarriVel.MasterIOBoard.Communication.PID0x513

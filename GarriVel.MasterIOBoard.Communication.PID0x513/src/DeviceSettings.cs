@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-
 namespace GarriVel.MasterIOBoard.Communication.PID0x513
 {
     public class DeviceSettings
