@@ -42,13 +42,13 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 return Hid.isConnected;
             }
         }
-        public GarriVel.MasterIOBoard.Communication.Core.DeviceStatus Status
+        public DeviceStatus Status
         {
             get
             {
                 if (!IsConnected)
                 {
-                    return GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+                    return DeviceStatus.UnknownError;
                 }
                 return HIDevice.GetStatus();
             }
@@ -87,7 +87,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
 
         public DeviceStatus OpenDevice()
         {
-            GarriVel.MasterIOBoard.Communication.Core.DeviceStatus status = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+            DeviceStatus status = DeviceStatus.UnknownError;
             // Connect first, then open: OpenDevice is only attempted when the connect step reports
             // a device.
             bool connected = this.HIDevice.IsConnected;
@@ -106,7 +106,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 // its bootloader, so its status is not queried.
                 if (pid != Hid.ELCAppPID)
                 {
-                    status = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.IsBootloader;
+                    status = DeviceStatus.IsBootloader;
                 }
                 else
                 {
@@ -118,12 +118,11 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         private bool connect()
         {
             this.HIDevice.ConnectDevice();
-            bool result = this.HIDevice.IsConnected;
-            return result;
+            return this.HIDevice.IsConnected;
         }
-        private GarriVel.MasterIOBoard.Communication.Core.DeviceStatus forceOpenELCDevice()
+        private DeviceStatus forceOpenELCDevice()
         {
-            GarriVel.MasterIOBoard.Communication.Core.DeviceStatus result = GarriVel.MasterIOBoard.Communication.Core.DeviceStatus.UnknownError;
+            DeviceStatus result = DeviceStatus.UnknownError;
             this.HIDevice.ConnectDevice();
             if (this.HIDevice.IsConnected && Hid.GetPID() == Hid.ELCAppPID)
             {
@@ -263,13 +262,13 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 // The firmware version comes back as eight ASCII digits in bytes 1..8; anything
                 // int.TryParse rejects makes this return false.
-                string aux = Encoding.ASCII.GetString(responsePacket, 1, 8);
-                isSend = int.TryParse(aux, out version);
+                string versionText = Encoding.ASCII.GetString(responsePacket, 1, 8);
+                isSend = int.TryParse(versionText, out version);
             }
             return isSend;
         }
 		
-        public bool ClearVisualization(GarriVel.MasterIOBoard.Communication.Core.DataID id)
+        public bool ClearVisualization(DataID id)
         {
             if (!IsConnected) 
                 return false;
@@ -279,13 +278,13 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             return writeMultiplePackets(id, data, data.Length);
         }
 		
-        public bool WriteStart(GarriVel.MasterIOBoard.Communication.Core.DataID id)
+        public bool WriteStart(DataID id)
         {
             if (!this.IsConnected)
             {
                 return false;
             }
-            byte[] reportPacket = new byte[9u];
+            byte[] reportPacket = new byte[APIClass.REPORT_LENGTH];
             reportPacket[1] = 8;
             reportPacket[2] = (byte)id;
             return this.SendCommand(reportPacket);
@@ -296,7 +295,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 return false;
             }
-            byte[] reportPacket = new byte[9u];
+            byte[] reportPacket = new byte[APIClass.REPORT_LENGTH];
             reportPacket[1] = 9;
             reportPacket[2] = 0;
             return this.SendCommand(reportPacket);
@@ -308,7 +307,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         /// </summary>
         private bool writeMultiplePackets(DataID id, byte[] dataArray, int arrayLength)
         {
-            byte[] ReportPacket = new byte[9u];
+            byte[] ReportPacket = new byte[APIClass.REPORT_LENGTH];
             int numberOfPackets;
             // Zero or negative lengths still send one empty chunk before the finish packet.
             if (arrayLength <= 8)
@@ -377,7 +376,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             bootloader.CallBootloader();
             // tryFindDevice waits 5 s before each of up to 4 probes, so re-enumeration as the
             // bootloader may take up to 20 s.
-            if (!tryFindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.BootloaderPID))
+            if (!tryFindDevice(Hid.BootloaderPID))
                 return false;
 
             HIDevice.OpenDevice();
@@ -416,7 +415,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
                 bool found = false;
                 while (count++ < 6 && !found)
                 {
-                    found = tryFindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID);
+                    found = tryFindDevice(Hid.ELCAppPID);
                     if (!found)
                         Thread.Sleep(10);
                 }
@@ -451,7 +450,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             return HIDevice.IsOpen;
         }
 
-        private bool tryFindDevice(ushort device)
+        private bool tryFindDevice(ushort productId)
         {
             bool found = false;
             int count = 0;
@@ -459,7 +458,7 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             {
                 count++;
                 Thread.Sleep(5000);
-                found = HIDevice.FindDevice(GarriVel.MasterIOBoard.Communication.Core.Hid.VendorId, device);
+                found = HIDevice.FindDevice(Hid.VendorId, productId);
             }
             return found;
         }
@@ -583,17 +582,17 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             double temperature = 0.0;
             // Bit 7 of the sensor id is cleared so it fits the 7-bit id field the device echoes
             // back.
-            byte[] reportPacket = new byte[9] { 0x02, (byte)0x16, 
+            byte[] reportPacket = new byte[9] { 0x02, 0x16, 
                                                 (byte)((int)sensorID & (~(1 << 7))), 
                                                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00};
             bool result = SendCommand(reportPacket);
             if (!result)
                 return new SensorElement(temperature, false);
-            Thread.Sleep(400);
+            Thread.Sleep(DeviceSettings.DeviceResponseDelay);
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;
-            result = Hid.GetReport(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
+            result = Hid.GetReport(Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
             if (result)
             {
                 // Temperature is a whole-degree byte in response byte 0; byte 1 echoes the sensor
@@ -606,17 +605,17 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
         public ThermalElement ReadRPMFan(FanID fanID)
         {
             int speed = 0, speedPerc = 0;
-            byte[] reportPacket = new byte[9] {0x02, (byte)0x14, 
+            byte[] reportPacket = new byte[9] {0x02, 0x14, 
                                                 (byte)((int)fanID & (~(1 << 7))),
                                                 0x00, 0x00, 0x00, 0x00, 0x00, 0x00};
             bool result = SendCommand(reportPacket);
             if (!result)
                 return new FanElement(speed, speedPerc, false);
-            Thread.Sleep(400);
+            Thread.Sleep(DeviceSettings.DeviceResponseDelay);
 
             byte[] responsePacket = new byte[APIClass.REPORT_LENGTH];
             responsePacket[0] = 0x01;
-            result = Hid.GetReport(GarriVel.MasterIOBoard.Communication.Core.Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
+            result = Hid.GetReport(Hid.ELCAppPID, responsePacket, APIClass.REPORT_LENGTH);
             if (result)
             {
                 // Speed is big-endian in bytes 0-1 and duty in byte 2; a duty of 128 becomes
@@ -634,8 +633,8 @@ namespace GarriVel.MasterIOBoard.Communication.PID0x513
             if (!IsConnected)
                 return;
             // 0xFF addresses all fans at once.
-            byte[] reportPacket = new byte[9] { 0x02, (byte)0x17, 
-                                                (byte)((int)0xFF),  //all fans
+            byte[] reportPacket = new byte[9] { 0x02, 0x17, 
+                                                0xFF,  //all fans
                                                 
                                                 (byte)fanMode,   
                                                 0x00, 0x00, 0x00, 0x00, 0x00};
