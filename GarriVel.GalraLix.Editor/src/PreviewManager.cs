@@ -43,11 +43,11 @@ namespace GarriVel.GalraLix.Editor
             // Timing is set before any colour, and LFX_Update runs once after the whole list, so
             // all entries go out in one update.
             lightFX.LFX_SetTiming(tempo);
-            list.ForEach(data => setLigthInfo(deviceIndex, data));
+            list.ForEach(data => setLightInfo(deviceIndex, data));
             lightFX.LFX_Update();
         }
 
-        private void setLigthInfo(int deviceIndex, PreviewData data)
+        private void setLightInfo(int deviceIndex, PreviewData data)
         {
             // Brightness entries are skipped, so only colour actions reach the device.
             if (data.ActionType == ActionEnum.Brightness)
@@ -72,17 +72,17 @@ namespace GarriVel.GalraLix.Editor
 
         private int getDeviceIndex(string device)
         {
-            uint num;
-            lightFX.LFX_GetNumDevices(out num);
+            uint deviceCount;
+            lightFX.LFX_GetNumDevices(out deviceCount);
 
-            for (uint deviceIndex = 0; deviceIndex < num; deviceIndex++)
+            for (uint deviceIndex = 0; deviceIndex < deviceCount; deviceIndex++)
             {
-                System.Text.StringBuilder stringBuilder;
-                LFX_DeviceType pDevType;
+                System.Text.StringBuilder description;
+                LFX_DeviceType deviceType;
                 // Names are read into a buffer of 255 characters before comparing.
-                lightFX.LFX_GetDeviceDescription(deviceIndex, out stringBuilder, 255, out pDevType);
+                lightFX.LFX_GetDeviceDescription(deviceIndex, out description, 255, out deviceType);
 
-                if (stringBuilder.ToString() == device)
+                if (description.ToString() == device)
                     return (int)deviceIndex;
             }
 
