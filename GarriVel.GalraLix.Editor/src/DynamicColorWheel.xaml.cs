@@ -120,17 +120,14 @@ namespace GarriVel.GalraLix.Editor
             double externalRadius;
             List<Segment> segmentList;
             List<Segment> darkSegmentList;
-            // Arguments bind by position, so the local externalRadius receives Width / 3 and
-            // internalRadius receives Width / 2. createColorItem lists its radius parameters in
-            // the opposite order, so its externalRadius is again Width / 2.
-            calculateRadiusesAndSegmentLists(origin, out externalRadius, out internalRadius, out segmentList, out darkSegmentList);
+            calculateRadiusesAndSegmentLists(origin, out internalRadius, out externalRadius, out segmentList, out darkSegmentList);
 
             // Old items leave the grid before one new item per color is added.
             cleanRadioButtonList();
 
             for (int i = 0; i < segments; i++)
             {
-                createColorItem(origin, i, internalRadius, externalRadius, segmentList, darkSegmentList);
+                createColorItem(origin, i, externalRadius, internalRadius, segmentList, darkSegmentList);
             }
         }
 
