@@ -87,7 +87,7 @@ namespace GarriVel.GalraLix.Editor
 		private void init()
 		{
 			translate();
-			setBoudaries();
+			setBoundaries();
 			initAnimations();
 			dynamicColorPicker.SelectedColorChanged += basicModeColorPicker_SelectedColorChanged;
 		}
@@ -198,7 +198,7 @@ namespace GarriVel.GalraLix.Editor
 			labelOnBattery.Content = Properties.Resources.OnBatteryInfo;
 		}
 
-		private void setBoudaries()
+		private void setBoundaries()
 		{
 			// This runs from Loaded because the ancestor tree is not available in the constructor.
 			topAncestor = Utils.GetTopAncestor(this) as IInputElement;
@@ -222,7 +222,7 @@ namespace GarriVel.GalraLix.Editor
 			maxY = canvas.Height + minY - Height;
 		}
 
-		private double getXInsideBoudaries(double x)
+		private double getXInsideBoundaries(double x)
 		{
 			if (x < minX)
 				return minX;
@@ -231,7 +231,7 @@ namespace GarriVel.GalraLix.Editor
 			return x;
 		}
 
-		private double getYInsideBoudaries(double y)
+		private double getYInsideBoundaries(double y)
 		{
 			if (y < minY)
 				return minY;
@@ -251,8 +251,8 @@ namespace GarriVel.GalraLix.Editor
 			if (deltaX == point.X && deltaY == point.Y)
 				return;
 
-			Margin = new Thickness(getXInsideBoudaries(Margin.Left + deltaX),
-			                       getYInsideBoudaries(Margin.Top + deltaY),
+			Margin = new Thickness(getXInsideBoundaries(Margin.Left + deltaX),
+			                       getYInsideBoundaries(Margin.Top + deltaY),
 			                       0, 0);
 
 			draggingPoint = point;

@@ -239,7 +239,7 @@ namespace GarriVel.GalraLix.Editor
         /// DeviceTypeID. Otherwise it takes the lowest DeviceTypeID in the whole list. Example:
         /// Native+Editable types 3 and 5 plus a plain type 1 give the type 3 model.
         /// </summary>
-        public string GetDominatDevicePresentInTheme()
+        public string GetDominantDevicePresentInTheme()
         {
             if (DeviceList.Count == 0)
             {

@@ -35,7 +35,7 @@ namespace GarriVel.GalraLix.Editor
         /// Cleared around programmatic checks so they update the colors without raising
         /// SelectedColorChanged.
         /// </summary>
-        private bool fireColorChangeEvet = true;
+        private bool fireColorChangeEvent = true;
         
         List<RadioButton> radioButtons;
 
@@ -344,7 +344,7 @@ namespace GarriVel.GalraLix.Editor
             if (pos < 0) return;
 
             //In this case there is no need to notify the client about it.
-            fireColorChangeEvet = false;
+            fireColorChangeEvent = false;
             // Checked is raised during this assignment, before the flag is restored, and applies
             // the item to the first color whichever half is being edited. An item that is already
             // checked raises nothing, and the indicator stays.
@@ -352,7 +352,7 @@ namespace GarriVel.GalraLix.Editor
             colorToChange = 0;
             radioButtons[pos].IsChecked = true;
             colorToChange = oldColor;
-            fireColorChangeEvet = true;
+            fireColorChangeEvent = true;
             
         }
 
@@ -416,7 +416,7 @@ namespace GarriVel.GalraLix.Editor
 
         #region events methods (Selected changed)
 
-        private void selectColotItem(PathRadioButton element, bool rotateIndicator)
+        private void selectColorItem(PathRadioButton element, bool rotateIndicator)
         {
             if (element == null) return;
 
@@ -430,7 +430,7 @@ namespace GarriVel.GalraLix.Editor
 
             setColor(color);
 
-            if (fireColorChangeEvet == false) return;
+            if (fireColorChangeEvent == false) return;
 
             // Both colors are reported even when only one changed.
             onSelectedColorChanged(this.PrimaryColor, this.SecondaryColor);
@@ -478,7 +478,7 @@ namespace GarriVel.GalraLix.Editor
         {
             PathRadioButton element = sender as PathRadioButton;
 
-            selectColotItem(element, true);
+            selectColorItem(element, true);
         }
 
         /// <summary>
@@ -520,7 +520,7 @@ namespace GarriVel.GalraLix.Editor
             }
             else
             {
-                selectColotItem(element, false);
+                selectColorItem(element, false);
             }
             
             // Restored only after the Checked handler, which runs during the assignment above.

@@ -189,7 +189,7 @@ namespace GarriVel.GalraLix.Editor
 
             // mainDeviceModel is replaced here, so callers that need the theme's model must read
             // it after this call.
-            mainDeviceModel = devices.GetDominatDevicePresentInTheme();
+            mainDeviceModel = devices.GetDominantDevicePresentInTheme();
             editorManagement.SetDevices(deviceRepository);
         }
 

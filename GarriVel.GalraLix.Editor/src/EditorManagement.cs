@@ -128,7 +128,7 @@ namespace GarriVel.GalraLix.Editor
 			}
 		}
 
-		public String CurrectDevicePID
+		public String CurrentDevicePID
 		{
 			get
 			{

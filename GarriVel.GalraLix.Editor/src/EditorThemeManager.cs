@@ -552,7 +552,7 @@ namespace GarriVel.GalraLix.Editor
                 var deviceModel = (DeviceModels)Enum.Parse(typeof(DeviceModels), device.Model);
 
                 loadDeviceData(themeDS, deviceModel); // Here we load the device specs: visualization zones, actions, leds groups, ...
-                reloadLoadThemeFromDS();
+                reloadThemeFromDS();
             }
             catch { }
         }
@@ -567,7 +567,7 @@ namespace GarriVel.GalraLix.Editor
         /// visualizations already present keep their in-memory state. Only models or Ids not yet
         /// present are added, and each addition marks the theme modified.
         /// </summary>
-        private void reloadLoadThemeFromDS()
+        private void reloadThemeFromDS()
         {
             ignoreDataModifiedEvent = true;
             // This local and the one below hide the fields; the add helpers use the fields.

@@ -71,7 +71,7 @@ namespace GarriVel.GalraLix.Editor
         /// Shows everything before hiding unused groups, so a group that gained a zone since the
         /// last call becomes visible again. Does nothing when no LEDs were loaded.
         /// </summary>
-        private void setInitialsGroups()
+        private void setInitialGroups()
         {
             if (_leds == null || _leds.Count == 0) return;
             _allGroups = new List<string>();
@@ -80,7 +80,7 @@ namespace GarriVel.GalraLix.Editor
                 _allGroups.Add(path.GroupName);
             }
             restorePathsHotSpotsAndMasks();
-            hiddePathsHotSpotsAndMasksIfNeeded();
+            hidePathsHotSpotsAndMasksIfNeeded();
         }
 
         public bool InitModel(string model)
@@ -89,7 +89,7 @@ namespace GarriVel.GalraLix.Editor
             // visibility.
             if (model == modelCanvas.Model)
             {
-                setInitialsGroups();
+                setInitialGroups();
                 return true;
             }
 
@@ -104,12 +104,12 @@ namespace GarriVel.GalraLix.Editor
             if (ret)
             {                              
                 // The loaders resolve shapes by name on the canvas, so they must run after
-                // InitCanvas. setInitialsGroups needs the group names from loadLedsList.
+                // InitCanvas. setInitialGroups needs the group names from loadLedsList.
                 loadLedsList();
                 loadHotSpotsList();
                 loadMaskList();
                 loadCalloutsList();
-                setInitialsGroups();
+                setInitialGroups();
             }
 
             return ret;
@@ -128,7 +128,7 @@ namespace GarriVel.GalraLix.Editor
 
             // Repaint first, then recompute visibility for the new zones.
             ResetZoneGroups();
-            setInitialsGroups();
+            setInitialGroups();
         }
  
         #endregion
@@ -178,7 +178,7 @@ namespace GarriVel.GalraLix.Editor
         /// holding A and C, only B is hidden, together with its LEDs, callouts, hot spots and
         /// masks.
         /// </summary>
-        private void hiddePathsHotSpotsAndMasksIfNeeded()
+        private void hidePathsHotSpotsAndMasksIfNeeded()
         {
             if (_zones == null || _allGroups == null) return;
 

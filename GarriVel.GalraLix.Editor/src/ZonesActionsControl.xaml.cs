@@ -146,9 +146,9 @@ namespace GarriVel.GalraLix.Editor
 		// delegate for ScrollChanged event of both ZonesScrollViewer and ActionsScrollViewer
 		private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
 		{
-			// Minimum widths are retried on every scroll change until SetMinWith reports that
+			// Minimum widths are retried on every scroll change until SetMinWidth reports that
 			// every row had a container.
-			_needSetMinWidth = SetMinWith();
+			_needSetMinWidth = SetMinWidth();
 
 			// vertical only... make sure it's verticane event not a resize event
 			if (e.ExtentHeight != 0)
@@ -203,7 +203,7 @@ namespace GarriVel.GalraLix.Editor
 			}
 		}
 		// delegate for StatusChanged event of ListBoxHorizontalActions ItemsContainerGenerator 
-		public void ListHorizontaItemContainerGenerator_StatusChanged(object sender, EventArgs e)
+		public void ListHorizontalItemContainerGenerator_StatusChanged(object sender, EventArgs e)
 		{
 			ItemContainerGenerator generator = sender as ItemContainerGenerator;
 
@@ -302,7 +302,7 @@ namespace GarriVel.GalraLix.Editor
 		/// give every row MinWidth 200. It returns true while any container is missing or every
 		/// width is still 0, so the caller keeps retrying on later scroll events.
 		/// </summary>
-		private bool SetMinWith()
+		private bool SetMinWidth()
 		{
 			bool allNotSet = false;
 
@@ -339,7 +339,7 @@ namespace GarriVel.GalraLix.Editor
 			}
 			return allNotSet;
 		}
-		private void ClearMinWith()
+		private void ClearMinWidth()
 		{
 			if (listboxActions == null) // if list box is null!!!. return
 				return;
@@ -495,8 +495,8 @@ namespace GarriVel.GalraLix.Editor
 				// A newly added step may have no container yet, so selection is deferred until the
 				// row's generator reports ContainersGenerated. The handler is removed before it is
 				// added so repeated adds never attach it twice.
-				listHorizontalActions.ItemContainerGenerator.StatusChanged -= new EventHandler(ListHorizontaItemContainerGenerator_StatusChanged);
-				listHorizontalActions.ItemContainerGenerator.StatusChanged += new EventHandler(ListHorizontaItemContainerGenerator_StatusChanged);
+				listHorizontalActions.ItemContainerGenerator.StatusChanged -= new EventHandler(ListHorizontalItemContainerGenerator_StatusChanged);
+				listHorizontalActions.ItemContainerGenerator.StatusChanged += new EventHandler(ListHorizontalItemContainerGenerator_StatusChanged);
 			}
 			else
 			{
@@ -750,7 +750,7 @@ namespace GarriVel.GalraLix.Editor
 			if (action != null)
 			{
 				// remove minwidth of items before remove it.
-				ClearMinWith();
+				ClearMinWidth();
 				_needSetMinWidth = true;
 				ListBox listHorizontalActions = (ListBox)Utils.GetAncestor(_lastActionChecked, typeof(ListBox), 1);
 
