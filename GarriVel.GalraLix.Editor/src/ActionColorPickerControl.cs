@@ -89,7 +89,7 @@ namespace GarriVel.GalraLix.Editor
 			translate();
 			setBoundaries();
 			initAnimations();
-			dynamicColorPicker.SelectedColorChanged += basicModeColorPicker_SelectedColorChanged;
+			dynamicColorPicker.SelectedColorChanged += dynamicColorPicker_SelectedColorChanged;
 		}
 
 		public void SetData(Action data, bool allowColor, bool allowMorph, bool allowPulse, bool isBlackAllowed)
@@ -295,9 +295,9 @@ namespace GarriVel.GalraLix.Editor
 			if (stackPPSActions.Visibility == Visibility.Visible)
 				return radioButtonPluggedIn.IsChecked.Value ? radioButtonPluggedIn : radioButtonOnBattery;
 
-			foreach (object boxeInPanel in stackNormalActions.Children)
-				if (boxeInPanel is RadioButton && ((RadioButton)boxeInPanel).IsChecked.Value)
-					return (RadioButton)boxeInPanel;
+			foreach (object child in stackNormalActions.Children)
+				if (child is RadioButton && ((RadioButton)child).IsChecked.Value)
+					return (RadioButton)child;
 
 			// If no button is checked, the colour button is used.
 			return radiobuttonColor;
@@ -308,9 +308,9 @@ namespace GarriVel.GalraLix.Editor
 			int visibleRadioButtons = 0;
 			// Counts only the panel currently shown, normal actions or power sources.
 			Panel panel = stackNormalActions.Visibility == Visibility.Visible ? stackNormalActions as Panel : stackPPSActions as Panel;
-			foreach (object boxeInPanel in panel.Children)
+			foreach (object child in panel.Children)
 			{
-				RadioButton radioButtonInPanel = boxeInPanel as RadioButton;
+				RadioButton radioButtonInPanel = child as RadioButton;
 				if (radioButtonInPanel != null && radioButtonInPanel.Visibility == Visibility.Visible)
 					visibleRadioButtons++;
 			}
@@ -461,7 +461,7 @@ namespace GarriVel.GalraLix.Editor
 
 		#region Handlers
 
-		private void basicModeColorPicker_SelectedColorChanged(Color primaryColor, Color secondaryColor)
+		private void dynamicColorPicker_SelectedColorChanged(Color primaryColor, Color secondaryColor)
 		{
 			processSelectedColorChanged(primaryColor, secondaryColor);
 		}

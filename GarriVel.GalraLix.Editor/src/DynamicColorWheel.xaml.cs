@@ -348,10 +348,10 @@ namespace GarriVel.GalraLix.Editor
             // Checked is raised during this assignment, before the flag is restored, and applies
             // the item to the first color whichever half is being edited. An item that is already
             // checked raises nothing, and the indicator stays.
-            int oldColor = colorToChange;
+            int previousColorToChange = colorToChange;
             colorToChange = 0;
             radioButtons[pos].IsChecked = true;
-            colorToChange = oldColor;
+            colorToChange = previousColorToChange;
             fireColorChangeEvent = true;
             
         }
@@ -505,7 +505,7 @@ namespace GarriVel.GalraLix.Editor
         {
             if (numberOfColors == 1) return;
 
-            int oldColor = colorToChange;
+            int previousColorToChange = colorToChange;
 
             colorToChange = 1;
 
@@ -513,7 +513,7 @@ namespace GarriVel.GalraLix.Editor
 
             // When the second color was already being edited, checking the item takes the normal
             // path and moves the indicator. Otherwise the color is applied without moving it.
-            if (oldColor == colorToChange)
+            if (previousColorToChange == colorToChange)
             {
                 //Hack to raise the checked event.
                 element.IsChecked = true;
@@ -524,7 +524,7 @@ namespace GarriVel.GalraLix.Editor
             }
             
             // Restored only after the Checked handler, which runs during the assignment above.
-            colorToChange = oldColor;
+            colorToChange = previousColorToChange;
         }
 
         #endregion //ui events

@@ -303,12 +303,12 @@ namespace GarriVel.GalraLix.Editor
             visualizationsControl.CurrentVisualizationChanged += visualizations_CurrentVisualizationChanged;
             zoneLedMap.GroupClicked += zoneLedMap_GroupClicked;
             updateEventManager.UpdateSystemStartedArrived += updateEventManager_UpdateSystemStartedArrived;
-            updateEventManager.UpdateSystemEndedArrived += eventManager_UpdateSystemEndedArrived;
+            updateEventManager.UpdateSystemEndedArrived += updateEventManager_UpdateSystemEndedArrived;
             updateEventManager.StartMonitoring();
             devices.SyncChanged += devices_SyncChanged;
         }
 
-        private void isEnabledControls(bool enabled)
+        private void setControlsEnabled(bool enabled)
         {
             visualizationsControl.IsEnabled = enabled;
             zoneActions.IsEnabled = enabled;
@@ -594,7 +594,7 @@ namespace GarriVel.GalraLix.Editor
         private void previewManager_PreviewDone()
         {
             Cursor = Cursors.Arrow;
-            isEnabledControls(true);
+            setControlsEnabled(true);
             refreshMenuItemsAndButtonsIsEnabledState();
             zoneLedMap.ResetZoneGroups();
             var selectedZone = new List<string> { zoneActions.SelectedZone.Name };
@@ -653,7 +653,7 @@ namespace GarriVel.GalraLix.Editor
             Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) showWindowUpdating);
         }
 
-        private void eventManager_UpdateSystemEndedArrived(object sender, EventArgs e)
+        private void updateEventManager_UpdateSystemEndedArrived(object sender, EventArgs e)
         {
             Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) closeWindowUpdating);
         }
@@ -733,7 +733,7 @@ namespace GarriVel.GalraLix.Editor
             initDeviceData(DevicesPresenceStatus.Absent);
             selectMainDevice();
             // The result of CreateNewTheme decides whether the editing controls are usable.
-            isEnabledControls(editorManagement.CreateNewTheme(mode, tempo));
+            setControlsEnabled(editorManagement.CreateNewTheme(mode, tempo));
             refreshMenuItemsAndButtonsIsEnabledState();
             editorManagement.UpdateDevicesInTheme(devices.DeviceList);
             modelSettings.ReadModelDataFor(devices.CurrentDevice);
@@ -763,7 +763,7 @@ namespace GarriVel.GalraLix.Editor
                         case LoadingThemeResult.DeviceNotPresent:
                             initDevicesFromSystemAndSyncWithTheme();
                             modelSettings.ReadModelDataFor(devices.CurrentDevice);
-                            isEnabledControls(true);
+                            setControlsEnabled(true);
                             showModeTabAndButtons();
                             actionColorControl.RefreshLayout(devices.CurrentDevice);
                             initData(devices.CurrentDevice);
@@ -1002,7 +1002,7 @@ namespace GarriVel.GalraLix.Editor
                 // initDeviceData sets mainDeviceModel, so it must run before selectMainDevice and
                 // the model-dependent calls after it.
                 editorManagement.CloseTheme();
-                isEnabledControls(false);
+                setControlsEnabled(false);
                 noApplyMode = false;
                 initDeviceData(DevicesPresenceStatus.Normal);
                 selectMainDevice();
@@ -1152,7 +1152,7 @@ namespace GarriVel.GalraLix.Editor
         {
             if (!_previewManager.IsBusy)
             {
-                isEnabledControls(false);
+                setControlsEnabled(false);
                 prepareButtonsAndMenuForPreview();
                 if (editorManagement.CurrentVisualization != null)
                     _previewManager.PlayPreview(editorManagement.CurrentVisualization);
@@ -1170,7 +1170,7 @@ namespace GarriVel.GalraLix.Editor
             if (zone != null)
             {
                 // Find how many actions are allowed per visualization. If 0, it means the use is unlimited
-                int visualizationTotalActions = editorManagement.ActionsPerZoneAllowed;
+                int actionLimit = editorManagement.ActionsPerZoneAllowed;
 
                 // Find how many actions has the active visualization. 
                 int actionCount = 0;
@@ -1178,19 +1178,19 @@ namespace GarriVel.GalraLix.Editor
                 // counted against the fixed cap of 60. For example, zones holding 25 and 30
                 // actions give 55, so Add stays enabled. With a limit of 4, only this zone counts,
                 // and a zone holding 4 actions disables Add.
-                if (visualizationTotalActions == 0)
+                if (actionLimit == 0)
                 {
                     foreach (Zone aZone in editorManagement.CurrentVisualization.Zones)
                         actionCount += aZone.Actions.Count;
 
                     // If unlimited was specified, we set to a maximum of MAXIMUM_ACTIONS_PER_VISUALIZATION
-                    visualizationTotalActions = MAXIMUM_ACTIONS_PER_VISUALIZATION;
+                    actionLimit = MAXIMUM_ACTIONS_PER_VISUALIZATION;
                 }
                 else
                     actionCount = zone.Actions.Count;
 
                 // Enable/Disable buttons add and delete actions
-                buttonAddAction.IsEnabled = zone.IsAddAllowed && actionCount < visualizationTotalActions;
+                buttonAddAction.IsEnabled = zone.IsAddAllowed && actionCount < actionLimit;
                 // Delete only depends on this zone, never on the visualization total.
                 buttonDeleteAction.IsEnabled = zone.IsRemoveAllowed && zone.Actions.Count > 0;
             }

@@ -20,10 +20,10 @@ namespace GarriVel.GalraLix.Editor
         {
             BranchItem visualBranch = new BranchItem(BranchType.Visualizations, visualizations.SelectVisualizations(VisualizationType.Visualization));
             _branches.Add(visualBranch);
-            foreach (Visualization visus in visualizations.SelectVisualizations(VisualizationType.Brightness))
+            foreach (Visualization visualization in visualizations.SelectVisualizations(VisualizationType.Brightness))
             {
-                if (!visus.Hidden)
-                    visualBranch.Visualizations.Add(visus);
+                if (!visualization.Hidden)
+                    visualBranch.Visualizations.Add(visualization);
             }
 
             _branches.Add(new BranchItem(BranchType.Brightness, visualizations.SelectVisualizations(VisualizationType.Action)));

@@ -253,8 +253,8 @@ namespace GarriVel.GalraLix.Editor
             if (_zones == null)
                 return;
 
-            Zone getZone = _zones[zoneName];
-            if (getZone == null) return;
+            Zone zone = _zones[zoneName];
+            if (zone == null) return;
 
             List<string> groups = currentVisualization.GetGroupFromZone(zoneName);
             if (groups == null)
@@ -462,8 +462,8 @@ namespace GarriVel.GalraLix.Editor
                                     break;
                                 case "Path":
                                     string pathName = xmlReader.Value;
-                                    Path ledPath = (Path) modelCanvas.GetRealCanvas().FindName(pathName);
-                                    _callouts[groupID].Paths.Add(ledPath);
+                                    Path calloutPath = (Path) modelCanvas.GetRealCanvas().FindName(pathName);
+                                    _callouts[groupID].Paths.Add(calloutPath);
                                     break;
                             }
                         }

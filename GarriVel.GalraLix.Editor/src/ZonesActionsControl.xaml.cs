@@ -664,7 +664,7 @@ namespace GarriVel.GalraLix.Editor
 		// Raise ActionColorPicker picker with the Action data
 		private Action GetActionData(Action action)
 		{
-			DoEventsService _deventsService = new DoEventsService();
+			DoEventsService doEventsService = new DoEventsService();
 			Color color1;
 
 			if (action == null)
@@ -699,7 +699,7 @@ namespace GarriVel.GalraLix.Editor
 			{
 				// Ceded control to the System so that it can process pending events.
 				// You should use this method when your code needs to perform a long-running loop. ex. stress test
-				_deventsService.Do();
+				doEventsService.Do();
 			}
 			onEnabledStateChangeRequested(true);
 
