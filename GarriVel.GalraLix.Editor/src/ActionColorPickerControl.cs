@@ -307,7 +307,7 @@ namespace GarriVel.GalraLix.Editor
 		{
 			int visibleRadioButtons = 0;
 			// Counts only the panel currently shown, normal actions or power sources.
-			Panel panel = stackNormalActions.Visibility == Visibility.Visible ? stackNormalActions as Panel : stackPPSActions as Panel;
+			Panel panel = stackNormalActions.Visibility == Visibility.Visible ? stackNormalActions : stackPPSActions;
 			foreach (object child in panel.Children)
 			{
 				RadioButton radioButtonInPanel = child as RadioButton;

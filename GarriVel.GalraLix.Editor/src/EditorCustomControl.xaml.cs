@@ -250,10 +250,10 @@ namespace GarriVel.GalraLix.Editor
             return !tutorialOperations.Aborted;
         }
 
-        private void showTutorial(object tutorialName)
+        private void showTutorial(string tutorialName)
         {
             var launcher = new TutorialLauncher {ParentWindow = Utils.GetTopAncestor(this) as Window, Model = mainDeviceModel};
-            launcher.Show(tutorialName.ToString());
+            launcher.Show(tutorialName);
         }
 
         private void showModeTabAndButtons()

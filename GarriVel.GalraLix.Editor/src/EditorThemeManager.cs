@@ -489,8 +489,7 @@ namespace GarriVel.GalraLix.Editor
                 // Enum.IsDefined with a string matches member names exactly, including case.
                 if(Enum.IsDefined(typeof(DeviceModels), deviceModel))
                 {
-                    var zones = visualizations[deviceModel, VisualizationType.AreaLighting].Zones.CloneForReplication();
-                    return zones;
+                    return visualizations[deviceModel, VisualizationType.AreaLighting].Zones.CloneForReplication();
                 }
                 else
                 {
