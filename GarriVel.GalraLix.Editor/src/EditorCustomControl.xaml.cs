@@ -650,12 +650,12 @@ namespace GarriVel.GalraLix.Editor
             // Update notifications are marshalled to the UI thread. Invoke is synchronous, so the
             // sender waits until the window is shown. The delegate cast only gives the
             // parameterless method a delegate type that Invoke accepts.
-            Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) showWindowUpdating);
+            Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)showWindowUpdating);
         }
 
         private void updateEventManager_UpdateSystemEndedArrived(object sender, EventArgs e)
         {
-            Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) closeWindowUpdating);
+            Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)closeWindowUpdating);
         }
 
         private void themeNameChanged()
