@@ -316,7 +316,7 @@ namespace GarriVel.GalraLix.Editor
 		/// </summary>
 		public void SendActiveThemeNotification()
 		{
-			NamedEvent e = new NamedEvent("CONFIGURATION_UPDATED", true, false);
+			NamedEvent e = new NamedEvent(EventManager.ConfigurationUpdatedEvent, true, false);
 			e.Set();
 		}
 

@@ -248,7 +248,7 @@ namespace GarriVel.GalraLix.Editor
             var result = false;
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel GalraLix\ActiveTheme\", true);
+                var key = Registry.CurrentUser.OpenSubKey(ActiveThemeKey, true);
                 if (key == null)
                 {
                     key = Registry.CurrentUser.OpenSubKey(@"Software", true);
@@ -258,7 +258,7 @@ namespace GarriVel.GalraLix.Editor
                     // SetValue needs a writable key.
                     key.CreateSubKey(@"Cyberel\Cyberel GalraLix\ActiveTheme\").Close();
                     key.Close();
-                    key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel GalraLix\ActiveTheme\", true);
+                    key = Registry.CurrentUser.OpenSubKey(ActiveThemeKey, true);
                     if (key == null) { return false; }
                 }
 
