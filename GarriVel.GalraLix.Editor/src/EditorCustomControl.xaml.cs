@@ -892,9 +892,9 @@ namespace GarriVel.GalraLix.Editor
                 dlg.FileName = System.IO.Path.GetFileName(editorManagement.ThemeFullName);
 
                 var window = (Window)Utils.GetTopAncestor(this);
-                var value = dlg.ShowSave(window);
+                var accepted = dlg.ShowSave(window);
 
-                if (!(bool)value)
+                if (!(bool)accepted)
                     return result;
 
                 var fullName = dlg.FileName;
