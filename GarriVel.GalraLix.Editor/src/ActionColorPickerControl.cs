@@ -87,9 +87,9 @@ namespace GarriVel.GalraLix.Editor
 		private void init()
 		{
 			translate();
-			setBoudaries();
+			setBoundaries();
 			initAnimations();
-			dynamicColorPicker.SelectedColorChanged += basicModeColorPicker_SelectedColorChanged;
+			dynamicColorPicker.SelectedColorChanged += dynamicColorPicker_SelectedColorChanged;
 		}
 
 		public void SetData(Action data, bool allowColor, bool allowMorph, bool allowPulse, bool isBlackAllowed)
@@ -198,7 +198,7 @@ namespace GarriVel.GalraLix.Editor
 			labelOnBattery.Content = Properties.Resources.OnBatteryInfo;
 		}
 
-		private void setBoudaries()
+		private void setBoundaries()
 		{
 			// This runs from Loaded because the ancestor tree is not available in the constructor.
 			topAncestor = Utils.GetTopAncestor(this) as IInputElement;
@@ -222,7 +222,7 @@ namespace GarriVel.GalraLix.Editor
 			maxY = canvas.Height + minY - Height;
 		}
 
-		private double getXInsideBoudaries(double x)
+		private double getXInsideBoundaries(double x)
 		{
 			if (x < minX)
 				return minX;
@@ -231,7 +231,7 @@ namespace GarriVel.GalraLix.Editor
 			return x;
 		}
 
-		private double getYInsideBoudaries(double y)
+		private double getYInsideBoundaries(double y)
 		{
 			if (y < minY)
 				return minY;
@@ -251,8 +251,8 @@ namespace GarriVel.GalraLix.Editor
 			if (deltaX == point.X && deltaY == point.Y)
 				return;
 
-			Margin = new Thickness(getXInsideBoudaries(Margin.Left + deltaX),
-			                       getYInsideBoudaries(Margin.Top + deltaY),
+			Margin = new Thickness(getXInsideBoundaries(Margin.Left + deltaX),
+			                       getYInsideBoundaries(Margin.Top + deltaY),
 			                       0, 0);
 
 			draggingPoint = point;
@@ -295,9 +295,9 @@ namespace GarriVel.GalraLix.Editor
 			if (stackPPSActions.Visibility == Visibility.Visible)
 				return radioButtonPluggedIn.IsChecked.Value ? radioButtonPluggedIn : radioButtonOnBattery;
 
-			foreach (object boxeInPanel in stackNormalActions.Children)
-				if (boxeInPanel is RadioButton && ((RadioButton)boxeInPanel).IsChecked.Value)
-					return (RadioButton)boxeInPanel;
+			foreach (object child in stackNormalActions.Children)
+				if (child is RadioButton && ((RadioButton)child).IsChecked.Value)
+					return (RadioButton)child;
 
 			// If no button is checked, the colour button is used.
 			return radiobuttonColor;
@@ -307,10 +307,10 @@ namespace GarriVel.GalraLix.Editor
 		{
 			int visibleRadioButtons = 0;
 			// Counts only the panel currently shown, normal actions or power sources.
-			Panel panel = stackNormalActions.Visibility == Visibility.Visible ? stackNormalActions as Panel : stackPPSActions as Panel;
-			foreach (object boxeInPanel in panel.Children)
+			Panel panel = stackNormalActions.Visibility == Visibility.Visible ? stackNormalActions : stackPPSActions;
+			foreach (object child in panel.Children)
 			{
-				RadioButton radioButtonInPanel = boxeInPanel as RadioButton;
+				RadioButton radioButtonInPanel = child as RadioButton;
 				if (radioButtonInPanel != null && radioButtonInPanel.Visibility == Visibility.Visible)
 					visibleRadioButtons++;
 			}
@@ -461,7 +461,7 @@ namespace GarriVel.GalraLix.Editor
 
 		#region Handlers
 
-		private void basicModeColorPicker_SelectedColorChanged(Color primaryColor, Color secondaryColor)
+		private void dynamicColorPicker_SelectedColorChanged(Color primaryColor, Color secondaryColor)
 		{
 			processSelectedColorChanged(primaryColor, secondaryColor);
 		}

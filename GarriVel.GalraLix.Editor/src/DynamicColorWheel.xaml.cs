@@ -35,7 +35,7 @@ namespace GarriVel.GalraLix.Editor
         /// Cleared around programmatic checks so they update the colors without raising
         /// SelectedColorChanged.
         /// </summary>
-        private bool fireColorChangeEvet = true;
+        private bool fireColorChangeEvent = true;
         
         List<RadioButton> radioButtons;
 
@@ -120,17 +120,14 @@ namespace GarriVel.GalraLix.Editor
             double externalRadius;
             List<Segment> segmentList;
             List<Segment> darkSegmentList;
-            // Arguments bind by position, so the local externalRadius receives Width / 3 and
-            // internalRadius receives Width / 2. createColorItem lists its radius parameters in
-            // the opposite order, so its externalRadius is again Width / 2.
-            calculateRadiusesAndSegmentLists(origin, out externalRadius, out internalRadius, out segmentList, out darkSegmentList);
+            calculateRadiusesAndSegmentLists(origin, out internalRadius, out externalRadius, out segmentList, out darkSegmentList);
 
             // Old items leave the grid before one new item per color is added.
             cleanRadioButtonList();
 
             for (int i = 0; i < segments; i++)
             {
-                createColorItem(origin, i, internalRadius, externalRadius, segmentList, darkSegmentList);
+                createColorItem(origin, i, externalRadius, internalRadius, segmentList, darkSegmentList);
             }
         }
 
@@ -347,15 +344,15 @@ namespace GarriVel.GalraLix.Editor
             if (pos < 0) return;
 
             //In this case there is no need to notify the client about it.
-            fireColorChangeEvet = false;
+            fireColorChangeEvent = false;
             // Checked is raised during this assignment, before the flag is restored, and applies
             // the item to the first color whichever half is being edited. An item that is already
             // checked raises nothing, and the indicator stays.
-            int oldColor = colorToChange;
+            int previousColorToChange = colorToChange;
             colorToChange = 0;
             radioButtons[pos].IsChecked = true;
-            colorToChange = oldColor;
-            fireColorChangeEvet = true;
+            colorToChange = previousColorToChange;
+            fireColorChangeEvent = true;
             
         }
 
@@ -419,7 +416,7 @@ namespace GarriVel.GalraLix.Editor
 
         #region events methods (Selected changed)
 
-        private void selectColotItem(PathRadioButton element, bool rotateIndicator)
+        private void selectColorItem(PathRadioButton element, bool rotateIndicator)
         {
             if (element == null) return;
 
@@ -433,7 +430,7 @@ namespace GarriVel.GalraLix.Editor
 
             setColor(color);
 
-            if (fireColorChangeEvet == false) return;
+            if (fireColorChangeEvent == false) return;
 
             // Both colors are reported even when only one changed.
             onSelectedColorChanged(this.PrimaryColor, this.SecondaryColor);
@@ -481,7 +478,7 @@ namespace GarriVel.GalraLix.Editor
         {
             PathRadioButton element = sender as PathRadioButton;
 
-            selectColotItem(element, true);
+            selectColorItem(element, true);
         }
 
         /// <summary>
@@ -508,7 +505,7 @@ namespace GarriVel.GalraLix.Editor
         {
             if (numberOfColors == 1) return;
 
-            int oldColor = colorToChange;
+            int previousColorToChange = colorToChange;
 
             colorToChange = 1;
 
@@ -516,18 +513,18 @@ namespace GarriVel.GalraLix.Editor
 
             // When the second color was already being edited, checking the item takes the normal
             // path and moves the indicator. Otherwise the color is applied without moving it.
-            if (oldColor == colorToChange)
+            if (previousColorToChange == colorToChange)
             {
                 //Hack to raise the checked event.
                 element.IsChecked = true;
             }
             else
             {
-                selectColotItem(element, false);
+                selectColorItem(element, false);
             }
             
             // Restored only after the Checked handler, which runs during the assignment above.
-            colorToChange = oldColor;
+            colorToChange = previousColorToChange;
         }
 
         #endregion //ui events

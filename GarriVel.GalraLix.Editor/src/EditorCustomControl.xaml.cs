@@ -189,7 +189,7 @@ namespace GarriVel.GalraLix.Editor
 
             // mainDeviceModel is replaced here, so callers that need the theme's model must read
             // it after this call.
-            mainDeviceModel = devices.GetDominatDevicePresentInTheme();
+            mainDeviceModel = devices.GetDominantDevicePresentInTheme();
             editorManagement.SetDevices(deviceRepository);
         }
 
@@ -250,10 +250,10 @@ namespace GarriVel.GalraLix.Editor
             return !tutorialOperations.Aborted;
         }
 
-        private void showTutorial(object tutorialName)
+        private void showTutorial(string tutorialName)
         {
             var launcher = new TutorialLauncher {ParentWindow = Utils.GetTopAncestor(this) as Window, Model = mainDeviceModel};
-            launcher.Show(tutorialName.ToString());
+            launcher.Show(tutorialName);
         }
 
         private void showModeTabAndButtons()
@@ -303,12 +303,12 @@ namespace GarriVel.GalraLix.Editor
             visualizationsControl.CurrentVisualizationChanged += visualizations_CurrentVisualizationChanged;
             zoneLedMap.GroupClicked += zoneLedMap_GroupClicked;
             updateEventManager.UpdateSystemStartedArrived += updateEventManager_UpdateSystemStartedArrived;
-            updateEventManager.UpdateSystemEndedArrived += eventManager_UpdateSystemEndedArrived;
+            updateEventManager.UpdateSystemEndedArrived += updateEventManager_UpdateSystemEndedArrived;
             updateEventManager.StartMonitoring();
             devices.SyncChanged += devices_SyncChanged;
         }
 
-        private void isEnabledControls(bool enabled)
+        private void setControlsEnabled(bool enabled)
         {
             visualizationsControl.IsEnabled = enabled;
             zoneActions.IsEnabled = enabled;
@@ -594,7 +594,7 @@ namespace GarriVel.GalraLix.Editor
         private void previewManager_PreviewDone()
         {
             Cursor = Cursors.Arrow;
-            isEnabledControls(true);
+            setControlsEnabled(true);
             refreshMenuItemsAndButtonsIsEnabledState();
             zoneLedMap.ResetZoneGroups();
             var selectedZone = new List<string> { zoneActions.SelectedZone.Name };
@@ -650,12 +650,12 @@ namespace GarriVel.GalraLix.Editor
             // Update notifications are marshalled to the UI thread. Invoke is synchronous, so the
             // sender waits until the window is shown. The delegate cast only gives the
             // parameterless method a delegate type that Invoke accepts.
-            Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) showWindowUpdating);
+            Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)showWindowUpdating);
         }
 
-        private void eventManager_UpdateSystemEndedArrived(object sender, EventArgs e)
+        private void updateEventManager_UpdateSystemEndedArrived(object sender, EventArgs e)
         {
-            Dispatcher.Invoke(DispatcherPriority.Normal, (ThemeModifiedChangedEventHandler) closeWindowUpdating);
+            Dispatcher.Invoke(DispatcherPriority.Normal, (System.Action)closeWindowUpdating);
         }
 
         private void themeNameChanged()
@@ -733,7 +733,7 @@ namespace GarriVel.GalraLix.Editor
             initDeviceData(DevicesPresenceStatus.Absent);
             selectMainDevice();
             // The result of CreateNewTheme decides whether the editing controls are usable.
-            isEnabledControls(editorManagement.CreateNewTheme(mode, tempo));
+            setControlsEnabled(editorManagement.CreateNewTheme(mode, tempo));
             refreshMenuItemsAndButtonsIsEnabledState();
             editorManagement.UpdateDevicesInTheme(devices.DeviceList);
             modelSettings.ReadModelDataFor(devices.CurrentDevice);
@@ -763,7 +763,7 @@ namespace GarriVel.GalraLix.Editor
                         case LoadingThemeResult.DeviceNotPresent:
                             initDevicesFromSystemAndSyncWithTheme();
                             modelSettings.ReadModelDataFor(devices.CurrentDevice);
-                            isEnabledControls(true);
+                            setControlsEnabled(true);
                             showModeTabAndButtons();
                             actionColorControl.RefreshLayout(devices.CurrentDevice);
                             initData(devices.CurrentDevice);
@@ -892,9 +892,9 @@ namespace GarriVel.GalraLix.Editor
                 dlg.FileName = System.IO.Path.GetFileName(editorManagement.ThemeFullName);
 
                 var window = (Window)Utils.GetTopAncestor(this);
-                var value = dlg.ShowSave(window);
+                var accepted = dlg.ShowSave(window);
 
-                if (!(bool)value)
+                if (!(bool)accepted)
                     return result;
 
                 var fullName = dlg.FileName;
@@ -1002,7 +1002,7 @@ namespace GarriVel.GalraLix.Editor
                 // initDeviceData sets mainDeviceModel, so it must run before selectMainDevice and
                 // the model-dependent calls after it.
                 editorManagement.CloseTheme();
-                isEnabledControls(false);
+                setControlsEnabled(false);
                 noApplyMode = false;
                 initDeviceData(DevicesPresenceStatus.Normal);
                 selectMainDevice();
@@ -1152,7 +1152,7 @@ namespace GarriVel.GalraLix.Editor
         {
             if (!_previewManager.IsBusy)
             {
-                isEnabledControls(false);
+                setControlsEnabled(false);
                 prepareButtonsAndMenuForPreview();
                 if (editorManagement.CurrentVisualization != null)
                     _previewManager.PlayPreview(editorManagement.CurrentVisualization);
@@ -1170,7 +1170,7 @@ namespace GarriVel.GalraLix.Editor
             if (zone != null)
             {
                 // Find how many actions are allowed per visualization. If 0, it means the use is unlimited
-                int visualizationTotalActions = editorManagement.ActionsPerZoneAllowed;
+                int actionLimit = editorManagement.ActionsPerZoneAllowed;
 
                 // Find how many actions has the active visualization. 
                 int actionCount = 0;
@@ -1178,19 +1178,19 @@ namespace GarriVel.GalraLix.Editor
                 // counted against the fixed cap of 60. For example, zones holding 25 and 30
                 // actions give 55, so Add stays enabled. With a limit of 4, only this zone counts,
                 // and a zone holding 4 actions disables Add.
-                if (visualizationTotalActions == 0)
+                if (actionLimit == 0)
                 {
                     foreach (Zone aZone in editorManagement.CurrentVisualization.Zones)
                         actionCount += aZone.Actions.Count;
 
                     // If unlimited was specified, we set to a maximum of MAXIMUM_ACTIONS_PER_VISUALIZATION
-                    visualizationTotalActions = MAXIMUM_ACTIONS_PER_VISUALIZATION;
+                    actionLimit = MAXIMUM_ACTIONS_PER_VISUALIZATION;
                 }
                 else
                     actionCount = zone.Actions.Count;
 
                 // Enable/Disable buttons add and delete actions
-                buttonAddAction.IsEnabled = zone.IsAddAllowed && actionCount < visualizationTotalActions;
+                buttonAddAction.IsEnabled = zone.IsAddAllowed && actionCount < actionLimit;
                 // Delete only depends on this zone, never on the visualization total.
                 buttonDeleteAction.IsEnabled = zone.IsRemoveAllowed && zone.Actions.Count > 0;
             }

@@ -248,7 +248,7 @@ namespace GarriVel.GalraLix.Editor
             var result = false;
             try
             {
-                var key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel GalraLix\ActiveTheme\", true);
+                var key = Registry.CurrentUser.OpenSubKey(ActiveThemeKey, true);
                 if (key == null)
                 {
                     key = Registry.CurrentUser.OpenSubKey(@"Software", true);
@@ -258,7 +258,7 @@ namespace GarriVel.GalraLix.Editor
                     // SetValue needs a writable key.
                     key.CreateSubKey(@"Cyberel\Cyberel GalraLix\ActiveTheme\").Close();
                     key.Close();
-                    key = Registry.CurrentUser.OpenSubKey(@"Software\Cyberel\Cyberel GalraLix\ActiveTheme\", true);
+                    key = Registry.CurrentUser.OpenSubKey(ActiveThemeKey, true);
                     if (key == null) { return false; }
                 }
 
@@ -489,8 +489,7 @@ namespace GarriVel.GalraLix.Editor
                 // Enum.IsDefined with a string matches member names exactly, including case.
                 if(Enum.IsDefined(typeof(DeviceModels), deviceModel))
                 {
-                    var zones = visualizations[deviceModel, VisualizationType.AreaLighting].Zones.CloneForReplication();
-                    return zones;
+                    return visualizations[deviceModel, VisualizationType.AreaLighting].Zones.CloneForReplication();
                 }
                 else
                 {
@@ -552,7 +551,7 @@ namespace GarriVel.GalraLix.Editor
                 var deviceModel = (DeviceModels)Enum.Parse(typeof(DeviceModels), device.Model);
 
                 loadDeviceData(themeDS, deviceModel); // Here we load the device specs: visualization zones, actions, leds groups, ...
-                reloadLoadThemeFromDS();
+                reloadThemeFromDS();
             }
             catch { }
         }
@@ -567,7 +566,7 @@ namespace GarriVel.GalraLix.Editor
         /// visualizations already present keep their in-memory state. Only models or Ids not yet
         /// present are added, and each addition marks the theme modified.
         /// </summary>
-        private void reloadLoadThemeFromDS()
+        private void reloadThemeFromDS()
         {
             ignoreDataModifiedEvent = true;
             // This local and the one below hide the fields; the add helpers use the fields.
