@@ -126,7 +126,7 @@ namespace GarriVel.Tests.ThermalControls
             ProfileProcessor processor = ObjectFactory.NewProfileProcessor();
             try
             {
-                processor.ExecuteTermals(new ProfileClass { FanControlMode = FanMode.BIOSControlled });
+                processor.ExecuteThermals(new ProfileClass { FanControlMode = FanMode.BIOSControlled });
                 Thread.Sleep(1500);
                 int logged = File.ReadAllText(fixture.HidLog).Length;
                 Thread.Sleep(2500);
@@ -134,7 +134,7 @@ namespace GarriVel.Tests.ThermalControls
             }
             finally
             {
-                processor.ExecuteTermals(Program.ProfileManager.ActiveProfile);
+                processor.ExecuteThermals(Program.ProfileManager.ActiveProfile);
             }
         }
 

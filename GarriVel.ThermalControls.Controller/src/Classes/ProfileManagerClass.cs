@@ -118,7 +118,7 @@ namespace GarriVel.ThermalControls.Controller.Classes
 
         public void ThermalExecute()
         {
-            ProfileProcessor.ExecuteTermals(ActiveProfile);
+            ProfileProcessor.ExecuteThermals(ActiveProfile);
         }
 
         // ProfileManager
@@ -126,7 +126,7 @@ namespace GarriVel.ThermalControls.Controller.Classes
         public void Refresh()
         {
             ProfileRepository.RefreshProfiles();
-            ProfileProcessor.ExecuteTermals(ActiveProfile);
+            ProfileProcessor.ExecuteThermals(ActiveProfile);
         }
 
         /// <summary>

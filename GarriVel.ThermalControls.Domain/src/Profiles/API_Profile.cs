@@ -135,11 +135,11 @@ namespace GarriVel.ThermalControls.Domain.Profiles
     public interface ThermalProfileProcessor
     {
         /// <summary>
-        /// Init and Release bracket use of the processor, so ExecuteTermals belongs between them.
+        /// Init and Release bracket use of the processor, so ExecuteThermals belongs between them.
         /// </summary>
         void Init();
         void Release();
-        void ExecuteTermals(Profile profile);
+        void ExecuteThermals(Profile profile);
     }
 
     public interface VentingProfileProcessor

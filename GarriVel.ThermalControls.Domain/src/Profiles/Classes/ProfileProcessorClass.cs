@@ -82,7 +82,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 		///   Performs communication for thermal profile
 		/// </summary>
 		/// <param name = "profile">the profile to be handled</param>
-		public void ExecuteTermals(Profile profile)
+		public void ExecuteThermals(Profile profile)
 		{
 			// Leaving MANUAL for any other mode must stop curve tracking, or the monitor handler
 			// would keep overriding the board's own fan control.
