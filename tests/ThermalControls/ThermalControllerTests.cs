@@ -214,7 +214,7 @@ namespace GarriVel.Tests.ThermalControls
         [Fact]
         public void CommandsInTheContainerChangeTheProfileAndTheBoard()
         {
-            ProfileServiceFactory.ProfileService.RefrehCurrentProfile();
+            ProfileServiceFactory.ProfileService.RefreshCurrentProfile();
             ActiveVentingService venting = ObjectFactory.NewActiveVentingService();
             ThermalService thermal = ObjectFactory.NewThermalService();
             CommandContainer container = new CommandContainerClass();

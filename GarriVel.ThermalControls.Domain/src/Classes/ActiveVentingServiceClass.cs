@@ -80,7 +80,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
 
         public void Refresh()
         {
-            ProfileService.RefrehCurrentProfile();
+            ProfileService.RefreshCurrentProfile();
         }
     }
 }

@@ -125,7 +125,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
 
         public void Refresh()
         {
-            ProfileService.RefrehCurrentProfile();
+            ProfileService.RefreshCurrentProfile();
         }
 
         private void AddWritableFansToList()

@@ -111,7 +111,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles
         void SetActiveVentingPowerOnBehavior(Boolean shouldFlareUpVentsAndFans);
         void SetActiveVentingUseFanSpeed(Boolean shouldMonitorFanSpeed, String fan, Int32 percentageTriggerPoint);
 
-        void RefrehCurrentProfile();
+        void RefreshCurrentProfile();
         Dictionary<SensorID, double> ReadSensors();
         Dictionary<FanID, ThermalElement> ReadFansReadOnly();
         Dictionary<FanID, ThermalElement> ReadFansWritable();

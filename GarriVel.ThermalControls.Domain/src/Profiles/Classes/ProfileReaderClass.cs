@@ -19,7 +19,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
     {
         public string CommonApplicationData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
-        private Guid activedProfileId = Guid.Empty;
+        private Guid activeProfileId = Guid.Empty;
 
         public string ProfilesFolder
         {
@@ -43,8 +43,8 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 
         public Guid ActiveProfileId
         {
-            get { return activedProfileId; }
-            set {  activedProfileId = value; }
+            get { return activeProfileId; }
+            set {  activeProfileId = value; }
         }
 
         /// <summary>

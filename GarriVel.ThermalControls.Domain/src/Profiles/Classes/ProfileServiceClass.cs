@@ -27,7 +27,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             {
                 if (profile == null)
                 {
-                    RefrehCurrentProfile();
+                    RefreshCurrentProfile();
                 }
                 return profile;
             }
@@ -175,7 +175,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             }
         }
 
-        public void RefrehCurrentProfile()
+        public void RefreshCurrentProfile()
         {
             Profile = ProfileRepository.CurrentProfile;
         }
