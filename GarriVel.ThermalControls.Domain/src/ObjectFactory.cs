@@ -119,12 +119,12 @@ namespace GarriVel.ThermalControls.Domain
         {
             if (profileProcessor == null)
             {
-                createProfileReaderInstance();
+                createProfileProcessorInstance();
             }
             return profileProcessor;
         }
 
-        private static void createProfileReaderInstance()
+        private static void createProfileProcessorInstance()
         {
             profileProcessor = new ProfileProcessorClass();
         }
