@@ -86,8 +86,8 @@ namespace GarriVel.ThermalControls.Domain
             try
             {
                 BinaryClientFormatterSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
-                TcpClientChannel channel = new TcpClientChannel("ThermalMonitor_tcp_" + DateTime.Now.Ticks, clientProvider);
-                ChannelServices.RegisterChannel(channel, false);
+                TcpClientChannel clientChannel = new TcpClientChannel("ThermalMonitor_tcp_" + DateTime.Now.Ticks, clientProvider);
+                ChannelServices.RegisterChannel(clientChannel, false);
                 thermalMonitor = (ThermalMonitor)Activator.GetObject(typeof(ThermalMonitor), "tcp://localhost:45520/ThermalMonitor_SERVER");
                 int updatingInterval = thermalMonitor.PollingInterval;
 
@@ -100,8 +100,8 @@ namespace GarriVel.ThermalControls.Domain
                     {"exclusiveAddressUse", false},
                     {"rejectRemoteRequests", true}
                 };
-                TcpServerChannel channel2 = new TcpServerChannel(properties, serverProvider);
-                ChannelServices.RegisterChannel(channel2, false);
+                TcpServerChannel serverChannel = new TcpServerChannel(properties, serverProvider);
+                ChannelServices.RegisterChannel(serverChannel, false);
                 RemotingConfiguration.RegisterWellKnownServiceType
                     (
                     typeof(ThermalMonitorHolder),
