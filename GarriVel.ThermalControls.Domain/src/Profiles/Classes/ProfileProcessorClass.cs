@@ -27,11 +27,11 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 		public ThermalMonitorHolder ThermalMonitorHolder;
 
 		/// <summary>
-		/// Fans under curve control in MANUAL mode. Every access goes through FanCurveListFlag
+		/// Fans under curve control in MANUAL mode. Every access goes through FanCurveListLock
 		/// because the monitor event fires on another thread while profiles are applied.
 		/// </summary>
 		private readonly List<FanData> FanCurveList;
-		private readonly object FanCurveListFlag = new object();
+		private readonly object FanCurveListLock = new object();
 
 		#endregion //Fields
 
@@ -125,7 +125,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 
 		private void CleanFanList()
 		{
-			Monitor.Enter(FanCurveListFlag);
+			Monitor.Enter(FanCurveListLock);
 			try
 			{
 				foreach (FanData item in FanCurveList)
@@ -143,14 +143,14 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 			FanCurveList.Clear();
 			// Exit sits after the try block, so the lock is released only because the empty catch
 			// swallows every exception.
-			Monitor.Exit(FanCurveListFlag);
+			Monitor.Exit(FanCurveListLock);
 		}
 
 		private void FanCurveMonitor_Updated(object sender, EventArgs e)
 		{
             // The 500 ms wait keeps a monitor tick from blocking for long while a profile is being
             // applied; the tick is skipped and the next one catches up.
-            if (!Monitor.TryEnter(FanCurveListFlag, 500))
+            if (!Monitor.TryEnter(FanCurveListLock, 500))
             {
                 return;
             }
@@ -164,12 +164,12 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 			catch
 			{
 			}
-			Monitor.Exit(FanCurveListFlag);
+			Monitor.Exit(FanCurveListLock);
 		}
 
 		private void MonitoringFanUseCurveSetting(FanData Fan)
 		{
-			Monitor.Enter(FanCurveListFlag);
+			Monitor.Enter(FanCurveListLock);
 			try
 			{
 				FanCurveList.Add(Fan);	
@@ -180,7 +180,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 			{
 				
 			}
-			Monitor.Exit(FanCurveListFlag);
+			Monitor.Exit(FanCurveListLock);
 		}
 		
 		private void UpdateFanSpeed(FanData Fan)
