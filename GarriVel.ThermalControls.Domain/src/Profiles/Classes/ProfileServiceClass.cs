@@ -206,15 +206,15 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             if (Profile == null)
                 return returnList;
 
-            List<FanData> fanIds = Profile.GetFansReadOnly();
+            List<FanData> fans = Profile.GetFansReadOnly();
             ThermalElement value;
 
-            foreach (FanData fanId in fanIds)
+            foreach (FanData fan in fans)
             {
-                if (!returnList.ContainsKey(fanId.FanID))
+                if (!returnList.ContainsKey(fan.FanID))
                 {
-                    value = ThermalMonitorHolder.GetFanRPM(fanId.FanID);
-                    returnList.Add(fanId.FanID, value);
+                    value = ThermalMonitorHolder.GetFanRPM(fan.FanID);
+                    returnList.Add(fan.FanID, value);
                 }
             }
             return returnList;
@@ -227,16 +227,16 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
             if (Profile == null)
                 return returnList;
 
-            List<FanData> fanNames = Profile.GetFansWritable();
+            List<FanData> fans = Profile.GetFansWritable();
             ThermalElement value;
 
-            foreach (FanData fanName in fanNames)
+            foreach (FanData fan in fans)
             {
-                if (!returnList.ContainsKey(fanName.FanID))
+                if (!returnList.ContainsKey(fan.FanID))
                 {
-                    value = ThermalMonitorHolder.GetFanRPM(fanName.FanID);
+                    value = ThermalMonitorHolder.GetFanRPM(fan.FanID);
 
-                    returnList.Add(fanName.FanID, value);
+                    returnList.Add(fan.FanID, value);
                 }
             }
             return returnList;
