@@ -18,8 +18,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
             get
             {
                 // An empty model name from the device is reported as the iM_Series chassis type.
-                string value = string.IsNullOrEmpty(ThermalControlsCapableDevice.Model) ? ChassisType.iM_Series.ToString() : ThermalControlsCapableDevice.Model;
-                return value;
+                return string.IsNullOrEmpty(ThermalControlsCapableDevice.Model) ? ChassisType.iM_Series.ToString() : ThermalControlsCapableDevice.Model;
             }
         }
 

@@ -118,8 +118,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
                 startMonitoringSensor(sensorID);
             }
             
-            PID0x513.SensorElement returnValue = sensorTemperatures.ContainsKey(sensorID) ? (PID0x513.SensorElement)sensorTemperatures[sensorID].ThermalElement : CreateNullableSensorElement();
-            return returnValue;
+            return sensorTemperatures.ContainsKey(sensorID) ? (PID0x513.SensorElement)sensorTemperatures[sensorID].ThermalElement : CreateNullableSensorElement();
         }
 
         private PID0x513.SensorElement CreateNullableSensorElement()
@@ -134,8 +133,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
                 startMonitoringFan(fanID);
             }
             
-            PID0x513.FanElement returnValue = rpmFans.ContainsKey(fanID) ? (PID0x513.FanElement)rpmFans[fanID].ThermalElement : CreateNullableFanElement();
-            return returnValue;
+            return rpmFans.ContainsKey(fanID) ? (PID0x513.FanElement)rpmFans[fanID].ThermalElement : CreateNullableFanElement();
         }
 
         private PID0x513.FanElement CreateNullableFanElement()

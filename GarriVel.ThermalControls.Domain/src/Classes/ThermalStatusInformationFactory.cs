@@ -11,9 +11,7 @@ namespace GarriVel.ThermalControls.Domain.Classes
         /// </summary>
         public ThermalStatusInformation NewThermalStatusInformationClass(string id, ThermalType type, double value, MeasurementUnit unit)
         {
-            ThermalStatusInformation thermalInformation = new ThermalStatusInformationClass { Name = id, Id = id, ThermalType = type, ThermalValue = new ThermalValueClass {Value = value.ToString(), MeasurementUnit = unit} };
-
-            return thermalInformation;
+            return new ThermalStatusInformationClass { Name = id, Id = id, ThermalType = type, ThermalValue = new ThermalValueClass {Value = value.ToString(), MeasurementUnit = unit} };
         }
     }
 }

@@ -93,12 +93,10 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
 
         public FanData GetFan(FanID FanID)
         {
-            FanData fanData = Fans.Find
+            return Fans.Find
             (
                 FanData => FanData.FanID == FanID
             );
-
-            return fanData;
         }
 
     }

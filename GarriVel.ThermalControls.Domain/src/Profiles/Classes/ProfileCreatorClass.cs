@@ -54,7 +54,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
         {
             FanData triggerPointFan = thermalTemplate.Fans.Find((fan) => (fan.FanAttributes & FanAttribute.ActiveVentingTriggerPoint) > 0);
             int percentageSetByDefault = 50;
-            ActiveVentingUseFanSpeed ventingUseFanSpeed = new ActiveVentingUseFanSpeedClass()
+            return new ActiveVentingUseFanSpeedClass()
                                                               {
                                                                   Fan = triggerPointFan.FanID.ToString(),
                                                                   PercentageTriggerPoint = percentageSetByDefault,
@@ -63,7 +63,6 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
                                                                   MaximumRPM = triggerPointFan.MaximumRPM,
                                                                   RPMTriggerPoint = FanSpeedConvert.PercentageToRPM(triggerPointFan.MinimumRPM,triggerPointFan.MaximumRPM, percentageSetByDefault)
                                                               };
-            return ventingUseFanSpeed;
         }
     }
 }
