@@ -95,7 +95,7 @@ namespace GarriVel.ThermalControls.Domain.Profiles.Classes
         {
             return Fans.Find
             (
-                FanData => FanData.FanID == FanID
+                fan => fan.FanID == FanID
             );
         }
 
