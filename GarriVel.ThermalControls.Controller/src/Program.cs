@@ -43,7 +43,7 @@ namespace GarriVel.ThermalControls.Controller
                 new MenuItem(Resources.Exit, (sender, e) => Application.Exit())
             }));
             // Double-clicking the icon opens Command Center.
-            ThermalControlsTrayIcon.DoubleClick += (sender, e) => FluxControllerObjectFactory.NewThermalControlsProcess().Start();
+            ThermalControlsTrayIcon.DoubleClick += (sender, e) => FluxControllerObjectFactory.NewCommandCenterProcess().Start();
             ThermalControlsTrayIcon.Show();
             SystemEvents.PowerModeChanged += PowerModeChanged;
         }

@@ -279,7 +279,7 @@ namespace GarriVel.Tests.ThermalControls
             var notifyIcon = (NotifyIcon)typeof(GarriVel.CommandCenter.Tools.Classes.TrayIcon)
                 .GetField("icon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ThermalControlsTrayIcon.Icon);
             Assert.Equal(new[] { "SETTINGS", "EXIT" }, notifyIcon.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
-            Assert.Equal(PathProvider.CommandCenterPath + @"\CommandCenter.exe", FluxControllerObjectFactory.NewThermalControlsProcess().StartInfo.FileName);
+            Assert.Equal(PathProvider.CommandCenterPath + @"\CommandCenter.exe", FluxControllerObjectFactory.NewCommandCenterProcess().StartInfo.FileName);
         }
 
         [Fact]

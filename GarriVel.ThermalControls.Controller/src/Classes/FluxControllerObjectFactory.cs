@@ -19,7 +19,7 @@ namespace GarriVel.ThermalControls.Controller.Classes
             return ops;
         }
 
-        public static Process NewThermalControlsProcess()
+        public static Process NewCommandCenterProcess()
         {  
             Process proc = new Process();
             proc.StartInfo.UseShellExecute = false;
