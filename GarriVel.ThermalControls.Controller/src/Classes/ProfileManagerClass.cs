@@ -143,9 +143,9 @@ namespace GarriVel.ThermalControls.Controller.Classes
             return fanIDs;
         }
 
-        public FanData GetFan(string FanID)
+        public FanData GetFan(string id)
         {
-            return ActiveProfile.GetFan(FanID);
+            return ActiveProfile.GetFan(id);
         }
     }
 }
