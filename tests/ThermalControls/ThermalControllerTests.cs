@@ -126,7 +126,7 @@ namespace GarriVel.Tests.ThermalControls
             ProfileProcessor processor = ObjectFactory.NewProfileProcessor();
             try
             {
-                processor.ExecuteTermals(new ProfileClass { FanControlMode = FanMode.BIOSControlled });
+                processor.ExecuteThermals(new ProfileClass { FanControlMode = FanMode.BIOSControlled });
                 Thread.Sleep(1500);
                 int logged = File.ReadAllText(fixture.HidLog).Length;
                 Thread.Sleep(2500);
@@ -134,7 +134,7 @@ namespace GarriVel.Tests.ThermalControls
             }
             finally
             {
-                processor.ExecuteTermals(Program.ProfileManager.ActiveProfile);
+                processor.ExecuteThermals(Program.ProfileManager.ActiveProfile);
             }
         }
 
@@ -214,7 +214,7 @@ namespace GarriVel.Tests.ThermalControls
         [Fact]
         public void CommandsInTheContainerChangeTheProfileAndTheBoard()
         {
-            ProfileServiceFactory.ProfileService.RefrehCurrentProfile();
+            ProfileServiceFactory.ProfileService.RefreshCurrentProfile();
             ActiveVentingService venting = ObjectFactory.NewActiveVentingService();
             ThermalService thermal = ObjectFactory.NewThermalService();
             CommandContainer container = new CommandContainerClass();
@@ -279,7 +279,7 @@ namespace GarriVel.Tests.ThermalControls
             var notifyIcon = (NotifyIcon)typeof(GarriVel.CommandCenter.Tools.Classes.TrayIcon)
                 .GetField("icon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ThermalControlsTrayIcon.Icon);
             Assert.Equal(new[] { "SETTINGS", "EXIT" }, notifyIcon.ContextMenu.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
-            Assert.Equal(PathProvider.CommandCenterPath + @"\CommandCenter.exe", FluxControllerObjectFactory.NewThermalControlsProcess().StartInfo.FileName);
+            Assert.Equal(PathProvider.CommandCenterPath + @"\CommandCenter.exe", FluxControllerObjectFactory.NewCommandCenterProcess().StartInfo.FileName);
         }
 
         [Fact]

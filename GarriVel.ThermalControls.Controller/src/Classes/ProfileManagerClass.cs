@@ -118,7 +118,7 @@ namespace GarriVel.ThermalControls.Controller.Classes
 
         public void ThermalExecute()
         {
-            ProfileProcessor.ExecuteTermals(ActiveProfile);
+            ProfileProcessor.ExecuteThermals(ActiveProfile);
         }
 
         // ProfileManager
@@ -126,7 +126,7 @@ namespace GarriVel.ThermalControls.Controller.Classes
         public void Refresh()
         {
             ProfileRepository.RefreshProfiles();
-            ProfileProcessor.ExecuteTermals(ActiveProfile);
+            ProfileProcessor.ExecuteThermals(ActiveProfile);
         }
 
         /// <summary>
@@ -143,9 +143,9 @@ namespace GarriVel.ThermalControls.Controller.Classes
             return fanIDs;
         }
 
-        public FanData GetFan(string FanID)
+        public FanData GetFan(string id)
         {
-            return ActiveProfile.GetFan(FanID);
+            return ActiveProfile.GetFan(id);
         }
     }
 }
