@@ -67,8 +67,7 @@ namespace GarriVel.GalraLix.Controller
                 //  Check existing instance.
                 if (!createNew)
                 {  
-                    string s = GarriVel.GalraLix.Controller.Properties.Resources.ControllerRunningError;
-                    MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), s, MsgBoxIcon.None, MsgBoxButtons.OK);
+                    MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), GarriVel.GalraLix.Controller.Properties.Resources.ControllerRunningError, MsgBoxIcon.None, MsgBoxButtons.OK);
 
                     // With explicit shutdown mode set above, returning without Shutdown would
                     // leave the process running with no window.

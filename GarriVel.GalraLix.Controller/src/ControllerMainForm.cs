@@ -520,8 +520,7 @@ namespace GarriVel.GalraLix.Controller {
                         // success resets it to 0.
                         if (attemptCount == ATTEMPTS_TO_ENABLE_CONTROLLER && lightZoneController.IsChassisPresent)
                         {
-                            var errorMessege = Resources.ControllerCommunicationError;
-                            trayIconOperations.ShowBalloon(errorMessege, ToolTipIcon.Error);
+                            trayIconOperations.ShowBalloon(Resources.ControllerCommunicationError, ToolTipIcon.Error);
                         }
                     }
                 });
@@ -585,8 +584,7 @@ namespace GarriVel.GalraLix.Controller {
             continueWatching = false;
             while (watchDogEnableControllerThread != null && watchDogEnableControllerThread.IsAlive) { }
             watchDogEnableControllerThread = null;
-            var shutdownMsg = Resources.Shutdown;
-            trayIconOperations.ShowBalloon(shutdownMsg, ToolTipIcon.Info);
+            trayIconOperations.ShowBalloon(Resources.Shutdown, ToolTipIcon.Info);
             if (monitoringEnabled)
                 disableGalraLixEvents(true,  false, false);
             // Disposed only after its last use in the disable call above.

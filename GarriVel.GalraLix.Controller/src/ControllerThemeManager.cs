@@ -200,8 +200,7 @@ namespace GarriVel.GalraLix.Controller
             // A visualization counts as active once any of its zones has at least one action row.
             foreach (ThemeDataset.ZonesRow zonesRow in visualizationRow.GetZonesRows())
             {
-                var actionsRows = zonesRow.GetActionsRows();
-                if (actionsRows.Length > 0)
+                if (zonesRow.GetActionsRows().Length > 0)
                 {
                     hasActions = true;
                     break;

@@ -560,8 +560,7 @@ namespace GarriVel.GalraLix.Controller
                 ResetModifiers.DefaultLightsState,
                 Tempo, false,
                 getCommandsFromPackets(getSortedPacketsList(_packets[pid]), false));
-            var result = SetVisualization(pid, visualizationData);
-            return result;
+            return SetVisualization(pid, visualizationData);
         }
 
         #endregion
