@@ -131,7 +131,7 @@ namespace GarriVel.GalraLix.Controller
                 _continueRunning = false; // Abort thread
                 _threadUpdateAppWait.Set();
 
-                ((IDisposable)deviceRepository).Dispose();
+                deviceRepository.Dispose();
                 ((IDisposable)CommunicationService).Dispose();
                 EventManager.StopMonitoringEMail();
                 if (_eventManager != null)
