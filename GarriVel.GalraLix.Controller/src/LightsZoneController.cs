@@ -363,7 +363,7 @@ namespace GarriVel.GalraLix.Controller
                             Array.Copy(actions, 0, actionsList, 0, actions.Length);
 
                             actionsList[actionsList.Length-1] = (ThemeDataset.ActionsRow)table.NewRow();
-                            actionsList[actionsList.Length - 1].ActionTypeID = 15;
+                            actionsList[actionsList.Length - 1].ActionTypeID = (int)ActionEnum.Black;
                             actionsList[actionsList.Length - 1].Duration = 0;
                             actionsList[actionsList.Length - 1].Color1 = "#" + System.Drawing.Color.Black.ToArgb().ToString("X");
                             actionsList[actionsList.Length - 1].Color2 = "#" + System.Drawing.Color.Black.ToArgb().ToString("X");
