@@ -180,11 +180,11 @@ namespace GarriVel.GalraLix.Controller {
                     enableMenuItem.Enabled = false;
                     goDarkMenuItem.Enabled = false;
                 }
-                var spaces = UIModeServiceProvider.IsFullMode
+                var modeSuffix = UIModeServiceProvider.IsFullMode
                     ? $" ({Resources.GoDarkModeInfo})"
                     : "";
                     
-                setTrayIconAndTooltip(ImagesLoader.AlienOFFIcon, $"{ApplicationSettings.ProductName}{spaces}");
+                setTrayIconAndTooltip(ImagesLoader.AlienOFFIcon, $"{ApplicationSettings.ProductName}{modeSuffix}");
                 // Set before the lights are blacked out, so the watchdog will not turn them back
                 // on.
                 DisabledByUser = true;
@@ -294,11 +294,11 @@ namespace GarriVel.GalraLix.Controller {
                     enableMenuItem.Enabled = false;
                     goDarkMenuItem.Enabled = false;
                 }
-                var spaces = UIModeServiceProvider.IsFullMode
+                var modeSuffix = UIModeServiceProvider.IsFullMode
                     ? $" ({Resources.DisabledMode})"
                     : "";
                     
-                setTrayIconAndTooltip(ImagesLoader.AlienOFFIcon, $"{ApplicationSettings.ProductName}{spaces}");
+                setTrayIconAndTooltip(ImagesLoader.AlienOFFIcon, $"{ApplicationSettings.ProductName}{modeSuffix}");
                 if (sendDefault)
                     lightZoneController.SetDefaultVizualization();
                 // When the app is closing, the Disabled setting is not written, so the next start
@@ -418,20 +418,20 @@ namespace GarriVel.GalraLix.Controller {
             var goDarkString = getGoDarkStringFormat();
             var exitString = Resources.Exit;
             var enableAPIaccessString = Resources.EnableAPIAccess;
-            var keepFankStatusString = Resources.KeepStatusZones;
-            var dimligthsOnBattery = Resources.Dimligthsonbattery;
-            var keepDimligthsAlways = Resources.KeepDimligthsalways;
+            var keepStatusZonesString = Resources.KeepStatusZones;
+            var dimLigthsOnBatteryString = Resources.Dimligthsonbattery;
+            var keepDimLigthsAlwaysString = Resources.KeepDimligthsalways;
             // Index of the separator above Exit in the base menu (0 editor, 1 enable, 2 separator,
             // 3 fixed zones, 4 API, 5 separator, 6 Exit). Each insertion in front of it moves it
             // down one, so the dim items always land just above it. With go dark present,
             // keep-dim-always goes to 6, dim-on-battery to 7, and Exit ends at 9.
-            var abovegodarkIndex = 5;
+            var exitSeparatorIndex = 5;
             var editorMenuItem = new MenuItem(editorMenuItemString, trayIcon_GalraLixEditorItem) {DefaultItem = true};
             enableMenuItem = new MenuItem(enableGalraLixString, trayIcon_EnableGalraLixItem);
             goDarkMenuItem = new MenuItem(goDarkString, trayIcon_GoDarkItem)
             {Enabled = !ApplicationSettings.GoDarkModeActive};
             apiMenuItem = new MenuItem(enableAPIaccessString, trayIcon_APIItem);
-            keepFixedZonesOnMenuItem = new MenuItem(keepFankStatusString, trayIcon_KeepOnStatusZones)
+            keepFixedZonesOnMenuItem = new MenuItem(keepStatusZonesString, trayIcon_KeepOnStatusZones)
             { Checked = !ApplicationSettings.IncludeFixedZonesInGoDark };
             var contextMenu = new ContextMenu(new[]
             {
@@ -447,7 +447,7 @@ namespace GarriVel.GalraLix.Controller {
             if (lightZoneController.SupportsGoDark())
             {
                 contextMenu.MenuItems.Add(2, goDarkMenuItem);
-                abovegodarkIndex++;
+                exitSeparatorIndex++;
             }
 
             setAPIAccessState(ApplicationSettings.GoDarkModeActive);
@@ -457,13 +457,13 @@ namespace GarriVel.GalraLix.Controller {
             if (detectChassisType() == LFX_DeviceType.LFX_DEVTYPE_NOTEBOOK
                 && lightZoneController.SupportChangeBrightness())
             {
-                keepDimLigthsAlways = new MenuItem(keepDimligthsAlways, trayIcon_KeepDimligthsalways)
+                keepDimLigthsAlways = new MenuItem(keepDimLigthsAlwaysString, trayIcon_KeepDimligthsalways)
                 { Checked = IsChecked(DimLigthsMode.AlwaysOn) };
-                contextMenu.MenuItems.Add(abovegodarkIndex, keepDimLigthsAlways);
-                abovegodarkIndex++;
-                dimLigthsOnBattery = new MenuItem(dimligthsOnBattery, trayIcon_Dimligthsonbattery)
+                contextMenu.MenuItems.Add(exitSeparatorIndex, keepDimLigthsAlways);
+                exitSeparatorIndex++;
+                dimLigthsOnBattery = new MenuItem(dimLigthsOnBatteryString, trayIcon_Dimligthsonbattery)
                 { Enabled = IsEnabledOnBattery(), Checked = IsChecked(DimLigthsMode.OnBattery) };
-                contextMenu.MenuItems.Add(abovegodarkIndex, dimLigthsOnBattery);
+                contextMenu.MenuItems.Add(exitSeparatorIndex, dimLigthsOnBattery);
             }
 
             trayIconOperations.ChangeContextMenu(contextMenu);
