@@ -78,11 +78,11 @@ namespace GarriVel.GalraLix.Controller
                 //  Determine visualization startup action.
                 Properties["StartWritingDefaultVisualization"] = false;
 
-                foreach (string str in args.Args)
+                foreach (string arg in args.Args)
                 {
                     // Switches are matched case-insensitively and unknown ones are ignored.
                     // Repeating "/logging" runs the initialization again.
-                    switch (str.ToLower())
+                    switch (arg.ToLower())
                     {
                         //  Enable logging.
                         case "/logging":

@@ -293,16 +293,16 @@ namespace GarriVel.GalraLix.Controller
             if (_packets != null) _packets.Clear();
             else _packets = new Dictionary<string, Packets>();
 
-            ArrayList lst = _visualizationManager.GetVisualizationList();
+            ArrayList visualizations = _visualizationManager.GetVisualizationList();
             LogManager.Log(LogLevel.Success, "SetPackets", "about to start AccessingLedsInfo OnWait" + DateTime.Now);
             // The list from the visualization manager is locked while it is enumerated. If
             // setVisualization throws, Exit is never reached, but setVisualization catches its own
             // exceptions.
-            Monitor.Enter(lst);
+            Monitor.Enter(visualizations);
             LogManager.Log(LogLevel.Success, "SetPackets", "AccessingLedsInfo OnWait" + DateTime.Now);
-            foreach (VisualizationItem item in lst)
+            foreach (VisualizationItem item in visualizations)
                 setVisualization(item, _packets);
-            Monitor.Exit(lst);
+            Monitor.Exit(visualizations);
             LogManager.Log(LogLevel.Success, "SetPackets", "AccessingLedsInfo Released" + DateTime.Now);
         }
 
@@ -719,17 +719,17 @@ namespace GarriVel.GalraLix.Controller
             CommunicationService.ResumingFromS3();
         }
 
-        public bool SetDimligth(bool dimligthsonbattery, DimLigthsMode mode, int brightness)
+        public bool SetDimligth(bool enabled, DimLigthsMode mode, int brightness)
         {
-            return CommunicationService.SetDimligth(dimligthsonbattery, mode, brightness);
+            return CommunicationService.SetDimligth(enabled, mode, brightness);
         }
 
         public bool SupportChangeBrightness()
         {
             if (!IsChassisPresent) return false;
-            var model = new ModelSettings(deviceRepository.ChassisDevice.Model);
+            var settings = new ModelSettings(deviceRepository.ChassisDevice.Model);
             // A minimum brightness of 100 means the model cannot dim.
-            return model.MinimumBrightness < 100;
+            return settings.MinimumBrightness < 100;
         }
 
         #endregion
