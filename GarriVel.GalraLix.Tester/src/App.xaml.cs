@@ -36,8 +36,8 @@ namespace GarriVel.GalraLix.Tester {
                 if(!createdNew){
                     // If app is already open inform user about it
                     string message = GarriVel.GalraLix.Tester.Properties.Resources.TesterRunningError;
-                    string capture = GarriVel.GalraLix.Tester.Properties.Resources.TesterName.ToUpper();
-                    MessageBox.Show(message,capture,MessageBoxButton.OK,MessageBoxImage.Error);
+                    string caption = GarriVel.GalraLix.Tester.Properties.Resources.TesterName.ToUpper();
+                    MessageBox.Show(message,caption,MessageBoxButton.OK,MessageBoxImage.Error);
                     Shutdown();
                     return;
                 }
