@@ -227,14 +227,14 @@ namespace GarriVel.GalraLix.Tester
     /// <param name="e"></param>
     private void FXWindow_Loaded(object sender, RoutedEventArgs e)
     {
-      writeModeAndExitInNormalMode();
+      writeModelAndExitInNormalMode();
       writeModelToRegistryAndExitIfNeeded();
     }
 
     /// <summary>
     /// If not upgrading firmware and model supplied, write model to tool and exit.
     /// </summary>
-    private void writeModeAndExitInNormalMode()
+    private void writeModelAndExitInNormalMode()
     {
       var factory = (bool)Application.Current.Properties["Factory"];
       var model = (string)Application.Current.Properties["Model"];
@@ -770,14 +770,14 @@ namespace GarriVel.GalraLix.Tester
     {
       try
       {
-        var writeModelToRegistry = (bool)Application.Current.Properties["WriteRegistryModel"];
-        if (!writeModelToRegistry) return;
+        var writeRegistryModel = (bool)Application.Current.Properties["WriteRegistryModel"];
+        if (!writeRegistryModel) return;
 
-        var readModelFromRegistry = this.readModelFromRegistry();
-        if (String.IsNullOrWhiteSpace(readModelFromRegistry))
+        var registryModel = readModelFromRegistry();
+        if (String.IsNullOrWhiteSpace(registryModel))
         {
-          readModelFromRegistry = readModelFromChassisDevice();
-          this.writeModelToRegistry(readModelFromRegistry);
+          registryModel = readModelFromChassisDevice();
+          writeModelToRegistry(registryModel);
         }
 
         // IntPtr.Size tells the bitness of this process, not of the OS. In a 32-bit process the
@@ -791,8 +791,8 @@ namespace GarriVel.GalraLix.Tester
         }
         
         //For 64 bits systems, double check the key Software/Wow6432Node/Cyberel as well...
-        readModelFromRegistry = readModelFromRegistry64();
-        if (!String.IsNullOrWhiteSpace(readModelFromRegistry))
+        registryModel = readModelFromRegistry64();
+        if (!String.IsNullOrWhiteSpace(registryModel))
         {
           //If the model is present in the registry, close the app...
           Close();
