@@ -67,8 +67,7 @@ namespace GarriVel.GalraLix.Controller
                 //  Check existing instance.
                 if (!createNew)
                 {  
-                    string s = GarriVel.GalraLix.Controller.Properties.Resources.ControllerRunningError;
-                    MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), s, MsgBoxIcon.None, MsgBoxButtons.OK);
+                    MsgBox.Show(ApplicationSettings.ProductName.ToUpper(), GarriVel.GalraLix.Controller.Properties.Resources.ControllerRunningError, MsgBoxIcon.None, MsgBoxButtons.OK);
 
                     // With explicit shutdown mode set above, returning without Shutdown would
                     // leave the process running with no window.
@@ -79,11 +78,11 @@ namespace GarriVel.GalraLix.Controller
                 //  Determine visualization startup action.
                 Properties["StartWritingDefaultVisualization"] = false;
 
-                foreach (string str in args.Args)
+                foreach (string arg in args.Args)
                 {
                     // Switches are matched case-insensitively and unknown ones are ignored.
                     // Repeating "/logging" runs the initialization again.
-                    switch (str.ToLower())
+                    switch (arg.ToLower())
                     {
                         //  Enable logging.
                         case "/logging":
