@@ -109,7 +109,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             DeviceStatus status = DeviceStatus.ELC_UNKNOWN;
             HIDevice.ConnectDevice();
 
-            if (HIDevice.IsConnected && Hid.GetPID() == 0x0511)
+            if (HIDevice.IsConnected && Hid.GetPID() == DeviceSettings.ProductId)
             {
                 HIDevice.OpenElcDevice();
                 if (HIDevice.IsOpen)
@@ -316,7 +316,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 result = SendCommand(commandPacket);
                 if (!result)
                     break;
-                result = Hid.GetReport(handle, 0x0511, dataPacket, reportLength);
+                result = Hid.GetReport(handle, DeviceSettings.ProductId, dataPacket, reportLength);
                 if (!result)
                     break;
 
@@ -465,7 +465,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return;
             }
             dataArray[0] = 0;
-            Hid.GetReport(hidHandle, 0x0511, dataArray, reportLength);
+            Hid.GetReport(hidHandle, DeviceSettings.ProductId, dataArray, reportLength);
         }
 
         public bool WriteFirmware(string romFile, bool verify)
@@ -492,7 +492,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return false;
             }
             
-            if (!tryFindDevice(0x0511))
+            if (!tryFindDevice(DeviceSettings.ProductId))
             {
                 return false;
             }

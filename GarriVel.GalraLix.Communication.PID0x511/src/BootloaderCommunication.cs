@@ -386,7 +386,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                         {
                             // Only addresses 0x1200 to 0x7FFF are accepted. 0x1200 is
                             // APP_START_ADDR, so the bootloader area below it can never be loaded.
-                            if (((RecordAddress + index) < 0x1200) || ((RecordAddress + index) >= 0x8000))
+                            if (((RecordAddress + index) < APP_START_ADDR) || ((RecordAddress + index) >= MEMORY_SIZE))
                             {
                                 ReturnValue = false;   //Invalid address in HEX file
                                 break;
@@ -824,7 +824,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return false;
             }
 
-            for (byte pageIndex = 0x9; pageIndex <= APP_STOP_PAGE; pageIndex++)  //stop at APP_STOP_PAGE, not including data eeprom
+            for (byte pageIndex = APP_START_PAGE; pageIndex <= APP_STOP_PAGE; pageIndex++)  //stop at APP_STOP_PAGE, not including data eeprom
             {
                 if (PageFlags[pageIndex] != 0)
                 {

@@ -90,7 +90,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             if(this.HIDevice.IsOpen)
             {
                 ushort pid = Hid.GetPID();
-                if (pid == 1300)
+                if (pid == DeviceSettings.ProductId)
                     status = this.HIDevice.GetQuicksilverStatus();
                 else
                     status = DeviceStatus.THREAD_STATUS_UPGRADING;
@@ -115,7 +115,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             {
                 ushort pid = Hid.GetPID();
 
-                if (pid == 1300)
+                if (pid == DeviceSettings.ProductId)
                 {
                     this.HIDevice.OpenDevice();
 

@@ -584,7 +584,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             // Two address bytes plus data; the buffer has one byte more than is filled, because
             // the length sent also counts the command byte.
-            byte[] txArray = new byte [3 + BytesToWrite];
+            byte[] txArray = new byte [BL_WriteBytes_Size + BytesToWrite];
 
             txArray [0] = (byte) WriteAddress;
             txArray [1] = (byte) (WriteAddress >> 8);
@@ -597,7 +597,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             }
 
             IntPtr hHandle = Hid.GetDeviceHandle();
-            SendBootloadCommand(hHandle, BL_WriteBytes, (byte) (3 + BytesToWrite), txArray);
+            SendBootloadCommand(hHandle, BL_WriteBytes, (byte) (BL_WriteBytes_Size + BytesToWrite), txArray);
             byte commandStatus = BL_CommandStatus;
 
             WriteProtectFlashMemory();

@@ -54,7 +54,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             if (isHidDeviceConnected == true)
             {
-                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
             }
 
             return Hid.IsOpen ? DeviceStatus.Ok : DeviceStatus.NotFound;
@@ -139,14 +139,14 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         {
             writeMode = true;
             closeHidDevice();
-            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 3);
+            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralStorageInterface);
         }
 
         public bool WriteFinished()
         {
             writeMode = false;
             closeHidDevice();
-            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
         }
 
         private void closeHidDevice()
@@ -181,7 +181,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
             Hid.ConnectDevice();
             if ((Hid.IsConnected == true) && (Hid.GetPID() == DeviceSettings.ProductId))
             {
-                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
             }
 
             return Hid.IsOpen ? DeviceStatus.Ok : DeviceStatus.NotFound;

@@ -27,10 +27,10 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
         public string LatestFirmwareFile()
         {
-            var hexCode = 0x516;
+            var productId = DeviceSettings.ProductId;
             // Pattern like "FW?_0516_*.ROM": one character after FW, the product id as four hex
             // digits, then a version.
-            string fwFilter = string.Format("FW?_{0}_*.{1}", hexCode.ToString("X").PadLeft(4, '0'), "ROM");
+            string fwFilter = string.Format("FW?_{0}_*.{1}", productId.ToString("X").PadLeft(4, '0'), "ROM");
             // Searches subfolders too; a missing directory throws here rather than returning
             // empty.
             var files = Directory.GetFiles(FirmwareFilesPath, fwFilter, SearchOption.AllDirectories);

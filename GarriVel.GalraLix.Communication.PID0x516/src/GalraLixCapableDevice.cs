@@ -46,7 +46,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         public string ProductId
         {
             // Formats the product id as four uppercase hex digits, e.g. 0x516 becomes "0516".
-            get { return string.Format("{0:X4}", (ushort)0x516); }
+            get { return string.Format("{0:X4}", DeviceSettings.ProductId); }
         }
 
         public string Model

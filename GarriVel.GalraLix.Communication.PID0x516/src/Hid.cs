@@ -349,7 +349,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         /// </summary>
         public static void ConnectDevice()
         {
-            ushort VendorId = 0x187C, ProductId = 0x516;
+            ushort VendorId = 0x187C, ProductId = DeviceSettings.ProductId;
             bool foundDevice = FindDevice(VendorId, ProductId);
 
             if (foundDevice)
@@ -576,7 +576,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             // CreateFile signals failure with -1; zero is also rejected so handle is never left
             // holding an unusable value.
-            if ((handle == IntPtr.Zero) || ((Int32)handle == -1))
+            if ((handle == IntPtr.Zero) || ((Int32)handle == INVALID_HANDLE_VALUE))
             {
                 handle = IntPtr.Zero;
                 isOpen = false;
