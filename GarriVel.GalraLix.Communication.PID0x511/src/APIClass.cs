@@ -567,13 +567,13 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             return result;
         }
 
-        private bool tryFindDevice(UInt16 device)
+        private bool tryFindDevice(UInt16 productId)
         {
             bool found = false;
             // Polls up to 1000 times at 10 ms, roughly 10 seconds.
             for (int i = 0; !found && i < 1000; i++)
             {
-                found = HIDevice.FindDevice(0x187C, device);
+                found = HIDevice.FindDevice(0x187C, productId);
                 if (!found)
                 {
                     Thread.Sleep(10);

@@ -12,19 +12,19 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return false;
             }
             // Timing first, then every effect command, then start only if all of them went out.
-            bool cmds = API.SendTimingCommand(data.Tempo);
+            bool result = API.SendTimingCommand(data.Tempo);
 
-            if (!cmds)
+            if (!result)
             {
                 return false;
             }
 
             foreach (byte[] command in data.Commands)
             {
-                cmds &= API.SendCommand(command);
+                result &= API.SendCommand(command);
             }
 
-            return cmds && API.SendStartCommand(data.OverridePowerStatus);
+            return result && API.SendStartCommand(data.OverridePowerStatus);
         }
     }
 }

@@ -139,9 +139,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             if (!this.IsConnected)
                 return false;
 
-            IntPtr newyDevicePtr;
-
-            newyDevicePtr = Hid.GetDeviceHandle();
+            IntPtr hidHandle = Hid.GetDeviceHandle();
 
             if (reportPacket.Length == EXPLICIT_FORMAT_LENGTH)
                 reportPacket = PackageTranslator.FromExplicit12CommandsToOptimized9CommandsFormat(reportPacket);
@@ -152,7 +150,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             reportPacket[0] = 0x02;
 
-            return Hid.SetReport(newyDevicePtr, reportPacket, REPORT_LENGTH);
+            return Hid.SetReport(hidHandle, reportPacket, REPORT_LENGTH);
         }
         #endregion
 
@@ -180,28 +178,28 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
         /// <summary>
         /// Polls status up to 2000 times with no delay between polls, so the wait depends on how
-        /// long each status query takes. Despite its name, timedOut is true when READY was seen.
-        /// Otherwise the last non-ready status is returned.
+        /// long each status query takes. When READY is never seen, the last non-ready status is
+        /// returned.
         /// </summary>
         private DeviceStatus waitForReadyOrTimeout()
         {
-            bool timedOut = false;
+            bool isReady = false;
             int counter = 0;
             DeviceStatus status = DeviceStatus.THREAD_STATUS_RESETTING;
 
-            while (!timedOut)
+            while (!isReady)
             {
                 if (counter == 2000)
                     break;
 
                 status = this.HIDevice.GetQuicksilverStatus();
-                timedOut = status == DeviceStatus.THREAD_STATUS_READY;
+                isReady = status == DeviceStatus.THREAD_STATUS_READY;
 
-                if (!timedOut)
+                if (!isReady)
                     counter++;
             }
 
-            if (!timedOut)
+            if (!isReady)
                 return status;
             else
                 return DeviceStatus.THREAD_STATUS_READY;
@@ -228,12 +226,12 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             if (!this.IsConnected)
                 return false;
 
-            byte[] commandStart = new byte[REPORT_LENGTH];
-            commandStart[1] = CommandID.TIMING;
-            commandStart[2] = (byte)((timing & 0xFF00) >> 8);
-            commandStart[3] = (byte)(timing & 0xFF);            
+            byte[] commandTiming = new byte[REPORT_LENGTH];
+            commandTiming[1] = CommandID.TIMING;
+            commandTiming[2] = (byte)((timing & 0xFF00) >> 8);
+            commandTiming[3] = (byte)(timing & 0xFF);            
 
-            return SendCommand(commandStart);
+            return SendCommand(commandTiming);
         }
 
         public bool WriteModel(string modelName)
@@ -300,15 +298,15 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             // The version comes back as the next input report, with ID 0x01, after the
             // READ_VERSION request. Its 8 payload bytes must parse as a decimal integer, or the
             // call fails.
-            IntPtr newyDevicePtr = Hid.GetDeviceHandle();
+            IntPtr hidHandle = Hid.GetDeviceHandle();
 
             byte[] dataArray = new byte[REPORT_LENGTH];
             dataArray[0] = 0x01;
-            result = Hid.GetReport(newyDevicePtr, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
+            result = Hid.GetReport(hidHandle, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
             if (result)
             {
-                string aux = System.Text.Encoding.ASCII.GetString(dataArray, 1, 8);
-                result = int.TryParse(aux, out version);
+                string versionStr = System.Text.Encoding.ASCII.GetString(dataArray, 1, 8);
+                result = int.TryParse(versionStr, out version);
             }
 
             return result;
@@ -413,12 +411,12 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             if (!result)
                 return false;
 
-            IntPtr newyDevicePtr = Hid.GetDeviceHandle();
+            IntPtr hidHandle = Hid.GetDeviceHandle();
 
             // Byte 0 carries the input report ID requested from GetReport. dataArray must hold at
             // least REPORT_LENGTH bytes.
             dataArray[0] = 0x01;
-            result = Hid.GetReport(newyDevicePtr, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
+            result = Hid.GetReport(hidHandle, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
 
             return result;
         }
@@ -522,7 +520,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
         /// Sleeps before every probe, so even a device that is already present costs 5 s. The worst
         /// case is about 20 s.
         /// </summary>
-        private bool tryFindDevice(ushort device)
+        private bool tryFindDevice(ushort productId)
         {
             bool result = false;
             const int MAX_RETRIES = 4;
@@ -530,7 +528,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             while (!result && (counter++ < MAX_RETRIES))
             {
                 Thread.Sleep(5000);
-                result = this.HIDevice.FindDevice((int)EGALRALIXV3PRODS.EGALRALIX_DAWN_VID, device);
+                result = this.HIDevice.FindDevice((int)EGALRALIXV3PRODS.EGALRALIX_DAWN_VID, productId);
             }
 
             return result;

@@ -148,8 +148,8 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             {
                 // Passed as the timeout, where 0 means wait forever, so a board that never answers
                 // blocks this call.
-                uint reportLength = 0; // timeout 0 == infinity
-                bResult = Hid.ReceiveReport(hHandle, OutData, ReportLength, reportLength);
+                uint timeout = 0; // timeout 0 == infinity
+                bResult = Hid.ReceiveReport(hHandle, OutData, ReportLength, timeout);
                 if (!bResult)
                 {
                     BL_CommandStatus = COMMAND_FAIL;
@@ -378,9 +378,9 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
         static byte ConvertHexToByte(ushort hex)
         {
             byte returnValue = 0;
-            int loByte = (hex >> 8) & 0xff;
+            int hiByte = (hex >> 8) & 0xff;
 
-            switch (loByte)
+            switch (hiByte)
             {
                 case 48:
                     returnValue |= 0;
@@ -634,10 +634,10 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             SendBootloadCommand(hHandle, BL_ExitBootload, BL_ExitBootload_Size, txArray);
 
             // The handle is closed only if it is valid; -1 is the invalid-handle value.
-            IntPtr device = Hid.GetDeviceHandle();
-            if (device.ToInt32() != -1)
+            IntPtr deviceHandle = Hid.GetDeviceHandle();
+            if (deviceHandle.ToInt32() != -1)
             {
-                hid.CloseElcDevice(device);
+                hid.CloseElcDevice(deviceHandle);
             }
         }
 
@@ -694,24 +694,24 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
                 if (PageFlags [i] != 0x00)
                 {
                     //we erase all pages from 9 to end of code but only write those needed
-                    byte bytesToWrite;
+                    byte writeStatus;
                     // Ten writes of 50 bytes cover 500 bytes (0-499), and the final 12-byte write
                     // covers 500-511.
                     for (uint j = 0; j < (PAGE_SIZE - 0x0c); j += 50)
                     {
                         //We send 50 bytes at a time to hit our 512 bytes for a flash page.
-                        bytesToWrite = Send_BL_WriteBytes((ushort) (addrPage + j), 50);
+                        writeStatus = Send_BL_WriteBytes((ushort) (addrPage + j), 50);
 
-                        if (bytesToWrite != COMMAND_SUCCESS)
+                        if (writeStatus != COMMAND_SUCCESS)
                         {
                             return false;
                         }
                     }
 
                     //then finally get to the last 12 bytes
-                    bytesToWrite = Send_BL_WriteBytes((ushort) (addrPage + PAGE_SIZE - 0x0c), 0x0c);
+                    writeStatus = Send_BL_WriteBytes((ushort) (addrPage + PAGE_SIZE - 0x0c), 0x0c);
 
-                    if (bytesToWrite != COMMAND_SUCCESS)
+                    if (writeStatus != COMMAND_SUCCESS)
                     {
                         return false;
                     }

@@ -14,19 +14,19 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             }
             // Timing goes first; the effect commands are still all sent even if one fails, and
             // start is sent only if every step succeeded.
-            bool cmds = API.SendTimingCommand(data.Tempo);
+            bool result = API.SendTimingCommand(data.Tempo);
             
-            if (!cmds)
+            if (!result)
             {
                 return false;
             }
 
             foreach (byte[] command in data.Commands)
             {
-                cmds  &= API.SendCommand(command);
+                result  &= API.SendCommand(command);
             }
 
-            return cmds && API.SendStartCommand(data.OverridePowerStatus);
+            return result && API.SendStartCommand(data.OverridePowerStatus);
         }
     }
 }

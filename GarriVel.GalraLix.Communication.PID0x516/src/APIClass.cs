@@ -239,16 +239,16 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
             {
                 if (queue.Count > 0)
                 {
-                    DeviceAction consumeCommand = DeviceAction.None;
+                    DeviceAction deviceAction = DeviceAction.None;
                     // If the lock is not taken within 5 seconds the action stays None, matches no
                     // case and the entry is left for the next pass.
                     if (Monitor.TryEnter(queue, 5000))
                     {
-                        consumeCommand = queue.Dequeue();
+                        deviceAction = queue.Dequeue();
                         Monitor.Exit(queue);
                     }
 
-                    switch (consumeCommand)
+                    switch (deviceAction)
                     {
                         case DeviceAction.Connected:
                             // Skips duplicate inserts while already connected; the continue

@@ -45,9 +45,9 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
                     addCmdToList(data.Commands[cmdIndex], fullCmd);
                 }
                 
-                var sendCommand = API.SendCommand(fullCmd.ToArray());
+                var result = API.SendCommand(fullCmd.ToArray());
                 API.WriteFinished();
-                return sendCommand;
+                return result;
             }
         }
 
