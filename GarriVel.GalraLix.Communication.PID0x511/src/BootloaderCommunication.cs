@@ -694,8 +694,8 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             byte[] Parameters = new byte[BL_WriteValidation_Size];
             // Fixed two-byte code sent with the validation command; the device's expected value
             // must match it.
-            Parameters[0] = (byte)((0xC2));
-            Parameters[1] = (byte)((0x3D));
+            Parameters[0] = 0xC2;
+            Parameters[1] = 0x3D;
 
             IntPtr ptrHIDDevice = Hid.GetDeviceHandle(); //Get Open Handle
 
@@ -801,7 +801,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             for (index = 0; index < (MEMORY_SIZE / PAGE_SIZE); index++)
             {
                 // pageCount is computed but never used below.
-                pageCount = (uint)(pageCount + PageFlags[index]);
+                pageCount = pageCount + PageFlags[index];
             }
 
             //Set flash key before erasing/writing using In-System Self-Programming
@@ -830,7 +830,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 {
                     BL_CommandStatus = COMMAND_FAIL;
                     ushort pageOffset = (ushort)(pageIndex * PAGE_SIZE);
-                    Send_BL_ErasePage((ushort)(pageOffset));           //erase page for programming
+                    Send_BL_ErasePage(pageOffset);           //erase page for programming
                     if (BL_CommandStatus != COMMAND_SUCCESS)
                     {
                         return false;
@@ -860,8 +860,8 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             //Clear flash key when done
             BLR_Received = false;
             // Zero keys re-lock flash writes after a successful upgrade.
-            Parameters[0] = (byte)(0x00);
-            Parameters[1] = (byte)(0x00);
+            Parameters[0] = 0x00;
+            Parameters[1] = 0x00;
 
             SendBootloadCommand(ptrHIDDevice, BL_SetFlashKeyCodes, BL_SetFlashKeyCodes_Size, Parameters);
             do

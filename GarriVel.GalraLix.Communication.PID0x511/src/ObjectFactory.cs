@@ -59,7 +59,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         {
             MasterIOBoardObjectFactory objectFactory = new MasterIOBoardObjectFactory();
 
-            GalraLixCapableDeviceClass galraLixCapableDevice = new GalraLixCapableDeviceClass()
+            return new GalraLixCapableDeviceClass()
             {
                 LightColorController = newLightColorControllerClass(),
                 PersistentDataReader = newPersistentDataReaderClass(),
@@ -69,8 +69,6 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 ModelProvider = ToolsObjectFactory.NewModelProvider(),
                 ModelParser = Core.ObjectFactory.NewModelParser()
             };
-
-            return galraLixCapableDevice;
         }
 
         private LightColorController newLightColorControllerClass()
@@ -125,12 +123,10 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
         private static HIDDeviceWatcher newHIDDeviceWatcher()
         {
             MasterIOBoardObjectFactory objectFactory = new MasterIOBoardObjectFactory();
-            HIDDeviceWatcherClass hidDeviceWatcherClass = new HIDDeviceWatcherClass(DeviceSettings.ProductId)
+            return new HIDDeviceWatcherClass(DeviceSettings.ProductId)
             {
                 USBEventWatcher = objectFactory.NewUSBEventWatcherProvider()
             };
-
-            return hidDeviceWatcherClass;
         }
     }
 }

@@ -319,8 +319,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
 
             // 640 zero bytes, which writeMultiplePackets sends as 80 data packets of 8 bytes.
             byte[] emptyVisualization = new byte[8 * 8 * 10];
-            int length = emptyVisualization.Length;
-            return writeMultiplePackets(id, emptyVisualization, length);
+            return writeMultiplePackets(id, emptyVisualization, emptyVisualization.Length);
         }
 
         public bool WriteStart(DataID id)
@@ -396,9 +395,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             Array.Clear(packet, 1, packet.Length - 1);// we dont want to clear the first byte
             packet[1] = CommandID.BULK_END;
             packet[2] = 0x00;
-            result = SendCommand(packet);
-
-            return result;
+            return SendCommand(packet);
         }
 
         private bool readDataPacket(DataID id, byte[] dataArray)
@@ -416,9 +413,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             // Byte 0 carries the input report ID requested from GetReport. dataArray must hold at
             // least REPORT_LENGTH bytes.
             dataArray[0] = 0x01;
-            result = Hid.GetReport(hidHandle, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
-
-            return result;
+            return Hid.GetReport(hidHandle, (int)EGALRALIXV3PRODS.EGALRALIX_PID_QUICKSILVER, dataArray, REPORT_LENGTH);
         }
         #endregion
 

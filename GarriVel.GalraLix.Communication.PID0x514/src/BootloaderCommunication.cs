@@ -203,7 +203,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             bool bResult = true;
 
             FileStream sr = File.OpenRead(filename);
-            long fileLength = (long) sr.Length;
+            long fileLength = sr.Length;
 
             if (fileLength == 0)
             {

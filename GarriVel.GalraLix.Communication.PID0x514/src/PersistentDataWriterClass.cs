@@ -15,9 +15,7 @@ namespace GarriVel.GalraLix.Communication.PID0x514.Classes
             if (this.API.IsWritingFirmware)
                 return false;
 
-            bool result = this.API.WriteModel(modelName);
-
-            return result;
+            return this.API.WriteModel(modelName);
         }
 
         public bool WriteVisualization(DataID id, VisualizationData data)

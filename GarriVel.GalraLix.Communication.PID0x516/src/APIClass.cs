@@ -99,9 +99,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             IntPtr deviceHandle = Hid.GetDeviceHandle();
 
-            Boolean result = writeMode == false ? Hid.SendReport(deviceHandle, report_buf, REPORT_LENGTH) : Hid.SendFeatureReport(deviceHandle, report_buf, REPORT_LENGTH);
-
-            return result;
+            return writeMode == false ? Hid.SendReport(deviceHandle, report_buf, REPORT_LENGTH) : Hid.SendFeatureReport(deviceHandle, report_buf, REPORT_LENGTH);
         }
 
         public bool SendStartCommand(bool overridePowerStatus)

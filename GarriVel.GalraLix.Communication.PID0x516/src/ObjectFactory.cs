@@ -53,7 +53,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         {
             var objectFactory = new MasterIOBoard.Communication.Core.ObjectFactory();
 
-            var myClass = new GalraLixCapableDeviceClass
+            return new GalraLixCapableDeviceClass
             {
                 LightColorController = newLightColorControllerClass(),
                 PersistentDataReader = newPersistentDataReaderClass(),
@@ -62,8 +62,6 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
                 ConnectionController = objectFactory.NewConnectionController(api)
             };
-
-            return myClass;
         }
 
         #region NewObjects
