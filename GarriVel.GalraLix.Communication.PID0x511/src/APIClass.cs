@@ -547,7 +547,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             }
             byte[] cmdPacket = new byte[reportLength];
             // Command byte 12 is sent right after the flash, and the handle is then closed.
-            cmdPacket[1] = ExplicitFormatLength;
+            cmdPacket[1] = 0x0C;
             result = SendCommand(cmdPacket);
 
             HIDevice.CloseElcDevice(Hid.GetDeviceHandle());
