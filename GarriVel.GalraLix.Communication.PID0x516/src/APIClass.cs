@@ -8,7 +8,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 {
     /// <summary>
     /// Device access for the 0x516 board. Most firmware, model and timing calls are fixed-result
-    /// stubs; real work is opening the HID interface, sending 9-byte reports and tracking plug
+    /// methods; real work is opening the HID interface, sending 9-byte reports and tracking plug
     /// events.
     /// </summary>
     public class APIClass : LightsAPI, IDisposable

@@ -6,7 +6,7 @@ using GarriVel.MasterIOBoard.Communication.Core;
 namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 {
     /// <summary>
-    /// Reader over the shared API. Model and firmware answers come from the API stubs, which return
+    /// Reader over the shared API. Model and firmware answers come from the API methods, which return
     /// a fixed model and version 0; colour reads are always reported as unsupported.
     /// </summary>
     public class PersistentDataReaderClass : PersistentDataReader
