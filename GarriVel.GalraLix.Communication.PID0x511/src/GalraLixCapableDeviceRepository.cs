@@ -1,5 +1,3 @@
-using GarriVel.GalraLix.Communication;
-
 namespace GarriVel.GalraLix.Communication.PID0x511.Classes
 {
     public class GalraLixCapableDeviceRepository
