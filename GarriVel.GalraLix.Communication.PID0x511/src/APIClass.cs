@@ -109,7 +109,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             DeviceStatus status = DeviceStatus.ELC_UNKNOWN;
             HIDevice.ConnectDevice();
 
-            if (HIDevice.IsConnected && Hid.GetPID() == 0x0511)
+            if (HIDevice.IsConnected && Hid.GetPID() == DeviceSettings.ProductId)
             {
                 HIDevice.OpenElcDevice();
                 if (HIDevice.IsOpen)
@@ -316,7 +316,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 result = SendCommand(commandPacket);
                 if (!result)
                     break;
-                result = Hid.GetReport(handle, 0x0511, dataPacket, reportLength);
+                result = Hid.GetReport(handle, DeviceSettings.ProductId, dataPacket, reportLength);
                 if (!result)
                     break;
 
@@ -465,7 +465,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return;
             }
             dataArray[0] = 0;
-            Hid.GetReport(hidHandle, 0x0511, dataArray, reportLength);
+            Hid.GetReport(hidHandle, DeviceSettings.ProductId, dataArray, reportLength);
         }
 
         public bool WriteFirmware(string romFile, bool verify)
@@ -492,7 +492,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
                 return false;
             }
             
-            if (!tryFindDevice(0x0511))
+            if (!tryFindDevice(DeviceSettings.ProductId))
             {
                 return false;
             }
@@ -547,7 +547,7 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             }
             byte[] cmdPacket = new byte[reportLength];
             // Command byte 12 is sent right after the flash, and the handle is then closed.
-            cmdPacket[1] = ExplicitFormatLength;
+            cmdPacket[1] = 0x0C;
             result = SendCommand(cmdPacket);
 
             HIDevice.CloseElcDevice(Hid.GetDeviceHandle());
@@ -567,13 +567,13 @@ namespace GarriVel.GalraLix.Communication.PID0x511.Classes
             return result;
         }
 
-        private bool tryFindDevice(UInt16 device)
+        private bool tryFindDevice(UInt16 productId)
         {
             bool found = false;
             // Polls up to 1000 times at 10 ms, roughly 10 seconds.
             for (int i = 0; !found && i < 1000; i++)
             {
-                found = HIDevice.FindDevice(0x187C, device);
+                found = HIDevice.FindDevice(0x187C, productId);
                 if (!found)
                 {
                     Thread.Sleep(10);

@@ -8,7 +8,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 {
     /// <summary>
     /// Device access for the 0x516 board. Most firmware, model and timing calls are fixed-result
-    /// stubs; real work is opening the HID interface, sending 9-byte reports and tracking plug
+    /// methods; real work is opening the HID interface, sending 9-byte reports and tracking plug
     /// events.
     /// </summary>
     public class APIClass : LightsAPI, IDisposable
@@ -54,7 +54,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             if (isHidDeviceConnected == true)
             {
-                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
             }
 
             return Hid.IsOpen ? DeviceStatus.Ok : DeviceStatus.NotFound;
@@ -99,9 +99,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
 
             IntPtr deviceHandle = Hid.GetDeviceHandle();
 
-            Boolean result = writeMode == false ? Hid.SendReport(deviceHandle, report_buf, REPORT_LENGTH) : Hid.SendFeatureReport(deviceHandle, report_buf, REPORT_LENGTH);
-
-            return result;
+            return writeMode == false ? Hid.SendReport(deviceHandle, report_buf, REPORT_LENGTH) : Hid.SendFeatureReport(deviceHandle, report_buf, REPORT_LENGTH);
         }
 
         public bool SendStartCommand(bool overridePowerStatus)
@@ -139,14 +137,14 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
         {
             writeMode = true;
             closeHidDevice();
-            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 3);
+            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralStorageInterface);
         }
 
         public bool WriteFinished()
         {
             writeMode = false;
             closeHidDevice();
-            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+            return Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
         }
 
         private void closeHidDevice()
@@ -181,7 +179,7 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
             Hid.ConnectDevice();
             if ((Hid.IsConnected == true) && (Hid.GetPID() == DeviceSettings.ProductId))
             {
-                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, 2);
+                Hid.FindAfxCapableDeviceInterface(DeviceSettings.ProductId, Hid.PeripheralLedInterface);
             }
 
             return Hid.IsOpen ? DeviceStatus.Ok : DeviceStatus.NotFound;
@@ -239,16 +237,16 @@ namespace GarriVel.GalraLix.Communication.PID0x516.Classes
             {
                 if (queue.Count > 0)
                 {
-                    DeviceAction consumeCommand = DeviceAction.None;
+                    DeviceAction deviceAction = DeviceAction.None;
                     // If the lock is not taken within 5 seconds the action stays None, matches no
                     // case and the entry is left for the next pass.
                     if (Monitor.TryEnter(queue, 5000))
                     {
-                        consumeCommand = queue.Dequeue();
+                        deviceAction = queue.Dequeue();
                         Monitor.Exit(queue);
                     }
 
-                    switch (consumeCommand)
+                    switch (deviceAction)
                     {
                         case DeviceAction.Connected:
                             // Skips duplicate inserts while already connected; the continue
