@@ -9,7 +9,7 @@ namespace GarriVel.Tools.CCBiosSupport.COM
     public interface BiosSupportAPI
     {
         bool GetStealthModeState();
-        bool SetStealthModeState(bool stealthModeStateState);
+        bool SetStealthModeState(bool stealthModeState);
         bool HasIluminatedKeyboard();
         bool SetApplicationRunningState(string appTitle, bool isRunning);
 

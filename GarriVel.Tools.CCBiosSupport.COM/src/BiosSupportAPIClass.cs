@@ -75,14 +75,14 @@ namespace GarriVel.Tools.CCBiosSupport.COM
             }
         }
 
-        public bool SetStealthModeState(bool stealthModeStateState)
+        public bool SetStealthModeState(bool stealthModeState)
         {
             lock (sync)
             try
             {
                 if (!Init())
                     return false;
-                return BiosSupportAPIMap.SetStealthModeState(ToByte(stealthModeStateState)) == 0;
+                return BiosSupportAPIMap.SetStealthModeState(ToByte(stealthModeState)) == 0;
             }
             catch
             {
@@ -181,9 +181,9 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         /// <summary>
         /// Maps true to 1 and false to 0, the byte form the native setters take.
         /// </summary>
-        private byte ToByte(bool isDisabled)
+        private byte ToByte(bool value)
         {
-            return (byte)(isDisabled ? 1 : 0);
+            return (byte)(value ? 1 : 0);
         }
 
     }

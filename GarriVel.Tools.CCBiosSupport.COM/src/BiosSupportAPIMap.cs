@@ -23,10 +23,10 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         public static extern int SetApplicationRunningState([MarshalAs(UnmanagedType.BStr)]string appTitle, byte isRunning);
 
         [DllImport("CCBiosSupportAPI", EntryPoint = "GetStealthModeState")]
-        public static extern int GetStealthModeState(out byte stealthModeStateState);
+        public static extern int GetStealthModeState(out byte stealthModeState);
 
         [DllImport("CCBiosSupportAPI", EntryPoint = "SetStealthModeState")]
-        public static extern int SetStealthModeState(byte stealthModeStateState);
+        public static extern int SetStealthModeState(byte stealthModeState);
 
         [DllImport("CCBiosSupportAPI", EntryPoint = "GetBatteryChargingDisable")]
         public static extern int GetBatteryChargingDisable(out byte isBatteryChargingDisabled);
