@@ -64,10 +64,10 @@ namespace GarriVel.Tools.CCBiosSupport.COM
                     return false;
 
                 byte stealthModeState = 0;
-                int Res = BiosSupportAPIMap.GetStealthModeState(out stealthModeState);
+                int result = BiosSupportAPIMap.GetStealthModeState(out stealthModeState);
                 // Only a zero result with state exactly 1 counts as on; other nonzero bytes read
                 // as off.
-                return (Res == 0) && (stealthModeState == 1);
+                return (result == 0) && (stealthModeState == 1);
             }
             catch
             {
