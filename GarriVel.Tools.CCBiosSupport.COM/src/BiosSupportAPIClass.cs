@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using GarriVel.Tools.CCBiosSupport.COM;
 
 namespace GarriVel.Tools.CCBiosSupport.COM
 {
