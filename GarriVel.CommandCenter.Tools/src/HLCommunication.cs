@@ -29,12 +29,12 @@ namespace GarriVel.CommandCenter.Tools
 
             if (hAsusDriverProcess != IntPtr.Zero)
             {
-                result = PostMessageToHL(hAsusDriverProcess, 0); // App Closed
+                result = PostMessageToHL(hAsusDriverProcess, UserDefinedWindowsMessages.CommandCenter_Closed); // App Closed
             }
 
             if (hQuantaDriverProcess != IntPtr.Zero)
             {
-                result = PostMessageToHL(hQuantaDriverProcess, 0); // App Closed
+                result = PostMessageToHL(hQuantaDriverProcess, UserDefinedWindowsMessages.CommandCenter_Closed); // App Closed
             }
 
             return result;
@@ -49,12 +49,12 @@ namespace GarriVel.CommandCenter.Tools
 
             if (hAsusDriverProcess != IntPtr.Zero)
             {
-                result = PostMessageToHL(hAsusDriverProcess, 1); // App is Opened
+                result = PostMessageToHL(hAsusDriverProcess, UserDefinedWindowsMessages.CommandCenter_Opened); // App is Opened
             }
 
             if (hQuantaDriverProcess != IntPtr.Zero)
             {
-                result = PostMessageToHL(hQuantaDriverProcess, 1); // App is Opened
+                result = PostMessageToHL(hQuantaDriverProcess, UserDefinedWindowsMessages.CommandCenter_Opened); // App is Opened
             }
 
             return result;
@@ -66,7 +66,7 @@ namespace GarriVel.CommandCenter.Tools
         /// </summary>
         private static bool PostMessageToHL(IntPtr Handle, short param)
         {
-            return (APILayer.PostMessage(Handle, 273u, MathUtils.MakeLong(1326, param), 0));
+            return (APILayer.PostMessage(Handle, UserDefinedWindowsMessages.WM_COMMAND, MathUtils.MakeLong(UserDefinedWindowsMessages.COMMANDCENTER_EVENT, param), 0));
         }
     }
 }

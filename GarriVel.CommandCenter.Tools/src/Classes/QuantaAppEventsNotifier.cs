@@ -12,18 +12,18 @@ namespace GarriVel.CommandCenter.Tools.Classes
         private static readonly IntPtr driverProcessHandle = APILayer.FindWindow(null, "LaunchManager");
 
         public bool SendAppOpenedMessage(string appTitle) {
-            return PostMessage(1);
+            return PostMessage(UserDefinedWindowsMessages.CommandCenter_Opened);
         }
 
         public bool SendAppClosedMessage(string appTitle) {
-            return PostMessage(0);
+            return PostMessage(UserDefinedWindowsMessages.CommandCenter_Closed);
         }
 
         public virtual bool PostMessage(short param) {
             // 273 is WM_COMMAND; wParam carries 1326 in the low word and the open or close flag in
             // the high word.
             return driverProcessHandle != IntPtr.Zero &&
-                   APILayer.PostMessage(driverProcessHandle, 273, MathUtils.MakeLong(1326, param), 0);
+                   APILayer.PostMessage(driverProcessHandle, UserDefinedWindowsMessages.WM_COMMAND, MathUtils.MakeLong(UserDefinedWindowsMessages.COMMANDCENTER_EVENT, param), 0);
         }
     }
 }
