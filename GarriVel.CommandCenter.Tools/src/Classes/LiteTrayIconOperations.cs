@@ -1,4 +1,3 @@
-using GarriVel.CommandCenter.Tools.Classes;
 using System.Windows.Forms;
 namespace GarriVel.CommandCenter.Tools.Classes
 {

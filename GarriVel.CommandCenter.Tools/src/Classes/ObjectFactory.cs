@@ -1,4 +1,3 @@
-using GarriVel.CommandCenter.Tools.Classes;
 using GarriVel.Tools;
 using GarriVel.Tools.Classes;
 using Microsoft.Win32;
