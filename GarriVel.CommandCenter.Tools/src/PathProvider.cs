@@ -28,7 +28,7 @@ namespace GarriVel.CommandCenter.Tools
                 var defaultPath = Assembly.GetEntryAssembly() == null ? "" : Assembly.GetEntryAssembly().Location;
                 object applicationPath = ReadPathFromRegistry(defaultPath);
                 // The registry value is expected to be a file path; its directory is returned.
-                return Path.GetDirectoryName(((string)((applicationPath))));
+                return Path.GetDirectoryName((string)applicationPath);
             }
             catch {}
 

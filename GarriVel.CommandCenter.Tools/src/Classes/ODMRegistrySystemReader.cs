@@ -14,7 +14,7 @@ namespace GarriVel.CommandCenter.Tools.Classes {
                                                                "Hardware", "Description\\System\\BIOS\\").
                     GetRegistryValue("BIOSVendor");
                 // A missing value becomes an empty string, so ODMName is never null.
-                this.name = (String)((name ?? ""));
+                this.name = (String)(name ?? "");
             }
             catch {}
         }
