@@ -10,11 +10,11 @@ namespace GarriVel.CommandCenter.Tools.Classes {
     public class ODMRegistrySystemReader : ODMSystemReader {
         public ODMRegistrySystemReader() {
             try {
-                object name = GarriVel.Tools.Classes.ObjectFactory.NewRegistryService(false, Registry.LocalMachine,
+                object biosVendor = GarriVel.Tools.Classes.ObjectFactory.NewRegistryService(false, Registry.LocalMachine,
                                                                "Hardware", "Description\\System\\BIOS\\").
                     GetRegistryValue("BIOSVendor");
                 // A missing value becomes an empty string, so ODMName is never null.
-                this.name = (String)(name ?? "");
+                this.name = (String)(biosVendor ?? "");
             }
             catch {}
         }
