@@ -16,9 +16,8 @@ namespace GarriVel.CommandCenter.Tools
                 // Returns only the stealth byte from the shared status call.
                 MadDogHelper.MDDL_GetAlienKBSMStatus(out byKB, out bySM);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string s = e.Message;
             }
             return bySM;
         }
