@@ -19,8 +19,7 @@ namespace GarriVel.CommandCenter.Tools.Classes
 
         public string ToString(ImageType imageType, string model, string pathFormat)
         {
-            String color = ChassisColor;
-            return ToString(imageType, model, color, pathFormat);
+            return ToString(imageType, model, ChassisColor, pathFormat);
         }
 
         public string ToString(ImageType imageType, string model, string color, string pathFormat)
