@@ -35,9 +35,7 @@ namespace GarriVel.CommandCenter.Domain
         {
             get
             {
-                PlugInConfigElementCollection piceCol =
-                    (PlugInConfigElementCollection)base[""];
-                return piceCol;
+                return (PlugInConfigElementCollection)base[""];
             }
         } // eof PlugIns
 
