@@ -103,14 +103,14 @@ namespace GarriVel.CommandCenter.Domain
                     {
                         IPlugInParameter[] plugInParams = GetPlugInParameters(pluginElement.Name);
                         Type plugInType = Type.GetType(pluginElement.ImplementationType);
-                        object o;
+                        object instance;
                         // With parameters, the type needs a constructor that takes an
                         // IPlugInParameter[].
                         if (plugInParams == null)
-                            o = Activator.CreateInstance(Type.GetType(pluginElement.ImplementationType));
+                            instance = Activator.CreateInstance(Type.GetType(pluginElement.ImplementationType));
                         else
-                            o = Activator.CreateInstance(Type.GetType(pluginElement.ImplementationType), new object[] { plugInParams });
-                        plugIn = o as ICommandCenterPlugIn;
+                            instance = Activator.CreateInstance(Type.GetType(pluginElement.ImplementationType), new object[] { plugInParams });
+                        plugIn = instance as ICommandCenterPlugIn;
                     }
                     catch (Exception)
                     {

@@ -97,8 +97,8 @@ namespace GarriVel.CommandCenter.Domain
         {
             try
             {
-                KeyData d = new KeyData("Execute");
-                UserControl userControl = plugIn.LoadView(d);
+                KeyData keyData = new KeyData("Execute");
+                UserControl userControl = plugIn.LoadView(keyData);
                 CommandCenter_UserControl cc_usrControl = userControl as CommandCenter_UserControl;
                 if (cc_usrControl != null)
                 {
