@@ -167,7 +167,7 @@ namespace GarriVel.CommandCenter.Domain
                 // sent.
                 if (this.plugInCollection.Count == 0)
                     return;
-                PlugInMode mode = new PlugInMode(modeName, Convert.ToInt32(modeValue));
+                PlugInMode mode = new PlugInMode(modeName, modeValue);
                 // A plug-in whose SetMode throws does not keep the plug-ins after it from getting
                 // the mode.
                 foreach (ICommandCenterPlugIn plugIn in this.plugInCollection)
