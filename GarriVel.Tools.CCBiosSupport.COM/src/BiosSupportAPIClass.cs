@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
-using GarriVel.Tools.CCBiosSupport.COM;
 
 namespace GarriVel.Tools.CCBiosSupport.COM
 {
@@ -64,10 +63,10 @@ namespace GarriVel.Tools.CCBiosSupport.COM
                     return false;
 
                 byte stealthModeState = 0;
-                int Res = BiosSupportAPIMap.GetStealthModeState(out stealthModeState);
+                int result = BiosSupportAPIMap.GetStealthModeState(out stealthModeState);
                 // Only a zero result with state exactly 1 counts as on; other nonzero bytes read
                 // as off.
-                return (Res == 0) && (stealthModeState == 1);
+                return (result == 0) && (stealthModeState == 1);
             }
             catch
             {
@@ -75,14 +74,14 @@ namespace GarriVel.Tools.CCBiosSupport.COM
             }
         }
 
-        public bool SetStealthModeState(bool stealthModeStateState)
+        public bool SetStealthModeState(bool stealthModeState)
         {
             lock (sync)
             try
             {
                 if (!Init())
                     return false;
-                return BiosSupportAPIMap.SetStealthModeState(ToByte(stealthModeStateState)) == 0;
+                return BiosSupportAPIMap.SetStealthModeState(ToByte(stealthModeState)) == 0;
             }
             catch
             {
@@ -181,9 +180,9 @@ namespace GarriVel.Tools.CCBiosSupport.COM
         /// <summary>
         /// Maps true to 1 and false to 0, the byte form the native setters take.
         /// </summary>
-        private byte ToByte(bool isDisabled)
+        private byte ToByte(bool value)
         {
-            return (byte)(isDisabled ? 1 : 0);
+            return (byte)(value ? 1 : 0);
         }
 
     }
