@@ -20,7 +20,7 @@ namespace GarriVel.CommandCenter.Tools.Classes
         }
 
         public virtual bool PostMessage(short param) {
-            // 273 is WM_COMMAND; wParam carries 1326 in the low word and the open or close flag in
+            // wParam carries the Command Center event in the low word and the open or close flag in
             // the high word.
             return driverProcessHandle != IntPtr.Zero &&
                    APILayer.PostMessage(driverProcessHandle, UserDefinedWindowsMessages.WM_COMMAND, MathUtils.MakeLong(UserDefinedWindowsMessages.COMMANDCENTER_EVENT, param), 0);
